@@ -1,0 +1,566 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class NewPathFinder : Singleton<NewPathFinder>
+{
+	public const int MaxJumpTiles = 3;
+
+	private const float GapTolerance = 0.001f;
+
+	private const float TargetColumnTolerance = 0.1f;
+
+	private const float Cos5Degrees = 0.996f;
+
+	private const float FrontLayerTolerance = 0.5f;
+
+	public void Initialize()
+	{
+		this.tileSize = Singleton<GameConfig>.Instance.TileSize;
+		this.halfTileSize = this.tileSize / 2f;
+		StaticPathfinderData staticPathfinderData;
+		if (this.PrecomputedData != null)
+		{
+			staticPathfinderData = this.PrecomputedData;
+		}
+		else
+		{
+			staticPathfinderData = NewPathFinderHelper.CalculateStaticData(this.tileSize);
+		}
+		if (staticPathfinderData == null)
+		{
+			return;
+		}
+		this.staticGaps = staticPathfinderData.StaticGaps;
+		this.minBoundsX = staticPathfinderData.MinBoundsX;
+		this.maxColumn = staticPathfinderData.MaxColumn;
+		this.currentGaps = new PathColumn[this.maxColumn + 1];
+		DynamicPathFinderObject[] array = (DynamicPathFinderObject[])UnityEngine.Object.FindObjectsOfType(typeof(DynamicPathFinderObject));
+		this.dynamicObjects = new List<DynamicPathFinderObject>(array.Length * 2);
+		for (int i = 0; i < array.Length; i++)
+		{
+			this.dynamicObjects.Add(array[i]);
+		}
+		array = null;
+		this.objectsInColumns = new List<DynamicPathFinderObject>[this.maxColumn + 1];
+		for (int j = 0; j < this.dynamicObjects.Count; j++)
+		{
+			DynamicPathFinderObject dynamicPathFinderObject = this.dynamicObjects[j];
+			float num = dynamicPathFinderObject.CachedTransform.position.x - (dynamicPathFinderObject.Width - 0.2f) / 2f;
+			float num2 = dynamicPathFinderObject.CachedTransform.position.x + (dynamicPathFinderObject.Width - 0.2f) / 2f;
+			int num3 = this.PosToColumn(num, true);
+			int num4 = this.PosToColumn(num2, true);
+			for (int k = num3; k <= num4; k++)
+			{
+				if (this.objectsInColumns[k] == null)
+				{
+					this.objectsInColumns[k] = new List<DynamicPathFinderObject>();
+				}
+				this.objectsInColumns[k].Add(dynamicPathFinderObject);
+			}
+			dynamicPathFinderObject.ClearFlags();
+		}
+		for (int l = 0; l <= this.maxColumn; l++)
+		{
+			this.UpdateColumn(l);
+		}
+	}
+
+	private void UpdateColumn(int column)
+	{
+		int num = (this.objectsInColumns[column] != null) ? this.objectsInColumns[column].Count : 0;
+		PathBounds[] array = null;
+		int num2 = 0;
+		if (num > 0)
+		{
+			array = new PathBounds[num];
+			for (int i = 0; i < num; i++)
+			{
+				if (this.objectsInColumns[column][i].IsActive)
+				{
+					if (Mathf.Abs(this.objectsInColumns[column][i].CachedTransform.position.z) < 0.5f)
+					{
+						array[num2++] = this.GetDynamicObjectColumnBounds(this.objectsInColumns[column][i], column);
+					}
+				}
+			}
+		}
+		if (this.currentGaps[column] == null)
+		{
+			this.currentGaps[column] = new PathColumn();
+		}
+		List<PathBounds> column2 = this.currentGaps[column].Column;
+		for (int j = 0; j < this.staticGaps[column].Column.Count; j++)
+		{
+			this.AddOrReplace(column2, j, this.staticGaps[column].Column[j]);
+		}
+		int count = this.staticGaps[column].Column.Count;
+		while (column2.Count > count)
+		{
+			column2.RemoveAt(count);
+		}
+		if (num2 == 0)
+		{
+			return;
+		}
+		for (int k = 0; k < num2; k++)
+		{
+			NewPathFinderHelper.SplitGaps(column2, array[k]);
+		}
+	}
+
+	private void AddColumnsToUpdate(float xPosition, DynamicPathFinderObject obj, HashSet<int> columns, bool addToColumns)
+	{
+		float num = xPosition - (obj.Width - 0.2f) / 2f;
+		float num2 = xPosition + (obj.Width - 0.2f) / 2f;
+		int num3 = this.PosToColumn(num, true);
+		int num4 = this.PosToColumn(num2, true);
+		for (int i = num3; i <= num4; i++)
+		{
+			columns.Add(i);
+			if (addToColumns)
+			{
+				if (this.objectsInColumns[i] == null)
+				{
+					this.objectsInColumns[i] = new List<DynamicPathFinderObject>();
+				}
+				if (!this.objectsInColumns[i].Contains(obj))
+				{
+					this.objectsInColumns[i].Add(obj);
+				}
+			}
+			else if (this.objectsInColumns[i] != null)
+			{
+				this.objectsInColumns[i].Remove(obj);
+			}
+		}
+	}
+
+	public void RegisterDynamicObject(DynamicPathFinderObject obj)
+	{
+		if (this.dynamicObjects == null)
+		{
+			return;
+		}
+		if (!this.dynamicObjects.Contains(obj))
+		{
+			this.dynamicObjects.Add(obj);
+		}
+	}
+
+	private void UpdateDynamicObjects()
+	{
+		HashSet<int> hashSet = new HashSet<int>();
+		for (int i = 0; i < this.dynamicObjects.Count; i++)
+		{
+			DynamicPathFinderObject dynamicPathFinderObject = this.dynamicObjects[i];
+			if (dynamicPathFinderObject.ActiveChanged || dynamicPathFinderObject.Moved)
+			{
+				this.AddColumnsToUpdate(dynamicPathFinderObject.LastPosition.x, dynamicPathFinderObject, hashSet, false);
+				this.AddColumnsToUpdate(dynamicPathFinderObject.CachedTransform.position.x, dynamicPathFinderObject, hashSet, true);
+				dynamicPathFinderObject.ClearFlags();
+			}
+		}
+		if (hashSet.Count == 0)
+		{
+			return;
+		}
+		foreach (int column in hashSet)
+		{
+			this.UpdateColumn(column);
+		}
+	}
+
+	private void AddOrReplace(List<PathBounds> list, int idx, PathBounds bounds)
+	{
+		if (idx >= list.Count)
+		{
+			list.Add(bounds);
+		}
+		else
+		{
+			list[idx] = bounds;
+		}
+	}
+
+	private PathBounds GetDynamicObjectColumnBounds(DynamicPathFinderObject obj, int column)
+	{
+		float num = Mathf.Round(obj.CachedTransform.position.y * 10f) / 10f;
+		return new PathBounds(num + obj.LeftBottomOffset, num + obj.LeftTopOffset, num + obj.RightBottomOffset, num + obj.RightTopOffset);
+	}
+
+	private int PosToColumn(float pos, bool clamp = true)
+	{
+		return NewPathFinderHelper.PosToColumn(pos, this.minBoundsX, this.tileSize, this.maxColumn, clamp);
+	}
+
+	private void CopyGaps(List<PathBounds>[] src, List<PathBounds>[] dst)
+	{
+		dst = new List<PathBounds>[src.Length];
+		for (int i = 0; i < src.Length; i++)
+		{
+			dst[i] = new List<PathBounds>(src[i]);
+		}
+	}
+
+	public PathResult FindPath(Vector3 from, Vector3 target, PathStepType allowedSteps)
+	{
+		if (this.staticGaps == null)
+		{
+			return new PathResult(false, new List<PathStepVector>());
+		}
+		this.UpdateDynamicObjects();
+		Point? columnAndGap = this.GetColumnAndGap(from);
+		if (columnAndGap == null)
+		{
+			return new PathResult(false, new List<PathStepVector>());
+		}
+		Point value = columnAndGap.Value;
+		Point? columnAndGap2 = this.GetColumnAndGap(target);
+		if (columnAndGap2 == null)
+		{
+			return new PathResult(false, new List<PathStepVector>());
+		}
+		Point value2 = columnAndGap2.Value;
+		PathBounds pathBounds = this.currentGaps[value2.X].Column[value2.Y];
+		if (target.x < this.GetColumnLeftX(value2.X))
+		{
+			target.x = this.GetColumnLeftX(value2.X);
+		}
+		else if (target.x > this.GetColumnRightX(value2.X))
+		{
+			target.x = this.GetColumnRightX(value2.X);
+		}
+		if ((allowedSteps & PathStepType.Fly) == PathStepType.None)
+		{
+			float num = Mathf.Abs(target.y - pathBounds.LeftBottom);
+			float num2 = Mathf.Abs(target.y - pathBounds.RightBottom);
+			if (num > this.tileSize || num2 > this.tileSize)
+			{
+				return new PathResult(false, new List<PathStepVector>());
+			}
+		}
+		this.openTiles.Clear();
+		this.exploredTiles.Clear();
+		this.closedTiles.Clear();
+		NewPathFinder.NodeData nodeData = default(NewPathFinder.NodeData);
+		nodeData.Cost = 0f;
+		nodeData.ToParent = new NewPathStep(PathStepType.None, value);
+		nodeData.Heuristic = this.CalculateHeuristic(value, value2);
+		this.openTiles.Enqueue(value, 0f);
+		this.exploredTiles.Add(value, nodeData);
+		Point point = value;
+		float num3 = nodeData.Heuristic;
+		for (;;)
+		{
+			if (this.openTiles.Count == 0)
+			{
+				break;
+			}
+			Point point3 = this.openTiles.Dequeue().Value;
+			this.closedTiles.Add(point3);
+			if (point3 == value2)
+			{
+				point = point3;
+				num3 = 0f;
+				break;
+			}
+			float cost = this.exploredTiles[point3].Cost;
+			List<NewPathStep> list = this.GenerateSteps(point3);
+			for (int i = 0; i < list.Count; i++)
+			{
+				NewPathStep newPathStep = list[i];
+				if ((newPathStep.StepType & allowedSteps) == PathStepType.None)
+				{
+					continue;
+				}
+				if (this.closedTiles.Contains(newPathStep.Destination))
+				{
+					continue;
+				}
+				float num4 = this.CalculateCostDelta(point3, newPathStep.Destination);
+				float num5 = cost + num4;
+				NewPathFinder.NodeData nodeData2;
+				float num6;
+				if (this.exploredTiles.TryGetValue(newPathStep.Destination, out nodeData2))
+				{
+					if (num5 >= nodeData2.Cost)
+					{
+						continue;
+					}
+					num6 = this.CalculateHeuristic(newPathStep.Destination, value2);
+					this.openTiles.Remove(newPathStep.Destination);
+					nodeData2 = new NewPathFinder.NodeData(num5, num6, new NewPathStep(newPathStep.StepType, point3));
+					this.exploredTiles[newPathStep.Destination] = nodeData2;
+				}
+				else
+				{
+					num6 = this.CalculateHeuristic(newPathStep.Destination, value2);
+					nodeData2 = new NewPathFinder.NodeData(num5, num6, new NewPathStep(newPathStep.StepType, point3));
+					this.exploredTiles[newPathStep.Destination] = nodeData2;
+					if (num6 < num3)
+					{
+						num3 = num6;
+						point = newPathStep.Destination;
+					}
+				}
+				this.openTiles.Enqueue(newPathStep.Destination, num5 + num6);
+			}
+		}
+		Point point4 = point;
+		List<PathStepVector> list2 = new List<PathStepVector>();
+		if (point == value2 && point == value)
+		{
+			list2.Add(new PathStepVector(PathStepType.Walk, from, this.GapToPosX(point, target.x)));
+		}
+		else
+		{
+			while (point4 != value)
+			{
+				NewPathFinder.NodeData nodeData3 = this.exploredTiles[point4];
+				Vector3 direction;
+				if (nodeData3.ToParent.Destination == value)
+				{
+					direction = from;
+				}
+				else
+				{
+					direction = this.GapToPos(nodeData3.ToParent.Destination);
+				}
+				Vector3 direction2 = (point4 != point) ? this.GapToPos(point4) : this.GapToPosX(point4, target.x);
+				list2.Add(new PathStepVector(nodeData3.ToParent.StepType, direction, direction2));
+				point4 = nodeData3.ToParent.Destination;
+			}
+			list2.Reverse();
+		}
+		this.CombineSteps(list2);
+		return new PathResult(point == value2, list2);
+	}
+
+	private void CombineSteps(List<PathStepVector> path)
+	{
+		int i = 1;
+		while (i < path.Count)
+		{
+			PathStepVector pathStepVector = path[i - 1];
+			PathStepVector pathStepVector2 = path[i];
+			if (pathStepVector2.StepType != pathStepVector.StepType)
+			{
+				i++;
+			}
+			else
+			{
+				Vector3 normalized = (pathStepVector.Destination - pathStepVector.Source).normalized;
+				Vector3 normalized2 = (pathStepVector2.Destination - pathStepVector2.Source).normalized;
+				if (Vector3.Dot(normalized, normalized2) < 0.996f)
+				{
+					i++;
+				}
+				else
+				{
+					pathStepVector.Destination = pathStepVector2.Destination;
+					path[i - 1] = pathStepVector;
+					path.RemoveAt(i);
+				}
+			}
+		}
+	}
+
+	private List<NewPathStep> GenerateSteps(Point current)
+	{
+		List<NewPathStep> list = new List<NewPathStep>();
+		PathBounds pathBounds = this.currentGaps[current.X].Column[current.Y];
+		if (current.X > 0)
+		{
+			int x = current.X - 1;
+			int? num = this.FindGap(this.currentGaps[x].Column, pathBounds.LeftBottom);
+			if (num != null)
+			{
+				PathBounds pathBounds2 = this.currentGaps[x].Column[num.Value];
+				if (Mathf.Abs(pathBounds2.RightBottom - pathBounds.LeftBottom) < 0.001f)
+				{
+					list.Add(new NewPathStep(PathStepType.Walk, new Point(x, num.Value)));
+				}
+			}
+		}
+		if (current.X < this.maxColumn)
+		{
+			int x2 = current.X + 1;
+			int? num2 = this.FindGap(this.currentGaps[x2].Column, pathBounds.RightBottom);
+			if (num2 != null)
+			{
+				if (Mathf.Abs(this.currentGaps[x2].Column[num2.Value].LeftBottom - pathBounds.RightBottom) < 0.001f)
+				{
+					list.Add(new NewPathStep(PathStepType.Walk, new Point(x2, num2.Value)));
+				}
+			}
+		}
+		return list;
+	}
+
+	private Point? GetColumnAndGap(Vector3 pos)
+	{
+		int num = this.PosToColumn(pos.x, false);
+		if (num < 0 || num > this.maxColumn)
+		{
+			return null;
+		}
+		int? num2 = this.FindGap(this.currentGaps[num].Column, pos.y);
+		float columnLeftX = this.GetColumnLeftX(num);
+		float columnRightX = this.GetColumnRightX(num);
+		if (num > 0 && pos.x <= columnLeftX + 0.1f)
+		{
+			int? num3 = this.FindGap(this.currentGaps[num - 1].Column, pos.y);
+			if (num2 == null && num3 == null)
+			{
+				return null;
+			}
+			if (num2 == null && num3 != null)
+			{
+				num2 = num3;
+				num--;
+			}
+			else if (num2 != null && num3 != null)
+			{
+				float num4 = Mathf.Abs(pos.y - this.currentGaps[num].Column[num2.Value].LeftBottom);
+				float num5 = Mathf.Abs(pos.y - this.currentGaps[num - 1].Column[num3.Value].RightBottom);
+				if (num5 < num4)
+				{
+					num2 = num3;
+					num--;
+				}
+			}
+		}
+		else if (num < this.maxColumn && pos.x >= columnRightX - 0.1f)
+		{
+			int? num6 = this.FindGap(this.currentGaps[num + 1].Column, pos.y);
+			if (num2 == null && num6 == null)
+			{
+				return null;
+			}
+			if (num2 == null && num6 != null)
+			{
+				num2 = num6;
+				num++;
+			}
+			else if (num2 != null && num6 != null)
+			{
+				float num7 = Mathf.Abs(pos.y - this.currentGaps[num].Column[num2.Value].RightBottom);
+				float num8 = Mathf.Abs(pos.y - this.currentGaps[num + 1].Column[num6.Value].LeftBottom);
+				if (num8 < num7)
+				{
+					num2 = num6;
+					num++;
+				}
+			}
+		}
+		else if (num2 == null)
+		{
+			return null;
+		}
+		Point point = new Point(num, num2.Value);
+		return new Point?(point);
+	}
+
+	private float GetColumnLeftX(int column)
+	{
+		return this.minBoundsX + (float)column * this.tileSize;
+	}
+
+	private float GetColumnRightX(int column)
+	{
+		return this.minBoundsX + (float)(column + 1) * this.tileSize;
+	}
+
+	private int? FindGap(List<PathBounds> gaps, float y)
+	{
+		for (int i = 0; i < gaps.Count; i++)
+		{
+			PathBounds pathBounds = gaps[i];
+			if (y < pathBounds.LeftTop && y < pathBounds.RightTop)
+			{
+				return new int?(i);
+			}
+		}
+		return null;
+	}
+
+	private float CalculateCostDelta(Point parent, Point tile)
+	{
+		float num = Vector3.Distance(this.GapToPos(parent), this.GapToPos(tile));
+		return num;
+	}
+
+	private float CalculateHeuristic(Point from, Point target)
+	{
+		Vector3 vector = this.GapToPos(from);
+		Vector3 vector2 = this.GapToPos(target);
+		float num = Math.Abs(vector2.x - vector.x);
+		float num2 = Math.Abs(vector2.y - vector.y);
+		if (num < num2)
+		{
+			return num * 1.414f + (num2 - num) * 1f;
+		}
+		return num2 * 1.414f + (num - num2) * 1f;
+	}
+
+	private Vector3 GapToPos(Point gap)
+	{
+		PathBounds pathBounds = this.currentGaps[gap.X].Column[gap.Y];
+		float x = this.minBoundsX + (float)gap.X * this.tileSize + this.halfTileSize;
+		float y = (pathBounds.LeftBottom + pathBounds.RightBottom) / 2f;
+		return new Vector3(x, y, 0f);
+	}
+
+	private Vector3 GapToPosX(Point gap, float x)
+	{
+		PathBounds pathBounds = this.currentGaps[gap.X].Column[gap.Y];
+		float columnLeftX = this.GetColumnLeftX(gap.X);
+		float columnRightX = this.GetColumnRightX(gap.X);
+		x = Mathf.Clamp(x, columnLeftX, columnRightX);
+		float y = Mathf.Lerp(pathBounds.LeftBottom, pathBounds.RightBottom, (x - columnLeftX) / this.tileSize);
+		return new Vector3(x, y, 0f);
+	}
+
+	private float tileSize;
+
+	private float halfTileSize;
+
+	private float minBoundsX;
+
+	private int maxColumn;
+
+	private PathColumn[] staticGaps;
+
+	private PathColumn[] currentGaps;
+
+	private PriorityQueue<Point, float> openTiles = new PriorityQueue<Point, float>();
+
+	private Dictionary<Point, NewPathFinder.NodeData> exploredTiles = new Dictionary<Point, NewPathFinder.NodeData>();
+
+	private HashSet<Point> closedTiles = new HashSet<Point>();
+
+	private List<DynamicPathFinderObject> dynamicObjects;
+
+	private List<DynamicPathFinderObject>[] objectsInColumns;
+
+	public bool DebugPathfinder;
+
+	public StaticPathfinderData PrecomputedData;
+
+	private struct NodeData
+	{
+		public NodeData(float cost, float heuristic, NewPathStep toParent)
+		{
+			this.Cost = cost;
+			this.Heuristic = heuristic;
+			this.ToParent = toParent;
+		}
+
+		public float Cost;
+
+		public float Heuristic;
+
+		public NewPathStep ToParent;
+	}
+}

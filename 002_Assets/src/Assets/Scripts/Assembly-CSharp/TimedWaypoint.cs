@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class TimedWaypoint
+{
+	public Transform WP;
+
+	public float Time;
+}

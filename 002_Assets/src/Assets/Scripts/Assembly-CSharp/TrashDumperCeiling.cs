@@ -1,0 +1,23 @@
+using System;
+using UnityEngine;
+
+public class TrashDumperCeiling : GameBaseBehaviour
+{
+	private float y;
+
+	private float speed = 1f;
+
+	private float amount = 0.1f;
+
+	private bool evenodd = true;
+
+	private void Start()
+	{
+		y = base.renderer.transform.position.y;
+	}
+
+	private void Update()
+	{
+		base.renderer.transform.position = new Vector3(0f, y + (float)Math.Sin(Time.time * 0.001f), 0f);
+	}
+}

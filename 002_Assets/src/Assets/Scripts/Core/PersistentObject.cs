@@ -1,0 +1,8 @@
+using UnityEngine;
+public class PersistentObject : Singleton<PersistentObject>
+{
+    void Start()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+}

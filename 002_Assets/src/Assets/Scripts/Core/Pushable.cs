@@ -1,0 +1,2 @@
+public class Pushable : GameBaseBehaviour {
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace Assets.Scripts.GUI
+{
+    public class MainMenuV3 : MonoBehaviour
+    {
+        void Start()
+        {
+
+        }
+
+        void Update()
+        {
+
+        }
+    }
+}

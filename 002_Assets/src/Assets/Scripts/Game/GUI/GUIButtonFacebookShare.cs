@@ -1,0 +1,7 @@
+using Assets.Scripts.Game;
+using Assets.Scripts.Managers;
+using UnityEngine;
+
+public class GUIButtonFacebookShare : GUIButton
+{
+}

@@ -1,0 +1,106 @@
+using System;
+using UnityEngine;
+
+public class RandomParticleBurstEmiter : GameBaseBehaviour
+{
+	private System.Random _random;
+
+	private Light _light;
+
+	private ParticleSystem[] _particleSystems;
+
+	private float _invBurstChance;
+
+	[SerializeThis]
+	public bool IsEnabled = true;
+
+	public AudioSource ParticleBurstAudio;
+
+	public int MaxBurstSize = 25;
+
+	public float MaxIntensity = 2f;
+
+	public float BurstChance = 0.25f;
+
+	private float _multiplier = 1f;
+
+	public float Multiplier
+	{
+		get
+		{
+			return _multiplier;
+		}
+		set
+		{
+			_multiplier = value;
+		}
+	}
+
+	protected override void Awake()
+	{
+		base.Awake();
+		_random = new System.Random();
+		_light = GetComponentInChildren<Light>();
+		_particleSystems = base.transform.GetAllComponentsInChildren<ParticleSystem>();
+		Initialize();
+	}
+
+	private void Start()
+	{
+		if (this.IsBeingDeserialized() && IsEnabled && ParticleBurstAudio != null)
+		{
+			ParticleBurstAudio.Play();
+		}
+	}
+
+	protected void Initialize()
+	{
+		BurstChance = Math.Max(0f, Math.Min(1f, BurstChance));
+		_invBurstChance = 1f - BurstChance;
+	}
+
+	private void OnDeserialized()
+	{
+		Initialize();
+	}
+
+	private void Update()
+	{
+		if (LevelSerializer.IsDeserializing)
+		{
+			return;
+		}
+		if (!IsEnabled)
+		{
+			return;
+		}
+		float num = (float)_random.NextDouble();
+		if (num * Multiplier > _invBurstChance)
+		{
+			float num2 = (num - _invBurstChance) / BurstChance;
+			if (_light != null)
+			{
+				_light.intensity += (Multiplier * MaxIntensity - _light.intensity) * num2;
+			}
+			if (_particleSystems != null && _particleSystems.Length > 0)
+			{
+				int[] array = new int[_particleSystems.Length];
+				int num3 = (int)(Multiplier * (float)MaxBurstSize * num2);
+				while (num3 > 0)
+				{
+					int num4 = _random.Next(num3 + 1);
+					array[_random.Next(_particleSystems.Length)] += num4;
+					num3 -= num4;
+				}
+				for (int i = 0; i < _particleSystems.Length; i++)
+				{
+					_particleSystems[i].particleSystem.Emit(array[i]);
+				}
+			}
+		}
+		else if (_light != null)
+		{
+			_light.intensity = Math.Max(0f, _light.intensity - Multiplier * MaxIntensity * Time.deltaTime);
+		}
+	}
+}

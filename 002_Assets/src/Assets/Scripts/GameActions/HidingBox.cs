@@ -1,0 +1,11 @@
+public class HidingBox : GameAction
+{
+    #region Overrides
+
+    protected override void Awake()
+    {
+        base.Awake();
+        ActionEnabled = true;
+    }
+    #endregion
+}

@@ -1,0 +1,14 @@
+using System;
+
+using UnityEngine;
+
+public class ThrowAwayBox : CollisionControlBox
+{
+    public override void DrillerCrashed(Vector3 point)
+    {
+        float forceValue = UnityEngine.Random.Range(1, 2);
+        float angle = UnityEngine.Random.Range(-25, 25);
+        Vector3 forceDirection = new Vector3(Mathf.Cos(angle) * forceValue, 1, Mathf.Sin(angle) * forceValue);
+        CachedRigidbody.AddForce(forceDirection, ForceMode.Impulse);
+    }
+}

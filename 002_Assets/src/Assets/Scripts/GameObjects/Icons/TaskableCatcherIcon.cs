@@ -1,0 +1,76 @@
+using UnityEngine;
+
+using AISystem;
+using AISystem.States;
+using AISystem.States.TaskableCatcherAI;
+
+
+using SaveLoad;
+
+public class TaskableCatcherIcon : ActorIcon
+{
+	TaskableCatcher catcher = null;
+	AIRuntimeController controller = null;
+
+	[SerializeThis] float time = 0;
+	[SerializeThis] bool restartCharging = true;
+
+	// Use this for initialization
+	void Start()
+	{
+		InitActorIcon();
+		catcher = CachedTransform.parent.GetComponent<TaskableCatcher>();
+		controller = CachedTransform.parent.GetComponent<AIRuntimeController>();
+	}
+
+	// Update is called once per frame
+	void Update()
+	{
+		if (LevelSerializer.IsDeserializing)
+			return;
+
+		if (catcher == null)
+		{
+			Type = IconType.None;
+			return;
+		}
+
+		State cs = controller.CurrentState;
+
+		if ((cs is ChaseSellerio && catcher.Intruder != null) || cs is TazeSellerio)
+		{
+			Type = IconType.Pursue;
+		}
+		else if (catcher.Alarmed || catcher.LightConeBlinking.IsEnabled || cs is SellerioLost || (catcher.Intruder != null && !(catcher.Intruder.CurrentState is SellerioHide)))
+		{
+			Type = IconType.Search;
+		}
+		else if (cs is EnterCharger || cs is ExitCharger)
+		{
+			restartCharging = true;
+			// hide charging icon when idle at charger
+			if (cs is ExitCharger && catcher.Intruder != null && !(catcher.Intruder.CurrentState is SellerioHide))
+				Type = IconType.Search;
+			else
+				Type = IconType.None;
+
+		}
+		else if (cs is Charge)
+		{
+			time += Time.deltaTime;
+
+			if (restartCharging)
+			{
+				time = 0;
+				restartCharging = false;
+			}
+
+			int v = (int)((2.0f * (time % 2.0f)));
+			Type = (IconType)(IconType.Charge1 + v);
+		}
+		else
+		{
+			Type = IconType.None;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class LiveTilesManager
+{
+	public static void UpdateLiveTile(int levels, int woblings)
+	{
+		int levelsMax = Singleton<LevelPack>.Instance.GetTotalLevelsCount();
+		int woblingsMax = Singleton<LevelPack>.Instance.GetTotalBonusesCount();
+	}
+}

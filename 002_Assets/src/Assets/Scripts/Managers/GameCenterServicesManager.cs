@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Assets.Scripts.Managers
+{
+    public class GameCenterServicesManager : Singleton<GameCenterServicesManager>
+    {
+    }
+}

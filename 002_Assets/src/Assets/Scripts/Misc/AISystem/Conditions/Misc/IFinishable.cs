@@ -1,0 +1,7 @@
+namespace AISystem.Conditions.Misc
+{
+    public interface IFinishable
+    {
+        bool Finished { get; }
+    }
+} 

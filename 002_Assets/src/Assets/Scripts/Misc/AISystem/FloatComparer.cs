@@ -1,0 +1,8 @@
+namespace AISystem
+{
+    public enum FloatComparer
+    {
+        Greater,
+        Less
+    }
+} 

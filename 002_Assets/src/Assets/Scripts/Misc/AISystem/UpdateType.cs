@@ -1,0 +1,11 @@
+namespace AISystem
+{
+    public enum UpdateType
+    {
+        OnUpdate,
+        OnFixedUpdate,
+        OnLateUpdate,
+        OnAnimatorIK,
+        OnAnimatorMove
+    }
+} 

@@ -1,0 +1,9 @@
+namespace fenrenix
+{
+	public abstract class StateMachine : GameBaseBehaviour
+	{
+		protected StateMachine()
+		{
+		}
+	}
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.Events;
+using System;
+using ProCore.Common;
+using ProBuilder2.Common;
+
+namespace ProCore.Decals
+{
+	public enum DecalView
+	{
+		Organizational,
+		Atlas
+	}
+
+	/// <summary>
+	/// Decal placement mode.
+	/// </summary>
+	public enum Placement
+	{
+		Fixed,
+		Random
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class SpotlightHidingSpot : MonoBehaviour
+{
+	void Start()
+	{
+
+	}
+
+	void Update()
+	{
+
+	}
+}

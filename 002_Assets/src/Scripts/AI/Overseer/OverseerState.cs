@@ -1,0 +1,5 @@
+public class OverseerState : BaseState<Overseer>
+{
+    public OverseerState(Overseer machine) : base(machine, null)
+    { }
+}

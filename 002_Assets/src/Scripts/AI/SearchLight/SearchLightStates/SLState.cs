@@ -1,0 +1,5 @@
+public class SLState : BaseState<SearchLight>
+{
+    public SLState(SearchLight machine) : base(machine, null)
+    { }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace AISystem.States.TaskableCatcherAI
+{
+    [Serializable]
+    [CanCreate]
+    public class EnterCharger : BaseTaskableCatcherState
+    {
+        List<PathStepVector> path;
+
+        //- State Functions -------------------------------------------------------------------------------------------
+
+        public override void OnAwake()
+        {
+            base.OnAwake();
+            path = new List<PathStepVector>();
+        }
+
+        public override void OnEnter()
+        {
+            var task = (CatcherChargeTask) catcher.CurrentTask;
+            Vector3 toEnterPos = task.ChargerToUse.CachedTransform.position + new Vector3(0, 0, 0.2f);
+            Vector3 chargerPos = toEnterPos + new Vector3(1, 0, 0);
+            Vector3 chargerRot = chargerPos.SetZ(0);
+
+            path.Clear();
+            path.Add(new PathStepVector(PathStepType.Walk, catcher.CachedTransform.position, chargerRot));
+            path.Add(new PathStepVector(PathStepType.Walk, chargerRot, chargerPos));
+            path.Add(new PathStepVector(PathStepType.Walk, chargerPos, toEnterPos));
+
+            catcher.Running = false;
+            catcher.Movement.MoveToPath(path, RotationType.Through180);
+
+            catcher.AnimMoving = true;
+        }
+        //-------------------------------------------------------------------------------------------------------------
+    }
+}

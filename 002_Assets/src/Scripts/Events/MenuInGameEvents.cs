@@ -1,0 +1,15 @@
+using Game.Events;
+using UnityEngine;
+using UnityEngine.Assertions;
+
+namespace Assets.Scripts.Events
+{
+    public enum MenuInGameType
+    {
+        GameOver,
+        InGamemenu,
+        DemoFinished,
+        ShowAds,
+        Options
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class FloorEcho : GameBaseBehaviour 
+{
+	public bool Echo = true;
+}

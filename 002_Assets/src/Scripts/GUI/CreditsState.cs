@@ -1,0 +1,8 @@
+namespace Assets.Scripts.GUI
+{
+    public enum CreditsState
+    {
+        BeforeRolling,
+        Rolling
+    }
+}

@@ -1,0 +1,13 @@
+namespace InControl
+{
+	// @cond nodoc
+	public enum BindingSourceType
+	{
+		None,
+		DeviceBindingSource,
+		KeyBindingSource,
+		MouseBindingSource,
+		UnknownDeviceBindingSource
+	}
+	// @endcond
+}

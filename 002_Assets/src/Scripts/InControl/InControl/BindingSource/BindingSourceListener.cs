@@ -1,0 +1,10 @@
+namespace InControl
+{
+	// @cond nodoc
+	public interface BindingSourceListener
+	{
+		void Reset();
+		BindingSource Listen( BindingListenOptions listenOptions, InputDevice device );
+	}
+	// @endcond
+}

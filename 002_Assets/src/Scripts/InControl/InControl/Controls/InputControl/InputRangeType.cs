@@ -1,0 +1,13 @@
+namespace InControl
+{
+	public enum InputRangeType
+	{
+		None,
+		MinusOneToOne,
+		ZeroToOne,
+		ZeroToMinusOne,
+		ZeroToNegativeInfinity,
+		ZeroToPositiveInfinity,
+		Everything
+	}
+}

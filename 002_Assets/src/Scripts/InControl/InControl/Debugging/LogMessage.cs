@@ -1,0 +1,8 @@
+namespace InControl
+{
+	public struct LogMessage
+	{
+		public string text;
+		public LogMessageType type;
+	}
+}

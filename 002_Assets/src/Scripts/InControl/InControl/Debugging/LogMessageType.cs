@@ -1,0 +1,9 @@
+namespace InControl
+{
+	public enum LogMessageType
+	{
+		Info,
+		Warning,
+		Error
+	}
+}

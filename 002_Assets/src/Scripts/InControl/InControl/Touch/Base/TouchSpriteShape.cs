@@ -1,0 +1,8 @@
+namespace InControl
+{
+	public enum TouchSpriteShape
+	{
+		Oval,
+		Rectangle
+	}
+}

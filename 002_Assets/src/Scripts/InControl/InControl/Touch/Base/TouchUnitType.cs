@@ -1,0 +1,8 @@
+namespace InControl
+{
+	public enum TouchUnitType
+	{
+		Percent,
+		Pixels
+	}
+}

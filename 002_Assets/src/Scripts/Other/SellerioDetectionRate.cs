@@ -1,0 +1,10 @@
+using Game.Inventory;
+using UnityEngine;
+
+public struct SellerioDetectionRate
+{
+    public float Rate;
+    public float DistanceRate;
+    public float TimeRate;
+    public Sellerio Sellerio;
+}

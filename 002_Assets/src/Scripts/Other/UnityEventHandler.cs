@@ -1,0 +1,1 @@
+public delegate void UnityEventHandler<T>(T data) where T : BaseEvent;

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MovePath : GameBaseBehaviour
+{
+    [SerializeField]
+    private MovePathStep[] steps;
+
+    public MovePathStep[] Steps { get { return steps; } }
+}

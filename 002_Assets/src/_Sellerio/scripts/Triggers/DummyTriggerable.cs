@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DummyTriggerable : Triggerable
+{
+    protected override bool DoTrigger(int triggerState, GameObject sender)
+    {
+        return true;
+    }
+}

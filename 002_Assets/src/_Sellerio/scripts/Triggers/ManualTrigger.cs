@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ManualTrigger : Trigger
+{
+    public bool DoTrigger()
+    {
+        return TriggerTarget();
+    }
+}
