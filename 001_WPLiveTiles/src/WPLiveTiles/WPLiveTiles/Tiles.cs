@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Microsoft.Phone.Shell;
 
 namespace WPLiveTiles {
@@ -20,6 +21,22 @@ namespace WPLiveTiles {
 
     public class Tiles {
         public static void UpdateMainFlipTile(TileData tileData) {
+            ShellTile.ActiveTiles.First().Update(new FlipTileData {
+                Title = tileData.Title,
+                BackTitle = tileData.BackTitle,
+                BackContent = tileData.BackContent,
+                WideBackContent = tileData.WideBackContent,
+                Count = tileData.Count,
+                SmallBackgroundImage = ToUri(tileData.SmallBackgroundImage),
+                BackgroundImage = ToUri(tileData.BackgroundImage),
+                BackBackgroundImage = ToUri(tileData.BackBackgroundImage),
+                WideBackgroundImage = ToUri(tileData.WideBackgroundImage),
+                WideBackBackgroundImage = ToUri(tileData.WideBackBackgroundImage)
+            });
+        }
+
+        private static Uri ToUri(string path) {
+            return path == null ? null : new Uri(path, UriKind.RelativeOrAbsolute);
         }
     }
 }

@@ -87,7 +87,7 @@ public class CatcherCharging : CatcherState
 		switch (state)
 		{
 			case ChargingState.MovingIn:
-				if (Machine.Movement.State != MovementState.DoneMoving)
+				if (Machine.Movement.State != MovementState.Stopped)
 				{
 					return;
 				}
@@ -104,7 +104,7 @@ public class CatcherCharging : CatcherState
 
 			case ChargingState.MovingOut:
 				Machine.AnimCharging = false;
-				if (Machine.Movement.State != MovementState.DoneMoving)
+				if (Machine.Movement.State != MovementState.Stopped)
 				{
 					return;
 				}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using P31RestKit;
 
 public class CatcherCheckAlarm : CatcherState
 {
@@ -20,7 +19,7 @@ public class CatcherCheckAlarm : CatcherState
 	public override void Execute()
 	{
 		Machine.Movement.MoveTo(Machine.AlarmPosition, RotationType.Through180, true);
-		if (Machine.Movement.State == MovementState.DoneMoving)
+		if (Machine.Movement.State == MovementState.Stopped)
 		{
 			Machine.AnimGuard = true;
 			Machine.ChangeState(Machine.GetState<CatcherGuardAtWP>());

@@ -2,8 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using InControl;
-using P31RestKit;
 using UnityEngine.Cloud.Analytics;
 using UnityEngine.Advertisements;
 using Assets.Scripts.Events;
@@ -386,6 +386,7 @@ public class GameManager : Singleton<GameManager>
         loadingScreen = new GuiContainer();
         loadingScreen.AddObject(black);
         loadingScreen.AddObject(loading);
+        loadingScreen.AddObject(progressBar);
         loadingScreen.Opacity = 0f;
         loadingScreen.ZIndex = 1000;
 
@@ -551,7 +552,7 @@ public class GameManager : Singleton<GameManager>
         if (CurrentLevelIndex + 1 == 0)
             EventManager.FireEvent(new EventSendAnalyticsEvent(this, ServicesManager.AnalyticsEvent.MainMenu_Displayed, new Dictionary<string, object>()));
         else
-            EventManager.FireEvent(new EventSendAnalyticsEvent(this, ServicesManager.AnalyticsEvent.Level_Start, new Dictionary<string, object>() { { "Level", "" + (CurrentLevelIndex + 1) } }));
+            EventManager.FireEvent(new EventSendAnalyticsEvent(this, ServicesManager.AnalyticsEvent.Level_Started, new Dictionary<string, object>() { { "Level", "" + (CurrentLevelIndex + 1) } }));
 
         deleteSavesOnLoad = true;
         startLevelOnInfoScreen = false;
@@ -613,7 +614,7 @@ public class GameManager : Singleton<GameManager>
         if (Debug.isDebugBuild)
             Debug.Log("Exit Entered");
 
-        EventManager.FireEvent(new EventSendAnalyticsEvent(this, ServicesManager.AnalyticsEvent.Level_End, new Dictionary<string, object>() {
+        EventManager.FireEvent(new EventSendAnalyticsEvent(this, ServicesManager.AnalyticsEvent.Level_Completed, new Dictionary<string, object>() {
         { "Level", "" + (CurrentLevelIndex + 1) },
         { "Score", CurrentLevelState.Instance.GetScore(true).ToString() },
         { "Total_Time_s", GameState.CurrentLevelTime.TotalSeconds.ToString() },
@@ -626,6 +627,7 @@ public class GameManager : Singleton<GameManager>
         GameState.UpdateLevelBestCollectibles(CurrentLevelIndex, CurrentLevelState.Instance.CollectedCount);
         GameState.UpdateLevelBestScore(CurrentLevelIndex, score);
         GameState.SaveData();
+        LiveTilesManager.UpdateLiveTile(Enumerable.Range(0, LevelPack.Instance.Levels.Count).Count(i => GameState.GetLevelBestTime(i) != TimeSpan.Zero), Enumerable.Range(0, LevelPack.Instance.Levels.Count).Sum(i => GameState.GetLevelCollectedCount(i)));
 
         LastLevelTime = GameState.CurrentLevelTime;
         LastLevelCollectibles = CurrentLevelState.Instance.CollectedCount;
@@ -996,7 +998,7 @@ public class GameManager : Singleton<GameManager>
         Dictionary<string, object> payload = new Dictionary<string, object>();
         payload.Add("Level", "" + (CurrentLevelIndex + 1));
         payload.Add("Killed by", evt.Sender.ToString());
-        EventManager.FireEvent(new EventSendAnalyticsEvent(this, ServicesManager.AnalyticsEvent.Sellerio_died, payload));
+        EventManager.FireEvent(new EventSendAnalyticsEvent(this, ServicesManager.AnalyticsEvent.Sellerio_Killed, payload));
 
         LoadSavepoint();
     }

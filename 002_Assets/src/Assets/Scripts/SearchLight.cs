@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using P31RestKit;
 
 /// <summary>
 /// Searchlights -> moves at a constant speed through set of waypoints, if it sees Sellerio moves to him.

@@ -1,4 +1,3 @@
-using Game.Events;
 using UnityEngine;
 using UnityEngine.Assertions;
 

@@ -192,7 +192,7 @@ namespace Assets.Scripts.GUI
 
         private void ExitToMenu(object sender, EventArgs args)
         {
-            EventManager.FireEvent(new EventSendAnalyticsEvent(this, ServicesManager.AnalyticsEvent.QuitLevel, new Dictionary<string, object> { { "Level", "" + (Singleton<GameManager>.Instance.CurrentLevelIndex + 1)} }));
+            EventManager.FireEvent(new EventSendAnalyticsEvent(this, ServicesManager.AnalyticsEvent.Game_InGameMenu_ExitToMainMenu, new Dictionary<string, object> { { "Level", "" + (Singleton<GameManager>.Instance.CurrentLevelIndex + 1)} }));
             Singleton<GameManager>.Instance.ReleaseInput();
             Singleton<GameManager>.Instance.MenuDisplayed = false;
             Glow.enabled = false;

@@ -1,4 +1,3 @@
-using Game.Inventory;
 using UnityEngine;
 
 public struct SellerioDetectionRate

@@ -192,7 +192,7 @@ public class TeslaCoil : Triggerable, IPowered
 		Sellerio component = attachedRigidbody.GetComponent<Sellerio>();
 		if (component != null)
 		{
-			EventManager.FireEvent(new EventSendAnalyticsEvent(this, ServicesManager.AnalyticsEvent.TeslaSellerio, new Dictionary<string, object>
+			EventManager.FireEvent(new EventSendAnalyticsEvent(this, ServicesManager.AnalyticsEvent.Sellerio_DetectedBy_TeslaCoil, new Dictionary<string, object>
 			{
 				{ "Level", string.Empty + (Singleton<GameManager>.Instance.CurrentLevelIndex + 1) }
 			}));

@@ -35,7 +35,7 @@ public class Countdown : KillSellerioWithDelay {
 
         if (RemainingTime < TimeSpan.Zero)
         {
-            if(this.state == State.WAITING)
+            if(this.state == KillSellerioState.Ready)
             {
                 KillSellerio();
             }

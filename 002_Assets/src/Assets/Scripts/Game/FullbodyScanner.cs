@@ -237,7 +237,7 @@ public class FullbodyScanner : GameAction
         StartScanAnimation();
         FullbodyScannerArcsAudio.Play();
 
-        EventManager.FireEvent(new EventSendAnalyticsEvent(this, ServicesManager.AnalyticsEvent.ScannerUsed,
+        EventManager.FireEvent(new EventSendAnalyticsEvent(this, ServicesManager.AnalyticsEvent.Game_Saved,
             new Dictionary<string, object> {{"Level", string.Empty + (GameManager.Instance.CurrentLevelIndex + 1)}}));
     }
 

@@ -8,7 +8,7 @@ public class GUIButtonNumbered : Assets.Scripts.Game.GUIButtonObject
 	public int ButtonNumber  { get { return buttonNumber; } set { buttonNumber = value; } }
 	
 	
-	public void Clicked()
+	public override void Clicked()
 	{	
 		ButtonAudio.Play();
 		base.Clicked();

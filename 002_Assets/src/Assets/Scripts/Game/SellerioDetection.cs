@@ -149,7 +149,7 @@ public class SellerioDetection : GameBaseBehaviour
         {
             SellerioDetectionMovementParameters movementDetect = detectionParam.MovementDetection;
             float movRate = 0f;
-            if(sellerioItem.Sellerio.Movement.State != CharacterMovement.MovementState.Still)
+            if(sellerioItem.Sellerio.Movement.State != MovementState.Stopped)
             {
                 // Running
                 if(!sellerioItem.Sellerio.StealthMode)

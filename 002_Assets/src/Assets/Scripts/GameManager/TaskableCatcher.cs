@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Text.RegularExpressions;
 
-using SaveLoad;
 
 public class TaskableCatcher : GameBaseBehaviour, IDestroyableEnemy, IPausableEnemy, IChargeable, ICanFollowPath, ITeslaDestroyable
 {

@@ -6,5 +6,6 @@ public class LiveTilesManager
 	{
 		int levelsMax = Singleton<LevelPack>.Instance.GetTotalLevelsCount();
 		int woblingsMax = Singleton<LevelPack>.Instance.GetTotalBonusesCount();
+		WPLiveTiles.Tiles.UpdateMainFlipTile(new WPLiveTiles.TileData { BackTitle = "Sellerio", BackContent = "Levels " + levels + "/" + levelsMax + "\nWoblings " + woblings + "/" + woblingsMax });
 	}
 }

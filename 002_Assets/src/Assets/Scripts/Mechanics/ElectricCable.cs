@@ -1,5 +1,4 @@
 using System;
-using Assets.Scripts.Game.Misc;
 using UnityEngine;
 
 public class ElectricCable : KillSellerioWithDelay, IPowered, ITriggerableByProxy

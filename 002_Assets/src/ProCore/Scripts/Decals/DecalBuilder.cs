@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using System;
-using ProCore.Common;
-using ProBuilder2.Common;
 
 namespace ProCore.Decals
 {

@@ -60,7 +60,7 @@ public class CatcherAIIcon : ActorIcon
                 restartCharging = false;
             }
             int v = (int) (2 * ((time)%2));
-            Type = IconType.ChargeQ1 + v;
+            Type = IconType.Charge000 + v;
 
         }
         else

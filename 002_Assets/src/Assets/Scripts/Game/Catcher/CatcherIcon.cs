@@ -55,7 +55,7 @@ public class CatcherIcon : ActorIcon
                     restartCharging = false;
                 }
                 int v = (int) (2*((time)%2));
-                Type = IconType.ChargeQ1 + v;
+                Type = IconType.Charge000 + v;
             }
             else if (charging.IsMovingOut)
             {

@@ -2,7 +2,6 @@ using System;
 using Assets.Scripts.Events;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.Crane;
-using Assets.Scripts.Serialization;
 using Assets.Scripts.Triggers;
 using UnityEngine;
 

@@ -154,7 +154,7 @@ public class Ep1L03Driller : Triggerable
                 state = DrillerState.ChasingSellerio;
                 break;
             case DrillerState.ChasingSellerio:
-                if (activeSellerio.Movement.State == CharacterMovement.MovementState.Still)
+                if (activeSellerio.Movement.State == MovementState.Stopped)
                     activeSellerio.Rotation.RotateTo(270.0f, RotationType.Through180);
                 if (driller.Moving) return;
                 activeSellerio.Rotation.RotateTo(270.0f, RotationType.Through180);

@@ -146,7 +146,7 @@ public class Bridge : Triggerable
         BridgePiece[] bridgePieces = GetComponentsInChildren<BridgePiece>();
         pieces = new List<BridgePiece>(bridgePieces);
 
-        if (IsBeingDeserialized())
+        if (this.IsBeingDeserialized())
         {
             // deserialization will do the initialization.
             return;
@@ -168,7 +168,7 @@ public class Bridge : Triggerable
         EventManager.Register<IntruderFoundAlarmEvent>(IntruderFound);
         EventManager.Register<CancelAlarmEvent>(CancelAlarm);
 
-        if (IsBeingDeserialized())
+        if (this.IsBeingDeserialized())
         {
             // deserialization will do the initialization.
             return;

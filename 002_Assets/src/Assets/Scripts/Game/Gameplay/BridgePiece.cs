@@ -34,7 +34,7 @@ public class BridgePiece : GameBaseBehaviour
         tileHolderMeshTransform = FindBridgePart(CachedTransform, BridgeTileHolderNames);
         pathFinderObject = GetComponent<DynamicPathFinderObject>();
 
-        if (IsBeingDeserialized())
+        if (this.IsBeingDeserialized())
         {
             // deserialization will do the initialization.
             return;

@@ -160,7 +160,7 @@ public class CapsuleLift : GameAction, ITriggerableByProxy
         _floorSelector = FindChildRecursive("FloorSelector");
         _floorSelectorHexa = _floorSelector.gameObject.GetComponent<FloorSelectorHexa>();
 
-        if (IsBeingDeserialized())
+        if (this.IsBeingDeserialized())
         {
             // deserialization will do the initialization.
             return;
@@ -179,7 +179,7 @@ public class CapsuleLift : GameAction, ITriggerableByProxy
         _guiButtonObject.OnClicked += GUIButtonObjectClicked;
         _floorSelectorHexa.OnFloorSelected += FloorSelectorHexaOnFloorSelected;
 
-        if (IsBeingDeserialized())
+        if (this.IsBeingDeserialized())
         {
             // deserialization will do the initialization.
             return;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.Serialization;
 
 namespace Assets.Scripts.Game.MagneticCrane
 {

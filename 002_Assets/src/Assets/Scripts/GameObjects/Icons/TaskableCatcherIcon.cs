@@ -5,7 +5,6 @@ using AISystem.States;
 using AISystem.States.TaskableCatcherAI;
 
 
-using SaveLoad;
 
 public class TaskableCatcherIcon : ActorIcon
 {
@@ -66,7 +65,7 @@ public class TaskableCatcherIcon : ActorIcon
 			}
 
 			int v = (int)((2.0f * (time % 2.0f)));
-			Type = (IconType)(IconType.Charge1 + v);
+			Type = (IconType)(IconType.Charge000 + v);
 		}
 		else
 		{

@@ -51,7 +51,7 @@ public class SellerioHide : SellerioState, ISellerioActionState
 		Machine.AnimMoving = false;
 		
 		HidingSpot.HidingType type = hideAction.GetHidingType(currentHideSpot);
-		if (type == HidingSpot.HidingType.Bush) {
+		if (type == HidingSpot.HidingType.Crouch) {
 			Machine.StealthMode = true;
 			Machine.Rotation.RotateTo(180, RotationType.ShortestPath);
 		} else {
@@ -94,7 +94,7 @@ public class SellerioHide : SellerioState, ISellerioActionState
 			hideAction.ShowDummy(currentHideSpot, false);
 			break;
 		case SellerioHideState.ChangingSpot:
-			if (Machine.Movement.State == SellerioMovement.MovementState.Finished) {
+			if (Machine.Movement.State == MovementState.Stopped) {
 				Machine.Movement.MovementType = CharacterMovementType.Manhattan;
 				HandleHidingSpotReach();
 			}

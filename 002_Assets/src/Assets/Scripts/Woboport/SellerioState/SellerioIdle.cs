@@ -1,5 +1,4 @@
 using UnityEngine;
-using PixelCrushers;
 
 public class SellerioIdle : SellerioState
 {

@@ -72,7 +72,7 @@ namespace Assets.Scripts.Game.Gui3
 
         private void UpdateGuiVisibilityEventHandler(UpdateGuiVisibilityEvent data)
         {
-            bool show = _state == PagerState.Displayed || _state == PagerState.TurningIn || GameState.GameMode == GameState.GameType.TEST;
+            bool show = _state == PagerState.Displayed || _state == PagerState.TurningIn;
 
             if (GameManager.Instance.CinematicsDisplayed
                 || GameManager.Instance.MenuDisplayed

@@ -53,7 +53,7 @@ public class CatcherFollowIntruder : CatcherState
             }
         }
         // The intruder left without going to an exit. Back to patrol.
-        else if (Machine.Movement.State == MovingState.Finished)
+        else if (Machine.Movement.State == MovementState.Stopped)
         {
             Machine.ChangeState(Machine.GetState<CatcherGuardAtWP>());
         }

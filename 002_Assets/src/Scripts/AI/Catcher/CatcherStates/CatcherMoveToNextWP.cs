@@ -26,7 +26,7 @@ public class CatcherMoveToNextWP : CatcherState
 
     public override void Execute()
     {                
-        if (Machine.Movement.State == MovingState.Finished)
+        if (Machine.Movement.State == MovementState.Stopped)
         {
             Machine.AnimGuard = true;
             Machine.ChangeState(Machine.GetState<CatcherGuardAtWP>());

@@ -19,7 +19,7 @@ public class CatcherTazeIntruder : CatcherState
 	public override void Start()
 	{
 		killed = false;
-        Machine.Intruder.Capture(doNotHide: true);
+        Machine.Intruder.Capture(explode: true);
         
         var sparkleParent = Machine.FindChildRecursive("TaserSparkle");
         this.sparkles = new ParticleSystem[sparkleParent.childCount]; 

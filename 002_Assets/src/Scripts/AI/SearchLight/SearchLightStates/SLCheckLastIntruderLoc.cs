@@ -35,7 +35,7 @@ public class SLCheckLastIntruderLoc : SLState
 		Machine.CheckStateChangeOnIntruder();
 		
         time += Time.deltaTime;
-        if (Machine.Movement.State != MovingState.Finished)
+        if (Machine.Movement.State != FlyMovementState.Idle)
         {	
             return;
         }

@@ -24,7 +24,7 @@ public class SLMoveToNextWP : SLState
 	{	 
 		Machine.CheckStateChangeOnIntruder();
 		
-		if (Machine.Movement.State == MovingState.Finished)
+		if (Machine.Movement.State == FlyMovementState.Idle)
 		{
 			Machine.ChangeState(Machine.GetState<SLGuardAtWP>());
 		}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Mime;
 
 using Solvino.Extensions;
 
@@ -60,7 +59,7 @@ public abstract class SellerioActionWithMove : SellerioState
         {
             case SellerioActionWithMoveState.MoveToAction:
 
-                if (Machine.Movement.State == MovingState.Finished)
+                if (Machine.Movement.State == MovementState.Stopped)
                 {    
                     // Failed to reach target :/
                     if (Vector2.SqrMagnitude(Machine.CachedTransform.position.Vec2XZ() - this.actionPosition.Vec2XZ())
@@ -87,7 +86,7 @@ public abstract class SellerioActionWithMove : SellerioState
 
             case SellerioActionWithMoveState.MoveBack:
                 
-                if (Machine.Movement.State == MovingState.Finished)
+                if (Machine.Movement.State == MovementState.Stopped)
                 {
                     // Finished returning -> Go back to idle
                     Machine.MoveToAction = false;

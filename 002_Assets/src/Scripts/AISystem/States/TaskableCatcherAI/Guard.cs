@@ -23,7 +23,7 @@ namespace AISystem.States.TaskableCatcherAI
 
         public override void OnUpdate()
         {
-            if (moving && catcher.Movement.State == MovementState.Idle)
+            if (moving && catcher.Movement.State == MovementState.Stopped)
             {
                 moving = false;
                 catcher.AnimGuard = true;

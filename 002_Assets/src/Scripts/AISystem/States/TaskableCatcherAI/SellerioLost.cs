@@ -38,7 +38,7 @@ namespace AISystem.States.TaskableCatcherAI
 
             if (moving)
             {
-                if (catcher.Movement.State == MovementState.Idle)
+                if (catcher.Movement.State == MovementState.Stopped)
                 {
                     moving = false;
                     catcher.AnimGuard = true;

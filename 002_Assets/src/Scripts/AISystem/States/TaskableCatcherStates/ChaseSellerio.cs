@@ -33,7 +33,7 @@ namespace AISystem.States.TaskableCatcherAI
         {
             if (movingToFront)
             {
-                if (catcher.Movement.State != MovementState.Idle)
+                if (catcher.Movement.State != MovementState.Stopped)
                     return;
 
                 movingToFront = false;

@@ -98,7 +98,7 @@ namespace AISystem.States.TaskableCatcherAI
                         MoveToNextWaypoint();
                     break;
                 case PatrolState.Moving:
-                    if (catcher.Movement.State == MovementState.Idle)
+                    if (catcher.Movement.State == MovementState.Stopped)
                         Guard();
                     break;
             }

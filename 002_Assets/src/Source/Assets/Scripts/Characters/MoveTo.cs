@@ -26,7 +26,7 @@ public class MoveTo : MovePathStep
 			return true;
 		}
 
-		if(obj.Movement.State == FlyMovementState.Idle)
+		if(obj.Movement.State == MovementState.Stopped)
 		{
             obj.AnimMoving = false;
             return true;

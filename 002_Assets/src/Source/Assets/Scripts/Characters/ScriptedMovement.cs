@@ -187,7 +187,7 @@ public class ScriptedMovement : GameBaseBehaviour
 			return;
 		}
 
-        if(target.Movement.State != FlyMovementState.Idle)
+        if(target.Movement.State != MovementState.Stopped)
         {
             if (!directionChanged)
                 return;

@@ -146,7 +146,7 @@ public class Shot3Script : GameBaseBehaviour
 
     IEnumerator WaitWhileSellerioMoving()
     {
-        while(Sellerio.Movement.State != MovementStates.Default)
+        while(Sellerio.Movement.State != MovementState.Stopped)
             yield return null;
     }
 

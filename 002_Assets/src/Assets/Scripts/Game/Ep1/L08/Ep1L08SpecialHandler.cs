@@ -1,6 +1,5 @@
 using System.Collections;
 using Assets.Scripts.Game.Dialogues;
-using Assets.Scripts.Game.Events;
 using Assets.Scripts.GUI;
 using Assets.Scripts.Managers;
 using UnityEngine;
@@ -75,7 +74,7 @@ namespace Assets.Scripts.Game.Ep1L08
                 case L08Sequences.CatcherReleased:
                     EventManager.FireEvent(new IntruderFoundAlarmEvent(this, sellerio.transform.position));
                     
-                    GameManager.Instance.FocusCamera(CtrlCatcher, float.MaxValue, secondsToFocus: 8);
+                    GameManager.Instance.FocusCamera(CtrlCatcher, float.MaxValue, distance: 8);
                     CtrlCatcher.Patrol = true;
                     
                     StartCoroutine(CtrlCatcherReleased());
@@ -255,7 +254,7 @@ namespace Assets.Scripts.Game.Ep1L08
             sellerio.Movement.MovementType = CharacterMovementType.Direct;
             sellerio.Movement.MoveTo(new Vector3(52, -18, 6), RotationType.Through180, true);
 
-            while (sellerio.Movement.State != CharacterMovement.MovementState.Standing)
+            while (sellerio.Movement.State != MovementState.Stopped)
             {
                 yield return null;
             }
@@ -287,7 +286,7 @@ namespace Assets.Scripts.Game.Ep1L08
             sellerio.ChangeState(sellerio.GetState<SellerioMove>());
             sellerio.Movement.MoveTo(new Vector3(52, -18, 3), RotationType.Through180, true);
 
-            while (sellerio.Movement.State != CharacterMovement.MovementState.Standing)
+            while (sellerio.Movement.State != MovementState.Stopped)
             {
                 yield return null;
             }

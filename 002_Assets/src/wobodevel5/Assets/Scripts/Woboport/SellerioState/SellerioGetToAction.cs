@@ -45,7 +45,7 @@ public class SellerioGetToAction : SellerioMove
 
 	public override void Execute()
 	{
-		if (Machine.Movement.State != SellerioMovement.MovementState.Finished)
+		if (Machine.Movement.State != MovementState.Stopped)
 			return;
 
 		float heightDelta = Mathf.Abs(Machine.CachedTransform.position.y - actionPosition.y);

@@ -108,7 +108,7 @@ public class SecurityScanner : GameBaseBehaviour
 			EventManager.FireEvent(new IntruderFoundAlarmEvent(this, sellerio.CachedTransform.position));
 			EventManager.FireEvent(
 				new EventSendAnalyticsEvent(this,
-					ServicesManager.AnalyticsEvent.SecurityScannerAlerted,
+					ServicesManager.AnalyticsEvent.Sellerio_DetectedBy_SecurityScanner,
 					new Dictionary<string, object>
 					{
 						{ "Level", "" + (Singleton<GameManager>.Instance.CurrentLevelIndex + 1) }

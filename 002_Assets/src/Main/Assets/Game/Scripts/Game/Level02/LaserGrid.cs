@@ -121,7 +121,7 @@ public class LaserGrid : GameBaseBehaviour, IPowered
 			if (!(component == null))
 			{
 				EventManager.FireEvent(new IntruderFoundAlarmEvent(this, component.CachedTransform.position));
-				EventManager.FireEvent(new Assets.Scripts.Events.EventSendAnalyticsEvent(this, global::Assets.Scripts.Managers.ServicesManager.AnalyticsEvent.ShotByLaser, new System.Collections.Generic.Dictionary<string, object> { 
+				EventManager.FireEvent(new Assets.Scripts.Events.EventSendAnalyticsEvent(this, global::Assets.Scripts.Managers.ServicesManager.AnalyticsEvent.Sellerio_DetectedBy_LaserGrid, new System.Collections.Generic.Dictionary<string, object> { 
 				{
 					"Level",
 					string.Empty + (Singleton<GameManager>.Instance.CurrentLevelIndex + 1)

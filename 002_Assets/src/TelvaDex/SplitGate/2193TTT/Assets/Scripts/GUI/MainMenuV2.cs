@@ -7,16 +7,6 @@ namespace Assets.Scripts.GUI
     using UnityEngine;
     using UnityEngine.UI;
 
-    public enum MainMenuState
-    {
-        MainScreen,
-        Achievements,
-        Extras,
-        LevelSelection,
-        ModeSelection,
-        Options,
-    }
-
     public class MainMenuV2 : Singleton<MainMenuV2>
     {
         public Button[] Buttons;

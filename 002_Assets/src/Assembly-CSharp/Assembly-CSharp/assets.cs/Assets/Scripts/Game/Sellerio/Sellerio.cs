@@ -904,8 +904,8 @@ public class Sellerio : BaseMachine<SellerioState>, IAffectable, IScriptedMoveme
 	}
 	
 	public void ExecuteCurrentAction() {
-		if(CurrentAction is PushButtonHacking) {
-			ChangeState(GetState<SellerioHacking>());
+		if(CurrentAction is SteamTapHacking) {
+			ChangeState(GetState<SellerioSteamTapHacking>());
 			return;
 		}
 
@@ -914,8 +914,8 @@ public class Sellerio : BaseMachine<SellerioState>, IAffectable, IScriptedMoveme
 			return;
 		}
 
-		if(CurrentAction is SteamTapHacking) {
-			ChangeState(GetState<SellerioSteamTapHacking>());
+		if(CurrentAction is PushButtonHacking) {
+			ChangeState(GetState<SellerioHacking>());
 			return;
 		}
 

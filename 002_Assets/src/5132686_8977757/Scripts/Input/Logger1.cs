@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Text log of the player's clicks kept while InputRecorder records; saved beside the recording.
+/// </summary>
+public static class Logger1
+{
+	private static readonly List<string> lines = new List<string>();
+
+	public static void AddLine(string line)
+	{
+		if (InputRecorder.Recording)
+			lines.Add(line);
+	}
+
+	public static void SaveLines()
+	{
+		if (lines.Count > 0)
+			Xml_Manager.Save_as_Text2(lines);
+		lines.Clear();
+	}
+}

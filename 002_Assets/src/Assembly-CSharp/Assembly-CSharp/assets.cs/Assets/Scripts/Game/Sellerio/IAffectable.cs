@@ -1,0 +1,4 @@
+/// <summary> A character hazards act on. </summary>
+public interface IAffectable
+{
+}

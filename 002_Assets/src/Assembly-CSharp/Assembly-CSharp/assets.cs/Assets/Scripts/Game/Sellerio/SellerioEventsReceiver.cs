@@ -1,0 +1,29 @@
+using System;
+
+/// <summary>
+/// Receives the animation events of Sellerio's model (footsteps) and passes them on as events.
+/// </summary>
+public class SellerioEventsReceiver : GameBaseBehaviour
+{
+	public event EventHandler Step;
+	public event EventHandler StepLeft;
+	public event EventHandler StepRight;
+
+	void Sellerio_Step()
+	{
+		if (Step != null)
+			Step(this, EventArgs.Empty);
+	}
+
+	void Sellerio_StepLeft()
+	{
+		if (StepLeft != null)
+			StepLeft(this, EventArgs.Empty);
+	}
+
+	void Sellerio_StepRight()
+	{
+		if (StepRight != null)
+			StepRight(this, EventArgs.Empty);
+	}
+}

@@ -1,0 +1,4 @@
+/// <summary> An enemy whose fall into ragdoll counts as destroyed. </summary>
+public interface IDestroyableEnemy
+{
+}

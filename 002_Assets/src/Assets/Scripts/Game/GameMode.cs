@@ -1,0 +1,10 @@
+/// <summary>
+/// GameState.GameMode values: Invisible is the normal game, TSA the hardcore one (scanners off, their detectors on),
+/// Countdown the time trial.
+/// </summary>
+public enum GameMode
+{
+	Invisible,
+	TSA,
+	Countdown
+}

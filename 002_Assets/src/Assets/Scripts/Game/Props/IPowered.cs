@@ -1,0 +1,5 @@
+/// <summary> A device fed by a PowerGenerator. </summary>
+public interface IPowered
+{
+    bool IsPowered { get; set; }
+}

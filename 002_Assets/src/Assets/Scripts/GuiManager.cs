@@ -1,0 +1,48 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds the GUI objects shown over every scene: updates them once a frame and draws them from OnGUI.
+/// Made on first use, on its own object that survives level loads.
+/// </summary>
+public class GuiManager : MonoBehaviour
+{
+	private static GuiManager instance;
+
+	private readonly GuiContainer root = new GuiContainer();
+	private int updatedFrame = -1;
+
+	public static GuiManager Instance
+	{
+		get
+		{
+			if (instance == null)
+			{
+				GameObject obj = new GameObject("GuiManager");
+				DontDestroyOnLoad(obj);
+				instance = obj.AddComponent<GuiManager>();
+			}
+			return instance;
+		}
+	}
+
+	public void AddObject(GuiObject obj)
+	{
+		this.root.AddObject(obj);
+	}
+
+	public void RemoveObject(GuiObject obj)
+	{
+		this.root.RemoveObject(obj);
+	}
+
+	private void OnGUI()
+	{
+		if (this.updatedFrame != Time.frameCount)
+		{
+			this.updatedFrame = Time.frameCount;
+			this.root.UpdateObject();
+		}
+
+		this.root.Draw();
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary> Marks an object (a waypoint) with a coloured sphere in the editor. </summary>
+public class Gizmo : MonoBehaviour
+{
+    public Color GizmoColor = Color.white;
+
+    private void OnDrawGizmos()
+    {
+        Gizmos.color = GizmoColor;
+        Gizmos.DrawWireSphere(transform.position, 0.25f);
+    }
+}

@@ -1,0 +1,49 @@
+using Soomla.Store;
+
+/// <summary>
+/// The game's two store items on the Soomla store: more levels (past GameManager.FreeLevelsCount) and no ads.
+/// Owned when the store's balance of the item is above zero; a purchase only asks the store, which records it once paid.
+/// </summary>
+public static class SellerioStoreHandler
+{
+    public const string MoreLevelsItemId = "sellerio_more_levels";
+    public const string RemoveAdsItemId = "sellerio_remove_ads";
+
+    static SellerioStoreHandler()
+    {
+        SoomlaStore.Initialize();
+    }
+
+    public static bool IsMoreLevelsPurchased()
+    {
+        return StoreInventory.GetItemBalance(MoreLevelsItemId) > 0;
+    }
+
+    public static bool IsRemoveAdsPurchased()
+    {
+        return StoreInventory.GetItemBalance(RemoveAdsItemId) > 0;
+    }
+
+    public static void PurchaseMoreLevels()
+    {
+        StoreInventory.BuyItem(MoreLevelsItemId);
+    }
+
+    public static void PurchaseRemoveAds()
+    {
+        StoreInventory.BuyItem(RemoveAdsItemId);
+    }
+
+    /// <summary> Grants the item without a purchase (a redeemed promo code). </summary>
+    public static void GiveMoreLevels()
+    {
+        if (!IsMoreLevelsPurchased())
+            StoreInventory.GiveItem(MoreLevelsItemId, 1);
+    }
+
+    public static void GiveRemoveAds()
+    {
+        if (!IsRemoveAdsPurchased())
+            StoreInventory.GiveItem(RemoveAdsItemId, 1);
+    }
+}

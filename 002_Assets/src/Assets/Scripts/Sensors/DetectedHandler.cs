@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public delegate void DetectedHandler(Sensor sensor, GameObject other);

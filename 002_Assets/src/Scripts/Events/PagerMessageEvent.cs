@@ -1,0 +1,36 @@
+namespace Assets.Scripts.Events
+{
+    /// <summary>
+    /// A message for the pager. An objective update without a message of its own shows the last objective again.
+    /// </summary>
+    public class PagerMessageEvent : BaseEvent
+    {
+        private static string lastObjective = string.Empty;
+        private string message;
+
+        public PagerMessageEvent(object sender) : base(sender)
+        {
+            TimeOut = 5f;
+        }
+
+        public PagerMessageType MessageType { get; set; }
+
+        /// <summary> Seconds the message stays on the pager. </summary>
+        public float TimeOut { get; set; }
+
+        public bool DisableAnimation { get; set; }
+
+        public string Message
+        {
+            get
+            {
+                if (MessageType != PagerMessageType.ObjectiveUpdate)
+                    return message ?? string.Empty;
+                if (message != null)
+                    lastObjective = message;
+                return lastObjective;
+            }
+            set { message = value; }
+        }
+    }
+}

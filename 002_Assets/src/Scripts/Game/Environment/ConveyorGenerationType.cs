@@ -1,0 +1,6 @@
+/// <summary> Whether a Conveyor generates objects (the level data's attribute of the tile). </summary>
+public enum ConveyorGenerationType
+{
+	None,
+	Generating
+}

@@ -1,0 +1,10 @@
+/// <summary> A character a ScriptedMovement leads through its waypoints. </summary>
+public interface IScriptedMovementTarget
+{
+    CharacterMovement Movement { get; }
+
+    void ScriptedMovementStarted(int direction, bool changeState);
+    void ScriptedMovementNextWP(int direction, int wpIdx, bool changeState);
+    void ScriptedMovementFinished(int direction);
+    bool IsMovementLooped();
+}

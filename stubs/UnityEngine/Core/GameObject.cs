@@ -1,0 +1,122 @@
+// Stand-in for Unity's GameObject: components, active hierarchy, layer and tag, Find, messages and the Unity 4 shortcuts.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool act = true, keep, prefab;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            Runtime.objects.Add(this);
+            transform = (Transform)Attach(new Transform());
+            foreach (var t in components) AddComponent(t);
+        }
+
+        public Transform transform { get; private set; }
+        public GameObject gameObject { get { return this; } }
+        public int layer { get; set; }
+        public string tag { get; set; } = "Untagged";
+        public bool isStatic { get; set; }
+        public bool activeSelf { get { return act; } }
+        public bool activeInHierarchy { get { return act && !destroyed && (transform.pa != null ? transform.pa.gameObject.activeInHierarchy : !prefab); } }
+        public void SetActive(bool value)
+        {
+            if (act == value) return;
+            act = value;
+            Runtime.Wake(this);
+        }
+        public bool CompareTag(string tag) { return this.tag == tag; }
+
+        internal Component Attach(Component c)
+        {
+            c.gameObject = this;
+            components.Add(c);
+            if (c is MonoBehaviour b) Runtime.behaviours.Add(b);
+            return c;
+        }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+        public Component AddComponent(Type componentType)
+        {
+            foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+                    if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
+            var c = Attach((Component)Activator.CreateInstance(componentType, true));
+            if (c is MonoBehaviour b && Runtime.suspend == 0) b.Sync();
+            return c;
+        }
+
+        IEnumerable<GameObject> Tree(bool inactive)
+        {
+            if (!inactive && !activeInHierarchy) yield break;
+            yield return this;
+            foreach (var t in transform.children.ToArray())
+                foreach (var g in t.gameObject.Tree(inactive)) yield return g;
+        }
+        IEnumerable<Component> Below(bool inactive) { return Tree(inactive).SelectMany(g => g.components); }
+        IEnumerable<Component> Above()
+        {
+            for (var t = transform; t != null; t = t.pa)
+                if (t.gameObject.activeInHierarchy) foreach (var c in t.gameObject.components) yield return c;
+        }
+
+        public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
+        public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
+        public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type); }
+        public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
+        public Component[] GetComponents(Type type) { return components.Where(type.IsInstanceOfType).ToArray(); }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { return Below(includeInactive).OfType<T>().FirstOrDefault(); }
+        public Component GetComponentInChildren(Type type, bool includeInactive = false) { return Below(includeInactive).FirstOrDefault(type.IsInstanceOfType); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Below(includeInactive).OfType<T>().ToArray(); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Below(includeInactive).Where(type.IsInstanceOfType).ToArray(); }
+        public T GetComponentInParent<T>() { return Above().OfType<T>().FirstOrDefault(); }
+        public Component GetComponentInParent(Type type) { return Above().FirstOrDefault(type.IsInstanceOfType); }
+
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { Runtime.Send(new[] { this }, methodName, value, options); }
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            var l = new List<GameObject>();
+            for (var t = transform; t != null; t = t.pa) l.Add(t.gameObject);
+            Runtime.Send(l, methodName, value, options);
+        }
+        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
+        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { Runtime.Send(Tree(false).ToList(), methodName, value, options); }
+        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
+
+        // Active objects only; a path with '/' walks the hierarchy (a leading '/' starts at a root).
+        public static GameObject Find(string name)
+        {
+            int i = name.Length > 1 ? name.IndexOf('/', 1) : -1;
+            string first = i < 0 ? name.TrimStart('/') : name.Substring(0, i).TrimStart('/'), rest = i < 0 ? "" : name.Substring(i + 1);
+            foreach (var g in Runtime.objects.ToArray())
+            {
+                if (!g.activeInHierarchy || g.name != first || name.StartsWith("/") && g.transform.pa != null) continue;
+                var t = rest.Length == 0 ? g.transform : g.transform.Find(rest);
+                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+            }
+            return null;
+        }
+        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+        public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
+        public static GameObject[] FindGameObjectsWithTag(string tag) { return Runtime.objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
+
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
+        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+        public Collider collider { get { return GetComponent<Collider>(); } }
+        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+        public Light light { get { return GetComponent<Light>(); } }
+        public Camera camera { get { return GetComponent<Camera>(); } }
+        public Animation animation { get { return GetComponent<Animation>(); } }
+        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+        public GUIText guiText { get { return GetComponent<GUIText>(); } }
+        public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
+    }
+}

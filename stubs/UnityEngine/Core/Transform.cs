@@ -1,0 +1,114 @@
+// Stand-in for Unity's Transform: the hierarchy with local and world position, rotation and scale, computed for real.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum Space { World = 0, Self = 1 }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform pa;
+        internal readonly List<Transform> children = new List<Transform>();
+        internal Vector3 lp = Vector3.zero, ls = Vector3.one;
+        internal Quaternion lr = Quaternion.identity;
+
+        internal Transform() { }
+
+        public Vector3 localPosition { get { return lp; } set { lp = value; } }
+        public Quaternion localRotation { get { return lr; } set { lr = value; } }
+        public Vector3 localScale { get { return ls; } set { ls = value; } }
+        public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
+        public Vector3 position { get { return pa == null ? lp : pa.TransformPoint(lp); } set { lp = pa == null ? value : pa.InverseTransformPoint(value); } }
+        public Quaternion rotation { get { return pa == null ? lr : pa.rotation * lr; } set { lr = pa == null ? value : Quaternion.Inverse(pa.rotation) * value; } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 lossyScale { get { return pa == null ? ls : Vector3.Scale(pa.lossyScale, ls); } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
+        public Vector3 right { get { return rotation * Vector3.right; } }
+        public Vector3 up { get { return rotation * Vector3.up; } }
+
+        public Transform parent { get { return pa; } set { SetParent(value, true); } }
+        public Transform root { get { return pa == null ? this : pa.root; } }
+        public int childCount { get { return children.Count; } }
+        public Transform GetChild(int index) { return children[index]; }
+        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
+
+        public void SetParent(Transform parent) { SetParent(parent, true); }
+        public void SetParent(Transform parent, bool worldPositionStays)
+        {
+            if (parent == pa) return;
+            if (parent != null && parent.IsChildOf(this)) { Debug.LogError("Can't make " + name + " a child of its own descendant " + parent.name); return; }
+            Vector3 wp = position, ws = lossyScale;
+            Quaternion wr = rotation;
+            if (pa != null) pa.children.Remove(this);
+            pa = parent;
+            if (parent != null) parent.children.Add(this);
+            if (worldPositionStays)
+            {
+                position = wp;
+                rotation = wr;
+                ls = parent == null ? ws : Div(ws, parent.lossyScale);
+            }
+            Runtime.Wake(gameObject);
+        }
+        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
+        public bool IsChildOf(Transform parent)
+        {
+            for (var t = this; t != null; t = t.pa) if (t == parent) return true;
+            return false;
+        }
+        public Transform Find(string name)
+        {
+            var t = this;
+            foreach (var s in name.Split('/'))
+                if ((t = t.children.FirstOrDefault(c => c.name == s)) == null) return null;
+            return t;
+        }
+        public Transform FindChild(string name) { return Find(name); }
+
+        static Vector3 Div(Vector3 a, Vector3 b) { return new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z); }
+
+        public Vector3 TransformPoint(Vector3 position)
+        {
+            var v = lp + lr * Vector3.Scale(ls, position);
+            return pa == null ? v : pa.TransformPoint(v);
+        }
+        public Vector3 InverseTransformPoint(Vector3 position)
+        {
+            var v = pa == null ? position : pa.InverseTransformPoint(position);
+            return Div(Quaternion.Inverse(lr) * (v - lp), ls);
+        }
+        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
+        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
+        public Vector3 TransformVector(Vector3 vector)
+        {
+            var v = lr * Vector3.Scale(ls, vector);
+            return pa == null ? v : pa.TransformVector(v);
+        }
+
+        public void Translate(Vector3 translation, Space relativeTo = Space.Self) { position += relativeTo == Space.World ? translation : TransformDirection(translation); }
+        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Translate(new Vector3(x, y, z), relativeTo); }
+        public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self) { Turn(Quaternion.Euler(eulerAngles), relativeTo); }
+        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) { Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo); }
+        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) { Turn(Quaternion.AngleAxis(angle, axis), relativeTo); }
+        void Turn(Quaternion q, Space relativeTo)
+        {
+            if (relativeTo == Space.Self) lr = lr * q;
+            else rotation = q * rotation;
+        }
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            var q = Quaternion.AngleAxis(angle, axis);
+            position = point + q * (position - point);
+            rotation = q * rotation;
+        }
+        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
+        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
+            var d = worldPosition - position;
+            if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
+        }
+    }
+}

@@ -1,0 +1,31 @@
+// Stand-in for Unity's Rect: an axis-aligned 2D rectangle (x, y = min corner; width, height).
+namespace UnityEngine
+{
+    public struct Rect
+    {
+        public float x, y, width, height;
+
+        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public Rect(Rect source) : this(source.x, source.y, source.width, source.height) { }
+
+        public float xMin { get { return x; } set { float m = xMax; x = value; width = m - x; } }
+        public float yMin { get { return y; } set { float m = yMax; y = value; height = m - y; } }
+        public float xMax { get { return x + width; } set { width = value - x; } }
+        public float yMax { get { return y + height; } set { height = value - y; } }
+        public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
+
+        public bool Contains(Vector2 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
+        public bool Contains(Vector3 point) { return Contains((Vector2)point); }
+        public bool Overlaps(Rect other)
+        {
+            return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
+        }
+
+        public static bool operator ==(Rect a, Rect b) { return a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height; }
+        public static bool operator !=(Rect a, Rect b) { return !(a == b); }
+
+        public override bool Equals(object other) { return other is Rect r && this == r; }
+        public override int GetHashCode() { return x.GetHashCode() ^ width.GetHashCode() << 2 ^ y.GetHashCode() >> 2 ^ height.GetHashCode() >> 1; }
+        public override string ToString() { return "(x:" + Mathf.Str(x, "F2") + ", y:" + Mathf.Str(y, "F2") + ", width:" + Mathf.Str(width, "F2") + ", height:" + Mathf.Str(height, "F2") + ")"; }
+    }
+}
