@@ -1,0 +1,94 @@
+// The example: plays Unity's part for the game and no more. It registers the scenes (Scenes.cs), runs the frame
+// loop and feeds the player's input from stdin lines; the game's own log (Debug.Log) is what it prints.
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+static class Program
+{
+    const string Usage = "input: tap X Y (screen pixels, origin bottom-left) | click LABEL (a menu button) | key NAME (e.g. Escape) | wait SECONDS | look | quit";
+
+    static void Main()
+    {
+        Host.SetScreen(1280, 720, 96f);
+        Host.SetLayer(8, "GUI3");
+        Scenes.Register();
+        Console.WriteLine("profile: " + Application.persistentDataPath + "  (" + Usage + ")");
+        Host.LoadScene(0);
+        Run(0.1f);
+        string line;
+        while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0 || w[0].StartsWith("#"))
+                continue;
+            Console.WriteLine("> " + line.Trim());
+            float x, y;
+            if (w[0] == "tap" && w.Length == 3 && Num(w[1], out x) && Num(w[2], out y))
+                Host.Tap(x, y);
+            else if (w[0] == "click" && w.Length > 1 && Buttons().FirstOrDefault(b => Label(b).Equals(string.Join(" ", w.Skip(1)), StringComparison.OrdinalIgnoreCase)) is Button button)
+                Host.Click(button);
+            else if (w[0] == "key" && w.Length == 2 && Enum.TryParse(w[1], true, out KeyCode key))
+            {
+                Host.KeyDown(key);
+                Run(0.05f);
+                Host.KeyUp(key);
+            }
+            else if (w[0] == "wait" && w.Length == 2 && Num(w[1], out x))
+            {
+                Run(x);
+                continue;
+            }
+            else if (w[0] == "look")
+                Look();
+            else if (w[0] == "quit")
+                Application.Quit();
+            else
+                Console.WriteLine(Usage);
+            Run(0.2f);
+        }
+        Application.Quit();
+    }
+
+    static bool Num(string s, out float v) { return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v); }
+
+    static Button[] Buttons() { return Object.FindObjectsOfType<Button>().Where(b => b.isActiveAndEnabled && b.IsInteractable()).ToArray(); }
+
+    static string Label(Button b) { var t = b.GetComponentInChildren<Text>(); return t != null && t.text != "" ? t.text : b.name; }
+
+    // What a player would see: the menu buttons, and where the level's things are on the screen.
+    static void Look()
+    {
+        foreach (var b in Buttons())
+            Console.WriteLine("  button \"" + Label(b) + "\"");
+        foreach (var name in Scenes.Things)
+        {
+            var g = GameObject.Find(name);
+            if (g != null && Camera.main != null)
+            {
+                Vector3 p = Camera.main.WorldToScreenPoint(g.transform.position);
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0} at screen ({1:0}, {2:0})", name, p.x, p.y));
+            }
+        }
+    }
+
+    // Runs frames. Unity's animator controller enters the state a bool parameter of the same name asks for (and goes
+    // back to "Movement" when it is cleared); the engine stand-in enters states only through Play, so this plays them.
+    static readonly string[] States = { "Button", "SteamTap", "LeverUp", "LeverDown", "LeverGroundLeft", "LeverGroundRight" };
+
+    static void Run(float seconds)
+    {
+        for (float t = 0f; t < seconds - 1e-4f && !Host.QuitRequested; t += Host.FrameTime)
+        {
+            foreach (var a in Object.FindObjectsOfType<Animator>())
+            {
+                string s = States.FirstOrDefault(a.GetBool) ?? "Movement";
+                if (!a.GetCurrentAnimatorStateInfo(0).IsName(s))
+                    a.Play(s);
+            }
+            Host.Step();
+        }
+    }
+}
