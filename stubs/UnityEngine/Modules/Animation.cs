@@ -1,4 +1,6 @@
 // Stand-in for Unity's Animator and legacy Animation: parameters and the last played state are kept (a state counts one-second clips), nothing animates.
+// The animator controllers are assets that don't exist here; in their place a bool or trigger parameter turned on enters the
+// base-layer state of the same name when the game names one, or the state a scene gave with Host.AnimatorTransition.
 using System.Collections.Generic;
 using System.Text;
 
@@ -23,12 +25,27 @@ namespace UnityEngine
         public float speed = 1f;
 
         // Unity's hash of a name: CRC-32 of its UTF-8 bytes.
-        public static int StringToHash(string name) { byte[] b = Encoding.UTF8.GetBytes(name ?? ""); return (int)Png.Crc(b, 0, b.Length); }
+        public static int StringToHash(string name) { int h = Hash(name); names[h] = name; return h; }
+        static int Hash(string name) { byte[] b = Encoding.UTF8.GetBytes(name ?? ""); return (int)Png.Crc(b, 0, b.Length); }
+
+        static readonly Dictionary<int, string> names = new Dictionary<int, string>();
+        internal readonly Dictionary<(int, bool), string> transitions = new Dictionary<(int, bool), string>();
+
+        void Set(int id, object value)
+        {
+            object old;
+            m_Params.TryGetValue(id, out old);
+            m_Params[id] = value;
+            string state, name;
+            if (!(value is bool) || Equals(old, value)) return;
+            if (transitions.TryGetValue((id, (bool)value), out state)) Play(state);
+            else if ((bool)value && names.TryGetValue(id, out name) && names.ContainsKey(Hash("Base Layer." + name))) Play(name);
+        }
 
         T Get<T>(int id) { object v; return m_Params.TryGetValue(id, out v) && v is T ? (T)v : default(T); }
 
-        public void SetBool(string name, bool value) { m_Params[StringToHash(name)] = value; }
-        public void SetBool(int id, bool value) { m_Params[id] = value; }
+        public void SetBool(string name, bool value) { Set(StringToHash(name), value); }
+        public void SetBool(int id, bool value) { Set(id, value); }
         public bool GetBool(string name) { return Get<bool>(StringToHash(name)); }
         public bool GetBool(int id) { return Get<bool>(id); }
         public void SetFloat(string name, float value) { m_Params[StringToHash(name)] = value; }
@@ -39,8 +56,8 @@ namespace UnityEngine
         public void SetInteger(int id, int value) { m_Params[id] = value; }
         public int GetInteger(string name) { return Get<int>(StringToHash(name)); }
         public int GetInteger(int id) { return Get<int>(id); }
-        public void SetTrigger(string name) { m_Params[StringToHash(name)] = true; }
-        public void SetTrigger(int id) { m_Params[id] = true; }
+        public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+        public void SetTrigger(int id) { m_Params.Remove(id); Set(id, true); }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {

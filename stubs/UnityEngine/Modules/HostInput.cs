@@ -42,6 +42,8 @@ namespace UnityEngine
         public static void SetButton(string buttonName, bool pressed) { if (pressed) Input.buttons.Press(buttonName); else Input.buttons.Release(buttonName); }
         public static void SetAcceleration(Vector3 acceleration) { Input.acceleration = acceleration; }
         public static void SetScreen(int width, int height, float dpi) { Screen.width = width; Screen.height = height; Screen.dpi = dpi; }
+        // Scene data of an animator controller: turning `parameter` to `value` enters `state`.
+        public static void AnimatorTransition(Animator animator, string parameter, bool value, string state) { animator.transitions[(Animator.StringToHash(parameter), value)] = state; }
         public static void SetLayer(int index, string name) { LayerMask.names[index] = name ?? ""; }
 
         public static void Click(UnityEngine.UI.Button button)
