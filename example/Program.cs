@@ -5,26 +5,28 @@ using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 static class Program
 {
-    const string Usage = "input: tap X Y (screen pixels, origin bottom-left) | click LABEL (a menu button) | key NAME (e.g. Escape) | wait SECONDS | look | quit";
+    const string Usage = "input lines: tap X Y (screen pixels, origin bottom-left) | click LABEL (a menu button) | key NAME (e.g. Escape) | wait SECONDS | look | quit";
 
     static void Main()
     {
         Host.SetScreen(1280, 720, 96f);
         Host.SetLayer(8, "GUI3");
+        Host.DebugBuild = true;
         Scenes.Register();
-        Console.WriteLine("profile: " + Application.persistentDataPath + "  (" + Usage + ")");
+        Console.WriteLine("Sellerio and the Woblings. Profile: " + Application.persistentDataPath + "\n" + Usage);
         Host.LoadScene(0);
-        Run(0.1f);
+        Host.Run(0.1f);
         string line;
         while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
         {
-            string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-            if (w.Length == 0 || w[0].StartsWith("#"))
+            string[] w = line.Split('#')[0].Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0)
                 continue;
-            Console.WriteLine("> " + line.Trim());
+            Console.WriteLine("> " + string.Join(" ", w));
             float x, y;
             if (w[0] == "tap" && w.Length == 3 && Num(w[1], out x) && Num(w[2], out y))
                 Host.Tap(x, y);
@@ -33,12 +35,12 @@ static class Program
             else if (w[0] == "key" && w.Length == 2 && Enum.TryParse(w[1], true, out KeyCode key))
             {
                 Host.KeyDown(key);
-                Run(0.05f);
+                Host.Run(0.05f);
                 Host.KeyUp(key);
             }
             else if (w[0] == "wait" && w.Length == 2 && Num(w[1], out x))
             {
-                Run(x);
+                Host.Run(x);
                 continue;
             }
             else if (w[0] == "look")
@@ -47,7 +49,7 @@ static class Program
                 Application.Quit();
             else
                 Console.WriteLine(Usage);
-            Run(0.2f);
+            Host.Run(0.2f);
         }
         Application.Quit();
     }
@@ -71,24 +73,6 @@ static class Program
                 Vector3 p = Camera.main.WorldToScreenPoint(g.transform.position);
                 Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0} at screen ({1:0}, {2:0})", name, p.x, p.y));
             }
-        }
-    }
-
-    // Runs frames. Unity's animator controller enters the state a bool parameter of the same name asks for (and goes
-    // back to "Movement" when it is cleared); the engine stand-in enters states only through Play, so this plays them.
-    static readonly string[] States = { "Button", "SteamTap", "LeverUp", "LeverDown", "LeverGroundLeft", "LeverGroundRight" };
-
-    static void Run(float seconds)
-    {
-        for (float t = 0f; t < seconds - 1e-4f && !Host.QuitRequested; t += Host.FrameTime)
-        {
-            foreach (var a in Object.FindObjectsOfType<Animator>())
-            {
-                string s = States.FirstOrDefault(a.GetBool) ?? "Movement";
-                if (!a.GetCurrentAnimatorStateInfo(0).IsName(s))
-                    a.Play(s);
-            }
-            Host.Step();
         }
     }
 }

@@ -102,7 +102,7 @@ static class Scenes
 
         var door = Thing<BlastDoor>("BlastDoor", new Vector3(8f, 0f, 0f));
         door.gameObject.AddComponent<DynamicPathFinderObject>();
-        Box(door, "Door", new Vector3(0f, 1.5f, 0f), new Vector3(0.4f, 3f, 1.4f), false);
+        Box(door, "Door", Vector3.zero, new Vector3(0.4f, 3f, 1.4f), false).center = new Vector3(0f, 1.5f, 0f);
 
         var lever = Thing<Lever>("Lever", new Vector3(4f, 0f, 0.5f));
         lever.gameObject.AddComponent<ManualTrigger>().Targets = new Triggerable[] { door };
@@ -114,10 +114,10 @@ static class Scenes
         var wobling = Thing<WoblingBonus>("Wobling", new Vector3(2f, 0f, 2.2f));
         wobling.gameObject.AddComponent<CharacterMovement>();
         wobling.gameObject.AddComponent<Rigidbody>().useGravity = false;
-        Box(wobling, "Collider", new Vector3(0f, 0.3f, 0f), new Vector3(0.5f, 0.6f, 0.5f), false);
+        Box(wobling, "Collider", new Vector3(0f, 0.3f, 0f), new Vector3(0.3f, 0.6f, 0.3f), false);
         wobling.gameObject.AddComponent<CharacterRotation>();
         wobling.WoblingBonusAudio = wobling.gameObject.AddComponent<AudioSource>();
-        Set(wobling.gameObject.AddComponent<ScriptedMovement>(), "Waypoints", new[] { new Vector3(-1.5f, 0f, 3.5f) });
+        Set(wobling.gameObject.AddComponent<ScriptedMovement>(), "Waypoints", new[] { new Vector3(2f, 0f, 3.5f) });
         Set(wobling.gameObject.AddComponent<Collectible>(), "collectibleId", "Wobling");
         Child<ActiveObject>(wobling, "Light");
         GuiButton(wobling);
@@ -159,7 +159,7 @@ static class Scenes
     static void Fill(Component script)
     {
         foreach (var f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-            if (f.GetValue(script) == null && (f.FieldType == typeof(GameObject) || f.FieldType == typeof(Canvas) || f.FieldType.Namespace == "UnityEngine.UI"))
+            if (f.GetValue(script) == null && (f.FieldType == typeof(GameObject) || f.FieldType == typeof(Canvas) || f.FieldType.Namespace == "UnityEngine.UI" && !f.FieldType.IsArray))
             {
                 var g = new GameObject(f.Name);
                 g.transform.SetParent(script.transform);

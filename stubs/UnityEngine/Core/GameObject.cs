@@ -49,6 +49,7 @@ namespace UnityEngine
                 foreach (var t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
                     if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
             var c = Attach((Component)Activator.CreateInstance(componentType, true));
+            FillSerialized(c);
             if (c is MonoBehaviour b && Runtime.suspend == 0) b.Sync();
             return c;
         }

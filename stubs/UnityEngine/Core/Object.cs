@@ -114,6 +114,19 @@ namespace UnityEngine
 
         static readonly object Skip = new object();
 
+        // A script added to an object gets empty arrays and lists in its serialized fields, as Unity's serializer gives them.
+        internal static void FillSerialized(Component c)
+        {
+            for (var t = c.GetType(); t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.GetValue(c) != null || f.IsDefined(typeof(NonSerializedAttribute), false) || !f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
+                    var ft = f.FieldType;
+                    if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                }
+        }
+
         static void CopyDeclared(Type t, object s, object d, Dictionary<Object, Object> map, bool engine, int depth)
         {
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

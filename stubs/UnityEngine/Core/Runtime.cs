@@ -42,11 +42,19 @@ namespace UnityEngine
         internal static void StartPass()
         {
             foreach (var b in behaviours.ToArray())
-                if (!b.started && b.isOn && !b.destroyed)
+                if (!b.started && b.isOn && !b.destroyed && !Doomed(b))
                 {
                     b.started = true;
                     if (b.Call("Start") is IEnumerator e) b.StartCoroutine(e);
                 }
+        }
+
+        // An object destroyed (with no delay) before its first frame never starts, as in Unity.
+        static bool Doomed(MonoBehaviour b)
+        {
+            foreach (var d in destroyQueue)
+                if (d.time <= Time.Now && (d.obj == (Object)b || d.obj is GameObject g && (b.transform == g.transform || b.transform.IsChildOf(g.transform)))) return true;
+            return false;
         }
 
         internal static void Each(string method, object arg, int args)

@@ -229,7 +229,7 @@ namespace UnityEngine
 
         static void SendToObject(GameObject go, string message, object arg)
         {
-            if (go == null) return;
+            if (go == null || !go.activeInHierarchy) return;
             foreach (var mb in go.GetComponents<MonoBehaviour>())
             {
                 var m = mb == null ? null : Runtime.Method(mb.GetType(), message, -1);

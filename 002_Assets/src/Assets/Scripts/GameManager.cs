@@ -277,6 +277,7 @@ public class GameManager : Singleton<GameManager>
             Debug.Log("Analytics are initialized - server side confirmed init");
 
         UnityAnalytics.SetUserId(SystemInfo.deviceUniqueIdentifier);
+        Soomla.Store.SoomlaStore.Initialize();
     }
 
     void ControllerModified(InputDevice obj)

@@ -106,7 +106,7 @@ public abstract class BaseMachine<TState> : StateMachine where TState : MachineS
             return (UState)state;
 
         //Create state instance of type MachineState and store it in the dictionary
-        UState newState = (UState)Activator.CreateInstance(typeof(UState), this);
+        UState newState = (UState)Activator.CreateInstance(typeof(UState), new object[] { this });
         statesPool[typeof(UState)] = newState;
 
         return newState;

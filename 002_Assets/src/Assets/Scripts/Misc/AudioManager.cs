@@ -20,9 +20,9 @@ public class AudioManager : GameBaseBehaviour {
     private System.Random rand;
 
     [SerializeThis]
-    private float _oldSfx;
+    private float _oldSfx = AudioListener.volume;
     [SerializeThis]
-    private int _oldMusic;
+    private int _oldMusic = GameState.MusicVolume;
 
     public void Mute() {
         IsMuted = true;

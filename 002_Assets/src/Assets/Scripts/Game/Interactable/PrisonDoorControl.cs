@@ -23,7 +23,7 @@ public class PrisonDoorControl : Triggerable
 			case DoorState.Open:
 				if (prisonDoor.IsClosed)
 				{
-					prisonDoor.Trigger(0, null);
+					prisonDoor.Trigger(1, null);
 				}
 				break;
 			case DoorState.Close:
@@ -33,7 +33,7 @@ public class PrisonDoorControl : Triggerable
 				}
 				break;
 			case DoorState.Toggle:
-				prisonDoor.Trigger(0, null);
+				prisonDoor.Trigger(prisonDoor.IsClosed ? 1 : 0, null);
 				break;
 			}
 		}

@@ -66,9 +66,15 @@ public abstract class GameAction : GameBaseBehaviour
 	
 	public virtual void InvokeGUI(Sellerio sellerio)
     {
+		var button = GetComponentInChildren<Assets.Scripts.Game.GUIButton>(true);
+		if (button != null)
+			button.Enable(sellerio, this);
 	}
 	
 	public virtual void DismissGUI()
     {
+		var button = GetComponentInChildren<Assets.Scripts.Game.GUIButton>(true);
+		if (button != null)
+			button.Disable();
 	}
 }
