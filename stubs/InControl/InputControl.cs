@@ -8,7 +8,7 @@ namespace InControl
     {
         LeftStickUp, LeftStickDown, LeftStickLeft, LeftStickRight,
         RightStickUp, RightStickDown, RightStickLeft, RightStickRight,
-        Action1, Action2, Action3,
+        Action1, Action2, Action3, Action4,
         LeftBumper, RightBumper,
         Back, Start
     }

@@ -70,11 +70,13 @@ namespace InControl
     public class UnityInputDevice : InputDevice
     {
         public UnityInputDeviceProfile Profile { get; private set; }
+        public int JoystickId { get; private set; }
         private readonly Dictionary<InputControlType, float> values = new Dictionary<InputControlType, float>();
 
-        public UnityInputDevice(UnityInputDeviceProfile profile) : base(profile.Name)
+        public UnityInputDevice(UnityInputDeviceProfile profile, int joystickId = 0) : base(profile.Name)
         {
             Profile = profile;
+            JoystickId = joystickId;
         }
 
         internal override bool Update()

@@ -1,6 +1,7 @@
 // Stand-in for InControl's InputManager (the InControl plug-in is not available): on first use it attaches a
-// UnityInputDevice for each profile class in the game that suits this platform; the devices are read once per frame
-// when the game first asks, and the device whose input changed last is the active one.
+// UnityInputDevice for each non-joystick profile class in the game that suits this platform, and once per frame, when
+// the game first asks, a generic gamepad device for each joystick the engine reports plugged in (detached when it
+// goes); the devices are read then, and the device whose input changed last is the active one.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -18,6 +19,7 @@ namespace InControl
         private static InputDevice activeDevice = InputDevice.Null;
         private static bool setUp;
         private static int lastFrame = -1;
+        private static string[] joysticks = new string[0];
 
         public static ReadOnlyCollection<InputDevice> Devices
         {
@@ -48,7 +50,25 @@ namespace InControl
                 return;
             lastFrame = Time.frameCount;
 
-            var active = activeDevice == InputDevice.Null && devices.Count > 0 ? devices[0] : activeDevice;
+            var names = Input.GetJoystickNames();
+            for (int i = 0; i < Math.Max(names.Length, joysticks.Length); i++)
+            {
+                string was = i < joysticks.Length ? joysticks[i] : "", now = i < names.Length ? names[i] : "";
+                if (was == now)
+                    continue;
+                var old = devices.Find(d => d is UnityInputDevice u && u.JoystickId == i + 1);
+                if (old != null)
+                {
+                    devices.Remove(old);
+                    if (OnDeviceDetached != null)
+                        OnDeviceDetached(old);
+                }
+                if (now != "")
+                    AttachDevice(new UnityInputDevice(new GenericJoystickProfile(), i + 1));
+            }
+            joysticks = names;
+
+            var active = devices.Contains(activeDevice) ? activeDevice : devices.Count > 0 ? devices[0] : InputDevice.Null;
             foreach (var device in devices)
                 if (device.Update() && active != device)
                     active = device;

@@ -55,6 +55,7 @@ namespace UnityEngine
         internal static readonly Edges<string> buttons = new Edges<string>();
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         internal static readonly List<Finger> fingers = new List<Finger>();
+        internal static string[] joysticks = new string[0];
         internal static Vector2 mouseDownPosition;
 
         public static Vector3 mousePosition { get; internal set; }
@@ -75,6 +76,7 @@ namespace UnityEngine
         public static bool GetButtonUp(string buttonName) { return buttons.up.Contains(buttonName); }
         public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
         public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
+        public static string[] GetJoystickNames() { return (string[])joysticks.Clone(); }
         public static bool anyKey { get { return keys.held.Count > 0 || buttons.held.Count > 0; } }
         public static bool anyKeyDown { get { return keys.down.Count > 0 || buttons.down.Count > 0; } }
 
@@ -154,6 +156,7 @@ namespace UnityEngine
             buttons.Clear();
             axes.Clear();
             fingers.Clear();
+            joysticks = new string[0];
             mousePosition = acceleration = Vector3.zero;
         }
     }

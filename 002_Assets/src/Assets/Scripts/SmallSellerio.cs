@@ -13,6 +13,10 @@ public class SmallSellerio : BaseMachine<SmallSellerioState>, ICanExit
 	{
 		CurrentState.CancelFollow();
 	}
+	protected override void Detected(Sensor sensor, GameObject other)
+	{
+		CurrentState.ObjectDetected(sensor, other);
+	}
 
 	#region Unity Functions
 

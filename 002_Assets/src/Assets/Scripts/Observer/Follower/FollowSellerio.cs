@@ -49,6 +49,7 @@ public class FollowSellerio : GameBaseBehaviour
            }
         }
 
+        movement.MoveSpeed = currentSpeed;
         movement.MoveTo(target.transform.position);
     }
 
