@@ -1,0 +1,417 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Assets.Scripts.Managers;
+using AISystem.States;
+using UnityEngine;
+using Xunit;
+using CS = AISystem.States.CatcherStates;
+using TS = AISystem.States.TaskableCatcherAI;
+
+namespace Game.Tests
+{
+    // J22-J23: the catchers (Catcher, TaskableCatcher, CatcherAI) in a small level with its managers.
+    public class EnemyTests : SceneTest
+    {
+        [Fact]
+        public void CatcherPatrolsSeesSellerioAndTazesHimToDeath()
+        {
+            Catcher catcher = null; Sellerio sellerio = null;
+            Level(() =>
+            {
+                sellerio = MakeSellerio(new Vector3(4.5f, 0, 0));
+                catcher = MakeCatcher(Vector3.zero, Wp(-2), Wp(2));
+            });
+            var killed = Events<SellerioKilledEvent>();
+
+            Assert.True(RunUntil(() => catcher.CurrentState is CatcherGuardAtWP && catcher.CurWP == 0, 5));
+            Assert.Equal(-2f, catcher.transform.position.x, 1);
+            Assert.True(RunUntil(() => catcher.CurrentState is CatcherFollowIntruder, 5));
+            Assert.Same(sellerio, catcher.Intruder);
+            Assert.True(RunUntil(() => catcher.CurrentState is CatcherTazeIntruder, 3));
+            Assert.IsType<SellerioCaptured>(sellerio.CurrentState);
+            Assert.True(RunUntil(() => killed.Count > 0, 3));
+            Assert.Same(catcher, killed[0].Sender);
+        }
+
+        [Fact]
+        public void CatcherWalksIntoAPoweredChargerAndChargesWithSightOff()
+        {
+            Catcher catcher = null; Charger charger = null;
+            Level(() =>
+            {
+                charger = MakeCharger(new Vector3(3, 0, 1));
+                catcher = MakeCatcher(Vector3.zero, Wp(-2));
+                Set(catcher, "useCharger", charger);
+            });
+
+            Host.Step();
+            Assert.IsType<CatcherCharging>(catcher.CurrentState);
+            Assert.True(RunUntil(() => charger.Charging, 10));
+            Assert.True((catcher.transform.position - new Vector3(3, 0, 1.2f)).magnitude < 0.05f);
+            Assert.False(catcher.FindChildRecursive("EyeLight").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void TaskableCatcherTakesItsTasksInTurnPatrolGuardChargeByTheirPaths()
+        {
+            TaskableCatcher c = null; Charger charger = null;
+            Level(() =>
+            {
+                charger = MakeCharger(new Vector3(0, 0, 1));
+                var patrol = Task<CatcherPatrolTask>("waypoints", new[] { Wp(-1), Wp(1) });
+                var path = Task<MovePath>("steps", null);
+                var vent = Child<MoveTo>(path, "Vent", new Vector3(-5, 0, 0));
+                Set(vent, "moveAtOnce", true);
+                Set(path, "steps", new MovePathStep[] { vent });
+                Set(patrol, "pathToNextTask", path);
+                c = Taskable(Vector3.zero, patrol, Task<CatcherGuardTask>("waypoint", Wp(-2).WP), Task<CatcherChargeTask>("chargerToUse", charger));
+                var manager = new GameObject("Tasks").AddComponent<CatcherTasksManager>();
+                Set(manager, "catchers", new[] { c });
+                manager.TaskSwitchInterval = 5;
+            });
+
+            Assert.True(RunUntil(() => c.AIController.CurrentState is TS.Patrol, 1));
+            Assert.True(RunUntil(() => c.AIController.CurrentState is TS.Guard, 5.5f));
+            Assert.Equal(-5f, c.transform.position.x, 1);
+            Assert.True(RunUntil(() => c.Movement.State == MovementState.Stopped && Mathf.Abs(c.transform.position.x + 2) < 0.1f, 5));
+            Assert.True(RunUntil(() => charger.Charging, 10));
+            Assert.Equal(2, c.TaskIdx);
+            Assert.Same(c, charger.ChargingCatcher);
+            Assert.True(RunUntil(() => c.AIController.CurrentState is TS.Patrol, 10));
+            Assert.False(charger.Charging);
+        }
+
+        [Fact]
+        public void TaskableCatcherChasesASellerioItDetectsAndTazesHim()
+        {
+            TaskableCatcher c = null; Sellerio sellerio = null; ActorIcon icon = null;
+            Level(() =>
+            {
+                sellerio = MakeSellerio(new Vector3(5, 0, 0));
+                c = Taskable(Vector3.zero, Task<CatcherPatrolTask>("waypoints", new[] { Wp(3), Wp(-3) }));
+                icon = Icon<TaskableCatcherIcon>(c);
+            });
+            var killed = Events<SellerioKilledEvent>();
+
+            Assert.True(RunUntil(() => c.AIController.CurrentState is TS.ChaseSellerio, 5));
+            Host.Step();
+            Assert.Equal(ActorIcon.IconType.Pursue, icon.Type);
+            Assert.Same(sellerio, c.Intruder);
+            Assert.InRange(c.transform.position.x, 2f, 3f);
+            Assert.True(RunUntil(() => c.AIController.CurrentState is TS.TazeSellerio, 3));
+            Assert.True(RunUntil(() => killed.Count > 0, 5));
+        }
+
+        [Fact]
+        public void TaskableCatcherStunnedByATeslaCoilBlowsUpAndCountsAsDestroyed()
+        {
+            TaskableCatcher c = null;
+            Level(() =>
+            {
+                var coil = new GameObject("TeslaCoil");
+                coil.transform.position = new Vector3(2, 0, 0);
+                Box(Child<TriggerHelper>(coil, "UpperDetector"), new Vector3(0, 1, 0), new Vector3(0.4f, 2, 2), true);
+                coil.AddComponent<TeslaCoil>().UpperIntervals = new[] { 100f };
+                c = Taskable(Vector3.zero, Task<CatcherPatrolTask>("waypoints", new[] { Wp(4), Wp(0) }));
+                c.transform.Find("Detection").GetComponent<BoxCollider>().size = Vector3.zero;
+            });
+
+            Assert.True(RunUntil(() => c.AIController.CurrentState is TS.Stunned, 3));
+            Assert.InRange(c.transform.position.x, 1.3f, 2f);
+            Assert.True(RunUntil(() => c.RagdollSwitcher.Ragdoll, 3.5f));
+            Assert.Equal(1, CurrentLevelState.Instance.EnemiesDestroyed);
+        }
+
+        [Fact]
+        public void CatcherAIChargesAfterItsPatrolRoundsAndPatrolsAgain()
+        {
+            CatcherAI c = null; Charger charger = null;
+            Level(() =>
+            {
+                charger = MakeCharger(new Vector3(0, 0, 1));
+                c = AICatcher(Vector3.zero, Wp(0.5f), Wp(-0.5f));
+                Set(c, "useCharger", charger);
+                Set(c, "patrolsBetweenCharges", 2);
+                Set(c, "chargeTime", 2f);
+            });
+
+            Assert.True(RunUntil(() => c.AIController.CurrentState is CS.EnterCharger, 20));
+            Assert.Equal(2, c.PatrolCounter);
+            Assert.True(RunUntil(() => charger.Charging, 5));
+            Assert.True(RunUntil(() => c.AIController.CurrentState is CS.Patrol, 8));
+            Assert.Equal(0, c.PatrolCounter);
+            Assert.False(charger.Charging);
+        }
+
+        [Fact]
+        public void CatcherAIChasesASellerioItDetectsAndTazesHim()
+        {
+            CatcherAI c = null; Sellerio sellerio = null; ActorIcon icon = null;
+            Level(() =>
+            {
+                sellerio = MakeSellerio(new Vector3(-5, 0, 0));
+                c = AICatcher(Vector3.zero, Wp(-3), Wp(3));
+                icon = Icon<CatcherAIIcon>(c);
+            });
+            var killed = Events<SellerioKilledEvent>();
+
+            Assert.True(RunUntil(() => c.AIController.CurrentState is CS.ChaseSellerio, 5));
+            Host.Step();
+            Assert.Equal(ActorIcon.IconType.Pursue, icon.Type);
+            Assert.True(RunUntil(() => c.AIController.CurrentState is CS.TazeSellerio, 3));
+            Assert.IsType<SellerioCaptured>(sellerio.CurrentState);
+            Assert.True(RunUntil(() => killed.Count > 0, 5));
+        }
+
+        // ---- the AISystem transitions its states imply: scene data of a catcher's AIRuntimeController ----
+
+        static TaskableCatcher Taskable(Vector3 pos, params CatcherTask[] tasks)
+        {
+            var c = AIBody<TaskableCatcher>(pos);
+            var group = new CatcherTasksGroup();
+            Set(group, "tasks", tasks);
+            Set(c, "tasksGroups", new[] { group });
+            var ai = c.GetComponent<AIRuntimeController>();
+            void T(State from, Func<bool> when, State to) => ai.AddTransition(from, when, to);
+            var (next, patrol, guard, enter) = (ai.AddState(new TS.NextTask()), ai.AddState(new TS.Patrol()), ai.AddState(new TS.Guard()), ai.AddState(new TS.EnterCharger()));
+            var (charge, exit, move) = (ai.AddState(new TS.Charge()), ai.AddState(new TS.ExitCharger()), ai.AddState(new TS.MoveToNextTask()));
+            var (chase, lost) = (ai.AddState(new TS.ChaseSellerio()), ai.AddState(new TS.SellerioLost()));
+            Func<bool> seen = () => c.Intruder != null && c.Intruder.IsFollowable;
+            Func<bool> stopped = () => c.Movement.State == MovementState.Stopped;
+            T(null, () => c.IsStunned, ai.AddState(new TS.Stunned()));
+            foreach (State s in new State[] { next, patrol, guard, move, lost })
+                T(s, seen, chase);
+            T(enter, seen, exit);
+            T(charge, seen, exit);
+            T(next, () => !c.TaskSwitched && c.CurrentTask is CatcherPatrolTask, patrol);
+            T(next, () => !c.TaskSwitched && c.CurrentTask is CatcherGuardTask, guard);
+            T(next, () => !c.TaskSwitched && c.CurrentTask is CatcherChargeTask, enter);
+            T(patrol, () => c.TaskSwitched, move);
+            T(guard, () => c.TaskSwitched, move);
+            T(enter, stopped, charge);
+            T(charge, () => c.TaskSwitched && !c.LockedInCharger, exit);
+            T(exit, stopped, move);
+            T(move, () => move.Finished, next);
+            T(chase, () => !seen(), lost);
+            T(chase, () => (c.Intruder.CachedTransform.position - c.CachedTransform.position).sqrMagnitude <= Catcher.TazeDistanceSqr, ai.AddState(new TS.TazeSellerio()));
+            T(lost, () => lost.Finished, next);
+            return c;
+        }
+
+        static CatcherAI AICatcher(Vector3 pos, params TimedWaypoint[] waypoints)
+        {
+            var c = AIBody<CatcherAI>(pos);
+            c.Waypoints = waypoints;
+            c.AlarmWaypoints = new TimedWaypoint[0];
+            c.CommonPhrases = new[] { c.GetComponent<AudioSource>() };
+            var ai = c.GetComponent<AIRuntimeController>();
+            void T(State from, Func<bool> when, State to) => ai.AddTransition(from, when, to);
+            var (enter, patrol, back) = (new CS.EnterCharger(), new CS.Patrol(), new CS.MoveToLastWaypoint());
+            ai.AddState(c.StartCharging ? enter : c.Patrol ? (State)patrol : back);
+            foreach (State s in new State[] { enter, patrol, back }) ai.AddState(s);
+            var (guard, charge, exit) = (ai.AddState(new CS.GuardPosition()), ai.AddState(new CS.Charge()), ai.AddState(new CS.ExitCharger()));
+            var (chase, lost) = (ai.AddState(new CS.ChaseSellerio()), ai.AddState(new CS.SellerioLost()));
+            Func<bool> seen = () => c.Intruder != null && c.Intruder.IsFollowable;
+            Func<bool> patrols = () => c.Alarmed || c.Patrol && c.CanPatrol;
+            foreach (State s in new State[] { patrol, back, guard, lost })
+                T(s, seen, chase);
+            T(enter, seen, exit);
+            T(charge, seen, exit);
+            T(patrol, () => patrol.Finished && c.UseCharger != null && c.PatrolsBetweenCharges > 0 && c.PatrolCounter >= c.PatrolsBetweenCharges, enter);
+            T(patrol, () => patrol.Finished, back);
+            T(back, () => back.Finished, guard);
+            T(guard, patrols, patrol);
+            T(enter, () => enter.Finished, charge);
+            T(charge, () => charge.Finished, exit);
+            T(exit, () => exit.Finished && patrols(), patrol);
+            T(exit, () => exit.Finished, back);
+            T(chase, () => chase.Finished, ai.AddState(new CS.TazeSellerio()));
+            T(chase, () => !seen(), lost);
+            T(lost, () => lost.Finished && patrols(), patrol);
+            T(lost, () => lost.Finished, back);
+            return c;
+        }
+
+        // ---- scene helpers ----
+
+        internal static bool RunUntil(Func<bool> condition, float seconds)
+        {
+            for (float t = 0; t < seconds && !condition(); t += Host.FrameTime)
+                Host.Step();
+            return condition();
+        }
+
+        internal static List<T> Events<T>() where T : BaseEvent
+        {
+            var list = new List<T>();
+            EventManager.Register<T>(list.Add);
+            return list;
+        }
+
+        // Level 1's scene: the managers, a camera, a floor, and what the test builds.
+        internal static void Level(Action build)
+        {
+            Host.RegisterScene(2, "Ep1-Lvl01", () =>
+            {
+                var managers = new GameObject("Managers");
+                managers.AddComponent<GameManager>();
+                Set(managers.AddComponent<MusicManager>(), "playlists", new List<MusicPlaylist>());
+                managers.AddComponent<LevelPackEpisode1>().Thumbnails = new Material[8];
+                managers.AddComponent<Gestures>();
+                managers.AddComponent<GameConfig>();
+                managers.AddComponent<CurrentLevelState>();
+                managers.AddComponent<NewPathFinder>();
+                var cam = new GameObject("Main Camera") { tag = "MainCamera" };
+                cam.transform.position = new Vector3(0, 2, -10);
+                cam.AddComponent<Camera>();
+                cam.AddComponent<SpringCamera>();
+                Box(new GameObject("Floor"), new Vector3(0, -0.5f, 0), new Vector3(40, 1, 8), false);
+                build();
+            });
+            Host.LoadScene(2);
+        }
+
+        internal static Sellerio MakeSellerio(Vector3 pos)
+        {
+            var g = Body("Sellerio", pos);
+            var s = g.AddComponent<Sellerio>();
+            s.mainCollider = Child<CapsuleCollider>(s, "Collider", new Vector3(0, 0.55f, 0));
+            s.mainCollider.radius = 0.25f;
+            s.mainCollider.height = 1.1f;
+            s.mainCollider.gameObject.AddComponent<SightStimulus>().Collider = s.mainCollider;
+            Child<SellerioEventsReceiver>(s, "Model").gameObject.AddComponent<Animator>();
+            Ragdoll(g);
+            Child<ParticleSystem>(s, "BlowParticles");
+            return s;
+        }
+
+        // A body that moves by CharacterMovement on the floor.
+        internal static GameObject Body(string name, Vector3 pos)
+        {
+            var g = new GameObject(name);
+            g.transform.position = pos;
+            var body = g.AddComponent<Rigidbody>();
+            body.useGravity = false;
+            body.constraints = RigidbodyConstraints.FreezeRotation;
+            g.AddComponent<CharacterRotation>();
+            g.AddComponent<CharacterMovement>().AvoidObstacles = false;
+            return g;
+        }
+
+        static void Ragdoll(GameObject g)
+        {
+            var rs = g.AddComponent<RagdollSwitcher>();
+            Set(rs, "Model", g.transform.Find("Model").gameObject);
+            Set(rs, "DisableOnSwitch", new GameObject[0]);
+        }
+
+        // A catcher robot: body collider, model, taser sparkles, eye light.
+        static GameObject Robot(Vector3 pos)
+        {
+            var c = Body("Catcher", pos);
+            Box(c, new Vector3(0, 0.8f, 0), new Vector3(0.6f, 1.6f, 0.6f), false);
+            c.AddComponent<AudioSource>();
+            Child<Animator>(c.transform, "Model");
+            Child<ParticleSystem>(Child<Transform>(c.transform, "TaserSparkle"), "Spark");
+            Child<Transform>(c.transform, "EyeLight");
+            return c;
+        }
+
+        internal static Catcher MakeCatcher(Vector3 pos, params TimedWaypoint[] waypoints)
+        {
+            var c = Robot(pos);
+            c.AddComponent<Sensors>();
+            var sight = c.AddComponent<SightSensor>();
+            sight.Trigger = Child<TriggerHelper>(c.transform, "Sight", new Vector3(0, 0.5f, 1.75f));
+            Box(sight.Trigger, Vector3.zero, new Vector3(1, 1, 3.5f), true);
+            var catcher = c.AddComponent<Catcher>();
+            Set(catcher, "eyeLight", c.transform.Find("EyeLight").gameObject);
+            catcher.Waypoints = waypoints;
+            catcher.AlarmWaypoints = new TimedWaypoint[0];
+            return catcher;
+        }
+
+        // A TaskableCatcher or CatcherAI robot: it detects a standing Sellerio within 2.5 m in front of it.
+        static T AIBody<T>(Vector3 pos) where T : Component
+        {
+            var c = Robot(pos);
+            c.transform.Find("Model").gameObject.AddComponent<CatcherAIEventsReceiver>();
+            var trigger = Child<TriggerHelper>(c.transform, "Detection");
+            Box(trigger, new Vector3(0, 0.5f, 0), new Vector3(10, 1, 2), true);
+            var detection = c.AddComponent<SellerioDetection>();
+            Set(detection, "trigger", trigger);
+            detection.FrontDetection = new SellerioDetectionParameters();
+            detection.FrontDetection.DistanceDetection = new SellerioDetectionDistanceParameters { Enabled = true, FarDistance = 4, NearDistance = 2.5f };
+            detection.RearDetection = new SellerioDetectionParameters();
+            c.AddComponent<AIRuntimeController>();
+            Ragdoll(c);
+            c.AddComponent<ColorBlinking>();
+            var catcher = c.AddComponent<T>();
+            Set(catcher, "eyeLight", c.transform.Find("EyeLight").gameObject);
+            return catcher;
+        }
+
+        // The icon over a catcher's head, showing what its AI is doing.
+        static ActorIcon Icon<T>(Component catcher) where T : ActorIcon
+        {
+            var icon = Child<T>(catcher, "Icon");
+            Child<MeshRenderer>(icon, "IconQuad");
+            icon.Materials = new List<Material>(new Material[(int)ActorIcon.IconType.Count]);
+            return icon;
+        }
+
+        static Charger MakeCharger(Vector3 pos)
+        {
+            var charger = new GameObject("Charger");
+            charger.transform.position = pos;
+            foreach (var n in new[] { "ParticlesContinuous", "ParticlesOvercharging", "ParticlesBroken" })
+                Child<Transform>(charger.transform, n);
+            Child<Assets.Scripts.Game.GUIButtonObject>(charger.transform, "Button").gameObject.AddComponent<ActiveObject>();
+            return charger.AddComponent<Charger>();
+        }
+
+        static T Task<T>(string field, object value) where T : Component
+        {
+            var task = new GameObject(typeof(T).Name).AddComponent<T>();
+            Set(task, field, value);
+            return task;
+        }
+
+        internal static TimedWaypoint Wp(float x)
+        {
+            var wp = new TimedWaypoint { WP = new GameObject("WP").transform, Time = 0.5f };
+            wp.WP.position = new Vector3(x, 0, 0);
+            return wp;
+        }
+
+        internal static T Child<T>(object parent, string name, Vector3 localPosition = default(Vector3)) where T : Component
+        {
+            var g = new GameObject(name);
+            g.transform.SetParent(parent is GameObject p ? p.transform : ((Component)parent).transform);
+            g.transform.localPosition = localPosition;
+            return g.GetComponent<T>() ?? g.AddComponent<T>();
+        }
+
+        internal static BoxCollider Box(object on, Vector3 center, Vector3 size, bool trigger)
+        {
+            var box = (on is GameObject g ? g : ((Component)on).gameObject).AddComponent<BoxCollider>();
+            box.center = center;
+            box.size = size;
+            box.isTrigger = trigger;
+            return box;
+        }
+
+        // A value the scene gives a script's private [SerializeField] field.
+        internal static void Set(object script, string field, object value)
+        {
+            for (var t = script.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
+                {
+                    f.SetValue(script, value);
+                    return;
+                }
+            throw new MissingFieldException(script.GetType().Name, field);
+        }
+    }
+}
