@@ -402,16 +402,5 @@ namespace Game.Tests
             return box;
         }
 
-        // A value the scene gives a script's private [SerializeField] field.
-        internal static void Set(object script, string field, object value)
-        {
-            for (var t = script.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
-                {
-                    f.SetValue(script, value);
-                    return;
-                }
-            throw new MissingFieldException(script.GetType().Name, field);
-        }
     }
 }

@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Game.Tests.SceneTest;
 
 namespace Game.Tests
 {
@@ -157,16 +158,6 @@ namespace Game.Tests
             return g.GetComponent<T>() ?? g.AddComponent<T>();
         }
 
-        public static void Set(object script, string field, object value)
-        {
-            for (var t = script.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
-                {
-                    f.SetValue(script, value);
-                    return;
-                }
-            throw new MissingFieldException(script.GetType().Name, field);
-        }
 
         // Starts at the main menu (as after the splash) and loads the level through GameManager.
         public static void StartLevel(int level, Action<int> extras = null)
@@ -254,7 +245,7 @@ namespace Game.Tests
         [Fact]
         public void ExitRecordsTheRunAndLoadsTheNextLevel()
         {
-            FlowScenes.StartLevel(1, level => FlowScenes.Set(new GameObject("Wobling").AddComponent<Collectible>(), "collectibleId", "Wobling"));
+            FlowScenes.StartLevel(1, level => Set(new GameObject("Wobling").AddComponent<Collectible>(), "collectibleId", "Wobling"));
             Host.Run(2f);
             Object.FindObjectOfType<Collectible>().Collect();
             FlowScenes.EnterExit();
@@ -297,7 +288,7 @@ namespace Game.Tests
                 var credits = new GameObject("Credits").AddComponent<Credits>();
                 credits.Roll = FlowScenes.Child<Transform>(credits, "Roll");
                 credits.gameObject.SetActive(false);
-                FlowScenes.Set(new GameObject("References").AddComponent<ReferencesHelper>(), "credits", credits);
+                Set(new GameObject("References").AddComponent<ReferencesHelper>(), "credits", credits);
             });
             FlowScenes.EnterExit();
 
@@ -334,7 +325,7 @@ namespace Game.Tests
             FlowScenes.StartLevel(1, level =>
             {
                 FlowScenes.Scanner(new Vector3(3f, 0f, 0f));
-                FlowScenes.Set(new GameObject("Wobling").AddComponent<Collectible>(), "collectibleId", "Wobling");
+                Set(new GameObject("Wobling").AddComponent<Collectible>(), "collectibleId", "Wobling");
             });
             Object.FindObjectOfType<Collectible>().Collect();
             Object.FindObjectOfType<FullbodyScanner>().GetComponentInChildren<GUIButtonObject>().Clicked();

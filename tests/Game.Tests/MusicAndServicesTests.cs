@@ -70,10 +70,6 @@ namespace Game.Tests
             return playlist;
         }
 
-        static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-        }
 
         [Fact]
         public void AlarmSwitchesToTheAlarmPlaylistAndCancelBringsTheLevelMusicBack()

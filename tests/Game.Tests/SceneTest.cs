@@ -18,6 +18,18 @@ namespace Game.Tests
             Host.SetScreen(800, 480, 160);
         }
 
+        // A value the scene gives a script's private [SerializeField] field.
+        internal static void Set(object script, string field, object value)
+        {
+            for (var t = script.GetType(); t != null; t = t.BaseType)
+                if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
+                {
+                    f.SetValue(script, value);
+                    return;
+                }
+            throw new MissingFieldException(script.GetType().Name, field);
+        }
+
         public void Dispose()
         {
             Host.Reset();

@@ -370,15 +370,5 @@ namespace Game.Tests
             return box;
         }
 
-        static void Set(object script, string field, object value)
-        {
-            for (var t = script.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
-                {
-                    f.SetValue(script, value);
-                    return;
-                }
-            throw new MissingFieldException(script.GetType().Name, field);
-        }
     }
 }
