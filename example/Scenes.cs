@@ -40,13 +40,13 @@ static class Scenes
         // The managers live on one object that stays loaded from here on (PersistentObject).
         var managers = new GameObject("Managers").AddComponent<PersistentObject>();
         Child<GameManager>(managers, "GameManager");
-        Set(Child<MusicManager>(managers, "MusicManager"), "playlists", new List<MusicPlaylist>());
         Child<LevelPackEpisode1>(managers, "LevelPack").Thumbnails = new Material[8];
         Child<ServicesManager>(managers, "ServicesManager");
         Child<GooglePlayServicesManager>(managers, "GooglePlayServicesManager");
         Child<Gestures>(managers, "Gestures");
         new GameObject("GameConfig").AddComponent<GameConfig>();
         new GameObject("CurrentLevelState").AddComponent<CurrentLevelState>();
+        Music("MenuTheme");
 
         var menu = new GameObject("MainMenu").AddComponent<MainMenuV2>();
         menu.MainCamera = MainCamera(Vector3.zero);
@@ -73,6 +73,20 @@ static class Scenes
             parents[i].AddComponent<Button>().onClick.AddListener(starts[i]);
         }
         Fill(menu);
+
+        var levels = menu.LevelSelectionScreen;
+        levels.MainMenu = menu;
+        levels.LoadingScreens = new Sprite[8];
+        levels.LevelButtons = new Button[8];
+        for (int i = 0; i < 8; i++)
+        {
+            int level = i;
+            levels.LevelButtons[i] = Child<Image>(levels, "Level" + (i + 1)).gameObject.AddComponent<Button>();
+            levels.LevelButtons[i].onClick.AddListener(() => levels.SetLevelDetails(level));
+        }
+        levels.ReplayButton.onClick.AddListener(levels.SelectMode);
+        levels.BackButton.onClick.AddListener(menu.SwitchCameraToMainSelection);
+        menu.OptionsScreen.SoundSlider.maxValue = menu.OptionsScreen.MusicSlider.maxValue = 100f;
     }
 
     // Each level: a floor; Sellerio on the left; a wobling to rescue at the back; a lever that opens the blast door;
@@ -82,6 +96,7 @@ static class Scenes
         new GameObject("GameConfig").AddComponent<GameConfig>();
         new GameObject("CurrentLevelState").AddComponent<CurrentLevelState>();
         new GameObject("PathFinder").AddComponent<NewPathFinder>();
+        Music("LevelTheme", "Alarm");
         MainCamera(new Vector3(0f, 2f, -10f));
         Box(null, "Floor", new Vector3(8f, -0.5f, 0f), new Vector3(24f, 1f, 8f), false);
 
@@ -125,6 +140,25 @@ static class Scenes
         var exit = Thing<SellerioExit>("Exit", new Vector3(12f, 0f, 0f));
         exit.TriggerCollider = Child<TriggerHelper>(exit, "Trigger", new Vector3(0f, 1f, 0f));
         Box(exit.TriggerCollider, null, Vector3.zero, new Vector3(1f, 2f, 2f), true);
+    }
+
+    // The scene's own music (it stays with the scene): one playlist per name (0 plays at the start, 1 on an alarm),
+    // each a blank song of 100 s on its own AudioSource.
+    static void Music(params string[] playlists)
+    {
+        var music = new GameObject("Music").AddComponent<MusicManager>();
+        var list = new List<MusicPlaylist>();
+        foreach (var name in playlists)
+        {
+            var song = new MusicSong();
+            var source = Child<AudioSource>(music, name);
+            source.clip = AudioClip.Create(name, 100000, 1, 1000, false);
+            Set(song, "source", source);
+            var playlist = new MusicPlaylist();
+            Set(playlist, "songs", new List<MusicSong> { song });
+            list.Add(playlist);
+        }
+        Set(music, "playlists", list);
     }
 
     // The tap target of a lever or wobling: a GUI3-layer trigger box on a kinematic body.
