@@ -27,10 +27,6 @@ namespace Game.Tests
 
         public static void Register()
         {
-            // Static events outlive the objects an earlier test dropped without OnDestroy: start without their listeners.
-            foreach (var e in new[] { "Deserialized", "LevelLoading" })
-                typeof(LevelSerializer).GetField(e, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            StoreEvents.OnItemPurchased = delegate { };
             LevelExtras = null;
             Host.RegisterScene(0, "Splash", Splash);
             Host.RegisterScene(1, "MainMenu", Menu);

@@ -2,19 +2,26 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Reflection;
+using Soomla.Store;
 using UnityEngine;
 
 namespace Game.Tests
 {
     // Each test starts from an empty engine, as the example does before building a scene: no objects, no event
-    // handlers left by an earlier test, a fresh profile folder and an 800x480 screen.
+    // handlers left by an earlier test (static events outlive the objects dropped without OnDestroy), nothing bought,
+    // a fresh profile and an 800x480 screen.
     public abstract class SceneTest : IDisposable
     {
         protected SceneTest()
         {
             Host.Reset();
             ((IDictionary)typeof(EventManager).GetField("handlers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            foreach (var e in new[] { "Deserialized", "LevelLoading" })
+                typeof(LevelSerializer).GetField(e, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            StoreEvents.OnItemPurchased = delegate { };
+            ((IDictionary)typeof(StoreInventory).GetField("balances", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
+            Profile.Load();
             Host.SetScreen(800, 480, 160);
         }
 
