@@ -19,20 +19,15 @@ namespace UnityEngine
         internal static readonly List<(int index, AsyncOperation op, int frame)> loads = new List<(int, AsyncOperation, int)>();
 
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
         public static int loadedLevel { get { return level; } }
         public static string loadedLevelName { get { return levelName; } }
-        public static int levelCount { get { return Host.scenes.Count == 0 ? 0 : Host.scenes.Keys.Max() + 1; } }
-        public static bool isLoadingLevel { get { return loads.Count > 0; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
         public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
         public static string persistentDataPath { get { return Host.PersistentDataPath; } }
 
         // LoadLevel loads at the end of the current frame; LoadLevelAsync completes at the end of a later frame (one load a frame, in order).
         public static void LoadLevel(int index) { loads.Add((index, null, Time.frameCount)); }
-        public static void LoadLevel(string name) { LoadLevel(Host.scenes.Where(s => s.Value.name == name).Select(s => s.Key).DefaultIfEmpty(-1).First()); }
         public static AsyncOperation LoadLevelAsync(int index)
         {
             var op = new AsyncOperation();

@@ -11,7 +11,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context = null) { Console.WriteLine("Error: " + Text(message)); }
         public static void LogException(Exception exception, Object context = null) { Console.WriteLine("Exception: " + exception); }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f, bool depthTest = true) { }
         static string Text(object message) { return message == null ? "Null" : message.ToString(); }
     }
 }

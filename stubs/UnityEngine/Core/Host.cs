@@ -51,7 +51,6 @@ namespace UnityEngine
                 if (!g.destroyed && g.transform.pa == null && !g.keep && !g.prefab) Runtime.DestroyNow(g);
             Application.level = index;
             Application.levelName = scene.name;
-            Time.levelStart = Time.Now;
             Runtime.suspend++;
             try { scene.build(); }
             finally { Runtime.suspend--; }
@@ -59,7 +58,7 @@ namespace UnityEngine
             Runtime.Each("OnLevelWasLoaded", index, 1);
         }
 
-        // One frame: time, fixed steps (FixedUpdate, WaitForFixedUpdate, physics), Start, Update, coroutines, invokes,
+        // One frame: time, fixed steps (FixedUpdate, WaitForFixedUpdate, physics), Start, Update, coroutines,
         // LateUpdate, OnGUI, WaitForEndOfFrame, pending Destroy, input edges, then a pending scene load.
         public static void Step()
         {
@@ -84,7 +83,6 @@ namespace UnityEngine
             Runtime.StartPass();
             Runtime.Each(h => h.update);
             Runtime.Resume(1);
-            Runtime.RunInvokes();
             Runtime.Each(h => h.lateUpdate);
             GUI.BeginFrame();
             Runtime.Each(h => h.onGUI);
@@ -108,9 +106,6 @@ namespace UnityEngine
             for (int i = 0, n = (int)Math.Ceiling(seconds / FrameTime - 1e-4); i < n && !Application.quit; i++) Step();
         }
 
-        // Sends OnApplicationPause(paused) to the enabled scripts, as when the player is sent to the background or back.
-        public static void Pause(bool paused) { Runtime.Each("OnApplicationPause", paused, 1); }
-
         // Drops every object (kept and prefabs too) without callbacks, resets time, level, quit flag and input/physics state.
         public static void Reset()
         {
@@ -122,7 +117,6 @@ namespace UnityEngine
             Runtime.objects.Clear();
             Runtime.behaviours.Clear();
             Runtime.coroutines.Clear();
-            Runtime.invokes.Clear();
             Runtime.destroyQueue.Clear();
             Runtime.suspend = 0;
             Resources.cache.Clear();

@@ -24,24 +24,9 @@ namespace UnityEngine
             return m == null ? null : Runtime.Invoke(this, m, arg);
         }
 
-        public Coroutine StartCoroutine(IEnumerator routine) { return Runtime.StartCoroutine(this, routine, null); }
-        public Coroutine StartCoroutine(string methodName, object value = null)
-        {
-            var m = Runtime.Method(GetType(), methodName, -1);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            return Runtime.StartCoroutine(this, Runtime.Invoke(this, m, value) as IEnumerator, methodName);
-        }
+        public Coroutine StartCoroutine(IEnumerator routine) { return Runtime.StartCoroutine(this, routine); }
         public void StopCoroutine(IEnumerator routine) { Runtime.StopCoroutines(this, c => c.routine == routine); }
-        public void StopCoroutine(string methodName) { Runtime.StopCoroutines(this, c => c.method == methodName); }
         public void StopCoroutine(Coroutine routine) { Runtime.StopCoroutines(this, c => c == routine); }
-        public void StopAllCoroutines() { Runtime.StopCoroutines(this, c => true); }
-
-        public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Runtime.invokes.Add(new Runtime.Invocation { owner = this, method = methodName, time = Time.Now + time, repeat = repeatRate }); }
-        public void CancelInvoke() { Runtime.invokes.RemoveAll(i => ReferenceEquals(i.owner, this)); }
-        public void CancelInvoke(string methodName) { Runtime.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName); }
-        public bool IsInvoking() { return Runtime.invokes.Any(i => ReferenceEquals(i.owner, this)); }
-        public bool IsInvoking(string methodName) { return Runtime.invokes.Any(i => ReferenceEquals(i.owner, this) && i.method == methodName); }
     }
 
     public class YieldInstruction
@@ -66,7 +51,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string method;
         internal object wait;
         internal int frame;
         internal long stamp;

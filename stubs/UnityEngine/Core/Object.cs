@@ -33,7 +33,6 @@ namespace UnityEngine
             if (g != null) g.transform.root.gameObject.keep = true;
         }
 
-        public static Object Instantiate(Object original) { return Clone(original, null, Quaternion.identity); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, Quaternion.identity); }
 

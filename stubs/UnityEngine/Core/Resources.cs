@@ -12,7 +12,6 @@ namespace UnityEngine
         readonly byte[] data;
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text { get { return Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); } }
-        public byte[] bytes { get { return data; } }
     }
 
     public static class Resources

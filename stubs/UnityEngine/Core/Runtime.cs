@@ -1,4 +1,4 @@
-// Stand-in for Unity's player internals: the object registry, lifecycle calls, coroutines, invokes, messages and destruction.
+// Stand-in for Unity's player internals: the object registry, lifecycle calls, coroutines, messages and destruction.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,18 +12,9 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<Invocation> invokes = new List<Invocation>();
         internal static readonly List<(Object obj, double time)> destroyQueue = new List<(Object, double)>();
         internal static int suspend;
         static long stamp;
-
-        internal sealed class Invocation
-        {
-            public MonoBehaviour owner;
-            public string method;
-            public double time;
-            public float repeat;
-        }
 
         // Lifecycle: Awake/OnEnable/OnDisable for every script below g (nothing while a scene or clone is being built).
         internal static void Wake(GameObject g)
@@ -131,7 +122,7 @@ namespace UnityEngine
             if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour b, IEnumerator routine, string method)
+        internal static Coroutine StartCoroutine(MonoBehaviour b, IEnumerator routine)
         {
             if (routine == null) return null;
             if (!b.gameObject.activeInHierarchy)
@@ -139,7 +130,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + b.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = b, routine = routine, method = method };
+            var c = new Coroutine { owner = b, routine = routine };
             coroutines.Add(c);
             Advance(c);
             return c;
@@ -193,21 +184,6 @@ namespace UnityEngine
                     default: ready = kind == 1 && c.frame < Time.frameCount; break;
                 }
                 if (ready) Advance(c);
-            }
-        }
-
-        internal static void RunInvokes()
-        {
-            foreach (var i in invokes.ToArray())
-            {
-                if (!invokes.Contains(i)) continue;
-                if (Object.Dead(i.owner)) { invokes.Remove(i); continue; }
-                if (Time.Now + 1e-6 < i.time) continue;
-                if (i.repeat > 0f) i.time += i.repeat;
-                else invokes.Remove(i);
-                var m = Method(i.owner.GetType(), i.method, 0);
-                if (m != null) Invoke(i.owner, m, null);
-                else Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
             }
         }
 

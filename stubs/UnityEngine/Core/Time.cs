@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static double now, fixedNow, unscaledNow, levelStart;
+        internal static double now, fixedNow, unscaledNow;
         internal static float dt, udt;
         internal static int frames;
         internal static bool inFixed;
@@ -13,15 +13,13 @@ namespace UnityEngine
         public static float deltaTime { get { return inFixed ? fixedDeltaTime : dt; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
-        public static float unscaledTime { get { return (float)unscaledNow; } }
         public static float unscaledDeltaTime { get { return udt; } }
         public static float realtimeSinceStartup { get { return (float)unscaledNow; } }
-        public static float timeSinceLevelLoad { get { return (float)(Now - levelStart); } }
         public static int frameCount { get { return frames; } }
 
         internal static void Reset()
         {
-            now = fixedNow = unscaledNow = levelStart = 0;
+            now = fixedNow = unscaledNow = 0;
             dt = udt = 0f;
             frames = 0;
             inFixed = false;

@@ -52,7 +52,6 @@ namespace UnityEngine
             }
             Runtime.Wake(gameObject);
         }
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
         public bool IsChildOf(Transform parent)
         {
             for (var t = this; t != null; t = t.pa) if (t == parent) return true;
@@ -79,19 +78,14 @@ namespace UnityEngine
             var v = pa == null ? position : pa.InverseTransformPoint(position);
             return Div(Quaternion.Inverse(lr) * (v - lp), ls);
         }
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
         public Vector3 TransformVector(Vector3 vector)
         {
             var v = lr * Vector3.Scale(ls, vector);
             return pa == null ? v : pa.TransformVector(v);
         }
 
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self) { position += relativeTo == Space.World ? translation : TransformDirection(translation); }
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Translate(new Vector3(x, y, z), relativeTo); }
         public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self) { Turn(Quaternion.Euler(eulerAngles), relativeTo); }
         public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) { Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo); }
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) { Turn(Quaternion.AngleAxis(angle, axis), relativeTo); }
         void Turn(Quaternion q, Space relativeTo)
         {
             if (relativeTo == Space.Self) lr = lr * q;

@@ -8,8 +8,6 @@ namespace UnityEngine
         static int s_Seed = Environment.TickCount;
         static System.Random s_Rng = new System.Random(s_Seed);
 
-        public static int seed { get { return s_Seed; } set { s_Seed = value; s_Rng = new System.Random(value); } }
-
         public static float value { get { return (float)(s_Rng.Next() / (double)(int.MaxValue - 1)); } }
 
         public static float Range(float min, float max) { return min + (max - min) * value; }

@@ -17,7 +17,6 @@ namespace UnityEngine
     public static class AudioListener
     {
         public static float volume = 1f;
-        public static bool pause;
     }
 
     public static class AudioSettings
@@ -32,7 +31,7 @@ namespace UnityEngine
 
         public AudioClip clip;
         public float volume = 1f, pitch = 1f;
-        public bool loop, mute, playOnAwake = true, ignoreListenerVolume;
+        public bool loop, ignoreListenerVolume;
 
         float Duration { get { return clip != null ? clip.length / Mathf.Max(Mathf.Abs(pitch), 1e-6f) : 0f; } }
 

@@ -23,13 +23,6 @@ namespace UnityEngine
         internal override Bounds LocalBox { get { return new Bounds(center, size); } }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        internal override Bounds LocalBox { get { return new Bounds(center, Vector3.one * radius * 2f); } }
-    }
-
     public class CapsuleCollider : Collider
     {
         public Vector3 center;
@@ -46,7 +39,4 @@ namespace UnityEngine
             }
         }
     }
-
-    // Without a mesh the collider is the object's unit box.
-    public class MeshCollider : Collider { }
 }

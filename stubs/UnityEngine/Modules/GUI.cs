@@ -32,7 +32,6 @@ namespace UnityEngine
         public int fontSize;
         public TextAnchor alignment;
 
-        public static GUIStyle none { get { return new GUIStyle(); } }
         public static implicit operator GUIStyle(string str) { return GUI.skin.GetStyle(str); }
     }
 
@@ -52,13 +51,7 @@ namespace UnityEngine
 
     public class GUIContent
     {
-        public string text = "", tooltip = "";
-        public Texture image;
-
         public GUIContent() { }
-        public GUIContent(string text) { this.text = text; }
-        public GUIContent(Texture image) { this.image = image; }
-        public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
 
         public static GUIContent none { get { return new GUIContent(); } }
     }
@@ -68,9 +61,8 @@ namespace UnityEngine
         static GUISkin s_Skin;
         static bool s_Click;
 
-        public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
+        public static Color color = Color.white;
         public static bool enabled = true, changed;
-        public static int depth;
         public static Matrix4x4 matrix = Matrix4x4.identity;
 
         public static GUISkin skin { get { return s_Skin ?? (s_Skin = new GUISkin { name = "GameSkin" }); } set { s_Skin = value; } }
@@ -104,33 +96,10 @@ namespace UnityEngine
         }
 
         public static void Label(Rect position, string text, GUIStyle style = null) { }
-        public static void Label(Rect position, GUIContent content, GUIStyle style = null) { }
-        public static void Label(Rect position, Texture image, GUIStyle style = null) { }
         public static void Box(Rect position, string text, GUIStyle style = null) { }
         public static void Box(Rect position, GUIContent content, GUIStyle style = null) { }
-        public static void Box(Rect position, Texture image, GUIStyle style = null) { }
         public static bool Button(Rect position, string text, GUIStyle style = null) { return Clicked(position); }
-        public static bool Button(Rect position, GUIContent content, GUIStyle style = null) { return Clicked(position); }
-        public static bool Button(Rect position, Texture image, GUIStyle style = null) { return Clicked(position); }
-
-        public static bool RepeatButton(Rect position, string text, GUIStyle style = null)
-        {
-            return enabled && Input.GetMouseButton(0) && Inside(position, Input.mousePosition) && Inside(position, Input.mouseDownPosition);
-        }
-
-        public static bool Toggle(Rect position, bool value, string text, GUIStyle style = null) { return Clicked(position) ? !value : value; }
-        public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style = null) { return Clicked(position) ? !value : value; }
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode = ScaleMode.StretchToFill, bool alphaBlend = true, float imageAspect = 0f) { }
-        public static string TextField(Rect position, string text, GUIStyle style = null) { return text; }
-        public static string TextField(Rect position, string text, int maxLength, GUIStyle style = null) { return text; }
-
-        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
-        {
-            if (!RepeatButton(position, null)) return value;
-            Vector3 p = matrix.inverse.MultiplyPoint3x4(ToGui(Input.mousePosition));
-            changed = true;
-            return Mathf.Lerp(leftValue, rightValue, (p.x - position.x) / position.width);
-        }
     }
 
     public sealed class GUILayoutOption
@@ -186,30 +155,22 @@ namespace UnityEngine
         public static void BeginArea(Rect screenRect, GUIStyle style) { BeginArea(screenRect); }
         public static void EndArea() { if (groups.Count > 0) groups.Pop(); }
         public static void BeginVertical(params GUILayoutOption[] options) { Begin(false); }
-        public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { Begin(false); }
         public static void EndVertical() { End(); }
         public static void BeginHorizontal(params GUILayoutOption[] options) { Begin(true); }
-        public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { Begin(true); }
         public static void EndHorizontal() { End(); }
         public static void FlexibleSpace() { }
         public static void Space(float pixels) { Top.used += pixels; }
         public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Button(Next(options), text); }
-        public static void Label(string text, params GUILayoutOption[] options) { Next(options); }
-        public static GUILayoutOption Width(float width) { return new GUILayoutOption { width = width }; }
-        public static GUILayoutOption Height(float height) { return new GUILayoutOption { height = height }; }
     }
 
     public class GUIElement : Behaviour
     {
         public virtual Rect GetScreenRect(Camera camera = null) { return new Rect(transform.position.x * Screen.width, transform.position.y * Screen.height, 0f, 0f); }
-        public bool HitTest(Vector3 screenPosition, Camera camera = null) { return isActiveAndEnabled && GetScreenRect(camera).Contains(screenPosition); }
     }
 
     // Placed by its transform: position in viewport units, scale as a share of the screen, plus pixelInset.
     public class GUITexture : GUIElement
     {
-        public Texture texture;
-        public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
         public Rect pixelInset;
 
         public override Rect GetScreenRect(Camera camera = null)
@@ -218,11 +179,5 @@ namespace UnityEngine
             float w = Screen.width, h = Screen.height;
             return new Rect(p.x * w - s.x * w * 0.5f + pixelInset.x, p.y * h - s.y * h * 0.5f + pixelInset.y, s.x * w + pixelInset.width, s.y * h + pixelInset.height);
         }
-    }
-
-    public class GUIText : GUIElement
-    {
-        public string text = "";
-        public Color color = Color.white;
     }
 }

@@ -38,12 +38,10 @@ namespace UnityEngine
 
         public static void KeyDown(KeyCode key) { Input.keys.Press(key); }
         public static void KeyUp(KeyCode key) { Input.keys.Release(key); }
+        public static void SetAxis(string axisName, float value) { Input.axes[axisName] = value; }
         // Plugs gamepads in (Unity's joystick 1, 2...: their buttons are KeyCode.JoystickButton0.., axis n of joystick i is
         // "joystick i analog n"); an empty name is an unplugged slot, no names unplug all.
         public static void SetJoysticks(params string[] names) { Input.joysticks = names; }
-        public static void SetAxis(string axisName, float value) { Input.axes[axisName] = value; }
-        public static void SetButton(string buttonName, bool pressed) { if (pressed) Input.buttons.Press(buttonName); else Input.buttons.Release(buttonName); }
-        public static void SetAcceleration(Vector3 acceleration) { Input.acceleration = acceleration; }
         public static void SetScreen(int width, int height, float dpi) { Screen.width = width; Screen.height = height; Screen.dpi = dpi; }
         // Scene data of an animator controller: turning `parameter` to `value` enters `state`.
         public static void AnimatorTransition(Animator animator, string parameter, bool value, string state) { animator.transitions[(Animator.StringToHash(parameter), value)] = state; }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input, Touch and KeyCode: keys, mouse, touches, axes and buttons as the host sets them; Input.EndFrame() advances the edges.
+// Stand-in for Unity's Input, Touch and KeyCode: keys, mouse and touches as the host sets them; Input.EndFrame() advances the edges.
 using System;
 using System.Collections.Generic;
 
@@ -52,33 +52,23 @@ namespace UnityEngine
         internal class Finger { internal Touch touch; internal bool endNext; }
 
         internal static readonly Edges<KeyCode> keys = new Edges<KeyCode>();
-        internal static readonly Edges<string> buttons = new Edges<string>();
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         internal static readonly List<Finger> fingers = new List<Finger>();
         internal static string[] joysticks = new string[0];
         internal static Vector2 mouseDownPosition;
 
         public static Vector3 mousePosition { get; internal set; }
-        public static Vector3 acceleration { get; internal set; }
-        public static bool multiTouchEnabled { get; set; } = true;
 
         public static bool GetKey(KeyCode key) { return keys.held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return keys.down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return keys.up.Contains(key); }
-        public static bool GetKey(string name) { return GetKey(ToKeyCode(name)); }
         public static bool GetKeyDown(string name) { return GetKeyDown(ToKeyCode(name)); }
-        public static bool GetKeyUp(string name) { return GetKeyUp(ToKeyCode(name)); }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-        public static bool GetButton(string buttonName) { return buttons.held.Contains(buttonName); }
-        public static bool GetButtonDown(string buttonName) { return buttons.down.Contains(buttonName); }
-        public static bool GetButtonUp(string buttonName) { return buttons.up.Contains(buttonName); }
         public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
         public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
         public static string[] GetJoystickNames() { return (string[])joysticks.Clone(); }
-        public static bool anyKey { get { return keys.held.Count > 0 || buttons.held.Count > 0; } }
-        public static bool anyKeyDown { get { return keys.down.Count > 0 || buttons.down.Count > 0; } }
 
         public static int touchCount { get { return fingers.Count; } }
         public static Touch GetTouch(int index) { return fingers[index].touch; }
@@ -138,7 +128,6 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             keys.EndFrame();
-            buttons.EndFrame();
             fingers.RemoveAll(f => f.touch.phase == TouchPhase.Ended || f.touch.phase == TouchPhase.Canceled);
             foreach (var f in fingers)
             {
@@ -153,15 +142,12 @@ namespace UnityEngine
         internal static void Reset()
         {
             keys.Clear();
-            buttons.Clear();
             axes.Clear();
             fingers.Clear();
             joysticks = new string[0];
-            mousePosition = acceleration = Vector3.zero;
+            mousePosition = Vector3.zero;
         }
     }
-
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
 
     public sealed class SleepTimeout
     {
@@ -173,10 +159,6 @@ namespace UnityEngine
         public static int width { get; internal set; } = 1280;
         public static int height { get; internal set; } = 720;
         public static float dpi { get; internal set; } = 96f;
-        public static bool fullScreen { get; set; } = true;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-
-        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
     }
 }

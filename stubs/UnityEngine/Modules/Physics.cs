@@ -11,7 +11,6 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-        public Transform transform { get { Rigidbody rb = rigidbody; return rb != null ? rb.transform : collider != null ? collider.transform : null; } }
     }
 
     public struct ContactPoint
@@ -27,19 +26,16 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
         public Vector3 relativeVelocity { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
     }
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 1 << 2, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = -1;
+        public const int IgnoreRaycastLayer = 1 << 2, DefaultRaycastLayers = ~IgnoreRaycastLayer;
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
         const float Skin = 0.001f;
-        static readonly HashSet<long> ignored = new HashSet<long>();
-        static readonly bool[,] ignoredLayers = new bool[32, 32];
         static Dictionary<long, Pair> pairs = new Dictionary<long, Pair>();
 
         class Pair { public Collider a, b; public bool trigger; public Vector3 point, normal; }
@@ -50,19 +46,9 @@ namespace UnityEngine
             return x < y ? ((long)x << 32) | (uint)y : ((long)y << 32) | (uint)x;
         }
 
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-        {
-            if (ignore) ignored.Add(Key(collider1, collider2)); else ignored.Remove(Key(collider1, collider2));
-        }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { ignoredLayers[layer1, layer2] = ignoredLayers[layer2, layer1] = ignore; }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ignoredLayers[layer1, layer2]; }
-
         internal static void Reset()
         {
             pairs.Clear();
-            ignored.Clear();
-            Array.Clear(ignoredLayers, 0, ignoredLayers.Length);
             gravity = new Vector3(0f, -9.81f, 0f);
         }
 
@@ -118,7 +104,6 @@ namespace UnityEngine
                     if (ri == null && rj == null || ri == rj || joined.Contains((ri, rj))) continue;
                     if (ri != null && !ri.detectCollisions || rj != null && !rj.detectCollisions) continue;
                     Collider a = cols[i], b = cols[j];
-                    if (ignoredLayers[a.gameObject.layer, b.gameObject.layer] || ignored.Contains(Key(a, b))) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     bool di = ri != null && ri.IsDynamic, dj = rj != null && rj.IsDynamic;
                     if (!trigger && !di && !dj) continue;
@@ -291,12 +276,6 @@ namespace UnityEngine
             return First(ray, 0f, maxDistance, layerMask, out hitInfo);
         }
 
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit hit;
-            return First(ray, 0f, maxDistance, layerMask, out hit);
-        }
-
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             return First(new Ray(origin, direction), 0f, maxDistance, layerMask, out hitInfo);
@@ -308,43 +287,9 @@ namespace UnityEngine
             return First(new Ray(origin, direction), 0f, maxDistance, layerMask, out hit);
         }
 
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return CastAll(ray, 0f, maxDistance, layerMask).ToArray();
-        }
-
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return RaycastAll(new Ray(origin, direction), maxDistance, layerMask);
-        }
-
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             return First(new Ray(origin, direction), radius, maxDistance, layerMask, out hitInfo);
-        }
-
-        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return First(ray, radius, maxDistance, layerMask, out hitInfo);
-        }
-
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
-        {
-            return First(new Ray(start, end - start), 0f, (end - start).magnitude, layerMask, out hitInfo);
-        }
-
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit hit;
-            return Linecast(start, end, out hit, layerMask);
-        }
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
-        {
-            var list = new List<Collider>();
-            foreach (var c in LiveColliders())
-                if ((layerMask & (1 << c.gameObject.layer)) != 0 && (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius) list.Add(c);
-            return list.ToArray();
         }
     }
 
@@ -360,7 +305,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
 
-        public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] : ""; }
         public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName); }
     }
 }

@@ -55,8 +55,6 @@ namespace UnityEngine
             Debug.Log("Handheld.PlayFullScreenMovie: " + path);
             return true;
         }
-
-        public static void Vibrate() { Debug.Log("Handheld.Vibrate"); }
     }
 
     // There is no network here: every request ends at once with an error.
@@ -66,21 +64,14 @@ namespace UnityEngine
 
         public string url { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get { return true; } }
         public Texture2D texture { get { return null; } }
     }
 }
 
 namespace UnityEngine.Assertions
 {
-    public class AssertionException : Exception
-    {
-        public AssertionException(string message, string userMessage) : base(userMessage == null ? message : message + "\n" + userMessage) { }
-    }
-
+    // Two game files import this namespace; nothing in it is called.
     public static class Assert
     {
-        public static void IsTrue(bool condition, string message = null) { if (!condition) throw new AssertionException("Value was False", message); }
-        public static void IsNotNull(object value, string message = null) { if (value == null) throw new AssertionException("Value was Null", message); }
     }
 }

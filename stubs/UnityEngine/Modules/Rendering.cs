@@ -34,7 +34,6 @@ namespace UnityEngine
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public bool HasProperty(string propertyName) { return m_Props.ContainsKey(propertyName); }
         public void SetColor(string propertyName, Color color) { m_Props[propertyName] = color; }
         public Color GetColor(string propertyName) { return Get<Color>(propertyName); }
         public void SetFloat(string propertyName, float value) { m_Props[propertyName] = value; }
@@ -42,7 +41,6 @@ namespace UnityEngine
         public void SetTexture(string propertyName, Texture texture) { m_Props[propertyName] = texture; }
         public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName); }
         public void SetTextureOffset(string propertyName, Vector2 offset) { m_Props[propertyName + "_Offset"] = offset; }
-        public Vector2 GetTextureOffset(string propertyName) { return Get<Vector2>(propertyName + "_Offset"); }
     }
 
     public class Renderer : Component
@@ -58,8 +56,6 @@ namespace UnityEngine
             get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
             set { m_Materials = new[] { value }; m_InstancedBy = 0; }
         }
-
-        public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = (Material[])value.Clone(); m_InstancedBy = 0; } }
 
         // Like Unity, the first use of material/materials gives this renderer its own copies (a clone of it makes its own).
         public Material[] materials
@@ -77,9 +73,6 @@ namespace UnityEngine
         }
 
         public Material material { get { return materials[0]; } set { m_Materials = new[] { value }; m_InstancedBy = GetInstanceID(); } }
-
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-        public Bounds bounds { get { return Physics.WorldBox(transform, new Bounds(Vector3.zero, Vector3.one)); } }
     }
 
     public class MeshRenderer : Renderer { }
@@ -99,7 +92,7 @@ namespace UnityEngine
 
     public class LightmapData
     {
-        public Texture2D lightmapFar, lightmapNear;
+        public Texture2D lightmapFar;
     }
 
     public class LightProbes : Object
@@ -126,7 +119,6 @@ namespace UnityEngine
         public static float shadowDistance = 150f;
 
         public static int GetQualityLevel() { return level; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { level = index; }
     }
 
     public static class Gizmos

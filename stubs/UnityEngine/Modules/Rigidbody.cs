@@ -38,7 +38,6 @@ namespace UnityEngine
         }
 
         public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.rotation * force, mode); }
 
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
@@ -63,7 +62,6 @@ namespace UnityEngine
         public void MovePosition(Vector3 position) { m_MovePosition = position; }
         public void MoveRotation(Quaternion rot) { m_MoveRotation = rot; }
         public bool IsSleeping() { return m_Sleeping; }
-        public void Sleep() { m_Velocity = m_AngularVelocity = Vector3.zero; m_Sleeping = true; }
         public void WakeUp() { m_Sleeping = false; }
 
         internal bool IsDynamic { get { return !isKinematic; } }

@@ -16,9 +16,6 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public static RenderTexture active;
-        public int depth;
-
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
     }
 
     public class Texture2D : Texture
@@ -37,10 +34,7 @@ namespace UnityEngine
             m_Pixels = new Color[width * height];
         }
 
-        public Color GetPixel(int x, int y) { return m_Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = color; }
-        public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
-        public void SetPixels(Color[] colors) { Array.Copy(colors, m_Pixels, m_Pixels.Length); }
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
 
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
