@@ -10,12 +10,7 @@ public class SellerioKilledEvent : BaseEvent
 
 public class ExitEnteredEvent : BaseEvent
 {
-    public ExitEnteredEvent(object sender, Sellerio sellerio) : base(sender)
-    {
-        Sellerio = sellerio;
-    }
-
-    public Sellerio Sellerio { get; private set; }
+    public ExitEnteredEvent(object sender, Sellerio sellerio) : base(sender) { }
 }
 
 public class CollectibleCollectedEvent : BaseEvent

@@ -13,11 +13,6 @@ public static class ComponentExtensions
         return wrapper != null ? wrapper.Interface : null;
     }
 
-    public static T GetInterfaceComponent<T>(this Component component) where T : class
-    {
-        return component.gameObject.GetInterfaceComponent<T>();
-    }
-
     /// <summary> Components of type T in the transform and all its children, inactive ones included. </summary>
     public static T[] GetAllComponentsInChildren<T>(this Transform transform) where T : Component
     {

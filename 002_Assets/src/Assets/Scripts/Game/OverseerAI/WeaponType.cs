@@ -1,8 +1,5 @@
 /// <summary> The Overseer's weapon in its chase animation (OverseerAI.AnimChaseSellerioType, LaserParticles). </summary>
 public enum WeaponType
 {
-    None,
-    Tazer,
-    LeftTentacle,
-    RightTentacle
+    None
 }

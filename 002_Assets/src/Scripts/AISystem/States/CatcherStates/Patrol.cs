@@ -21,9 +21,6 @@ namespace AISystem.States.CatcherStates
         //- Public Properties -----------------------------------------------------------------------------------------
 
         [DoNotSerialize]
-        public PatrolState State { get { return state; } }
-
-        [DoNotSerialize]
         public bool Finished { get { return finished; } }
 
         //- State Variables -------------------------------------------------------------------------------------------
