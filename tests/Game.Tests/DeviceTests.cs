@@ -387,17 +387,7 @@ namespace Game.Tests
             Host.SetLayer(8, "GUI3");
             Host.RegisterScene(2, "Ep1-Lvl01", () =>
             {
-                var managers = new GameObject("Managers");
-                managers.AddComponent<GameManager>();
-                Set(managers.AddComponent<MusicManager>(), ("playlists", new List<MusicPlaylist>()));
-                managers.AddComponent<LevelPackEpisode1>().Thumbnails = new Material[8];
-                managers.AddComponent<Gestures>();
-                managers.AddComponent<GameConfig>();
-                managers.AddComponent<CurrentLevelState>();
-                managers.AddComponent<NewPathFinder>();
-                camera = Thing<Camera>("Main Camera", new Vector3(0f, 2f, -10f));
-                camera.tag = "MainCamera";
-                camera.gameObject.AddComponent<SpringCamera>();
+                camera = LevelManagers();
                 Thing<BoxCollider>("Floor", new Vector3(8f, -0.5f, 0f)).size = new Vector3(24f, 1f, 8f);
                 sellerio = Thing<Sellerio>("Sellerio", Vector3.zero);
                 sellerio.gameObject.AddComponent<CharacterRotation>();

@@ -254,18 +254,7 @@ namespace Game.Tests
         {
             Host.RegisterScene(2, "Ep1-Lvl01", () =>
             {
-                var managers = new GameObject("Managers");
-                managers.AddComponent<GameManager>();
-                Set(managers.AddComponent<MusicManager>(), "playlists", new List<MusicPlaylist>());
-                managers.AddComponent<LevelPackEpisode1>().Thumbnails = new Material[8];
-                managers.AddComponent<Gestures>();
-                managers.AddComponent<GameConfig>();
-                managers.AddComponent<CurrentLevelState>();
-                managers.AddComponent<NewPathFinder>();
-                var cam = new GameObject("Main Camera") { tag = "MainCamera" };
-                cam.transform.position = new Vector3(0, 2, -10);
-                cam.AddComponent<Camera>();
-                cam.AddComponent<SpringCamera>();
+                LevelManagers();
                 Box(new GameObject("Floor"), new Vector3(0, -0.5f, 0), new Vector3(40, 1, 8), false);
                 build();
             });

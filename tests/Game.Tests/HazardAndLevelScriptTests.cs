@@ -30,7 +30,7 @@ namespace Game.Tests
             {
                 var managers = new GameObject("Managers");
                 Add<GameManager>(managers, "GameManager");
-                Set(Add<MusicManager>(managers, "MusicManager"), "playlists", new List<MusicPlaylist>());
+                Add<MusicManager>(managers, "MusicManager");
                 Add<LevelPackEpisode1>(managers, "LevelPack").Thumbnails = new Material[8];
                 Add<Gestures>(managers, "Gestures");
                 new GameObject("GameConfig").AddComponent<GameConfig>();

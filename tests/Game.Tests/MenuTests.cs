@@ -361,7 +361,7 @@ namespace Game.Tests
         {
             var managers = new GameObject("Managers").AddComponent<PersistentObject>();
             Child<GameManager>(managers, "GameManager");
-            typeof(MusicManager).GetField("playlists", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Child<MusicManager>(managers, "MusicManager"), new List<MusicPlaylist>());
+            Child<MusicManager>(managers, "MusicManager");
             Child<LevelPackEpisode1>(managers, "LevelPack").Thumbnails = new Material[8];
             Child<Gestures>(managers, "Gestures");
             new GameObject("GameConfig").AddComponent<GameConfig>();

@@ -25,6 +25,24 @@ namespace Game.Tests
             Host.SetScreen(800, 480, 160);
         }
 
+        // A level's managers and its main camera with the SpringCamera, as the example's levels have them.
+        internal static Camera LevelManagers()
+        {
+            var managers = new GameObject("Managers");
+            managers.AddComponent<GameManager>();
+            managers.AddComponent<MusicManager>();
+            managers.AddComponent<LevelPackEpisode1>().Thumbnails = new Material[8];
+            managers.AddComponent<Gestures>();
+            managers.AddComponent<GameConfig>();
+            managers.AddComponent<CurrentLevelState>();
+            managers.AddComponent<NewPathFinder>();
+            var view = new GameObject("Main Camera") { tag = "MainCamera" };
+            view.transform.position = new Vector3(0f, 2f, -10f);
+            var camera = view.AddComponent<Camera>();
+            view.AddComponent<SpringCamera>();
+            return camera;
+        }
+
         // A value the scene gives a script's private [SerializeField] field.
         internal static void Set(object script, string field, object value)
         {

@@ -257,18 +257,7 @@ namespace Game.Tests
             Host.SetLayer(8, "GUI3");
             Host.RegisterScene(2, "Ep1-Lvl01", () =>
             {
-                var managers = new GameObject("Managers");
-                managers.AddComponent<GameManager>();
-                Set(managers.AddComponent<MusicManager>(), "playlists", new List<MusicPlaylist>());
-                managers.AddComponent<LevelPackEpisode1>().Thumbnails = new Material[8];
-                managers.AddComponent<Gestures>();
-                managers.AddComponent<GameConfig>();
-                managers.AddComponent<CurrentLevelState>();
-                managers.AddComponent<NewPathFinder>();
-                var view = new GameObject("Main Camera") { tag = "MainCamera" };
-                view.transform.position = new Vector3(0f, 2f, -10f);
-                camera = view.AddComponent<Camera>();
-                view.AddComponent<SpringCamera>();
+                camera = LevelManagers();
                 Box(null, new Vector3(8f, -0.5f, 0f), new Vector3(24f, 1f, 8f), false);
 
                 var s = new GameObject("Sellerio");
