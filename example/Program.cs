@@ -3,6 +3,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using Assets.Scripts.GUI;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -49,7 +50,7 @@ static class Program
                 Application.Quit();
             else
                 Console.WriteLine(Usage);
-            Host.Run(0.2f);
+            Host.Run(0.5f);
         }
         Application.Quit();
     }
@@ -66,13 +67,23 @@ static class Program
         foreach (var b in Buttons())
             Console.WriteLine("  button \"" + Label(b) + "\"");
         foreach (var name in Scenes.Things)
+            if (GameObject.Find(name) is GameObject g && g.GetComponent<Renderer>()?.enabled != false)
+                Where(name, g.transform);
+        var menu = Object.FindObjectOfType<MenuInGame>();
+        if (menu != null && GameManager.Instance.MenuDisplayed)
         {
-            var g = GameObject.Find(name);
-            if (g != null && Camera.main != null)
-            {
-                Vector3 p = Camera.main.WorldToScreenPoint(g.transform.position);
-                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0} at screen ({1:0}, {2:0})", name, p.x, p.y));
-            }
+            foreach (var text in menu.GetComponentsInChildren<TextMesh>())
+                Console.WriteLine("  " + text.name + " \"" + text.text + "\"");
+            foreach (var item in menu.GetComponentsInChildren<Gui3Object>())
+                Where(item.name + (item is GUIButtonMenuItem b && !b.IsEnabled ? " (disabled)" : ""), item.transform);
         }
+    }
+
+    static void Where(string name, Transform t)
+    {
+        if (Camera.main == null)
+            return;
+        Vector3 p = Camera.main.WorldToScreenPoint(t.position);
+        Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0} at screen ({1:0}, {2:0})", name, p.x, p.y));
     }
 }

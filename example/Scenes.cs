@@ -12,7 +12,7 @@ using UnityEngine.UI;
 static class Scenes
 {
     // The level's things that `look` shows on the screen.
-    public static readonly string[] Things = { "Sellerio", "Lever", "Wobling", "BlastDoor", "Exit" };
+    public static readonly string[] Things = { "Sellerio", "Lever", "Wobling", "BlastDoor", "Exit", "MenuButton" };
 
     public static void Register()
     {
@@ -84,6 +84,13 @@ static class Scenes
             levels.LevelButtons[i] = Child<Image>(levels, "Level" + (i + 1)).gameObject.AddComponent<Button>();
             levels.LevelButtons[i].onClick.AddListener(() => levels.SetLevelDetails(level));
         }
+        // The level's details sit in RegularContent; a locked level shows the buy dialog with its unlock button instead.
+        foreach (Component widget in new Component[] { levels.ParTime, levels.ParTimeValue, levels.BestTime, levels.BestTimeValue, levels.Bonuses, levels.BonusesValue, levels.BestScore, levels.BestScoreValue, levels.Description, levels.ReplayButton, levels.ReplayButtonText })
+            widget.transform.SetParent(levels.RegularContent.transform);
+        levels.UnlockDesc.transform.SetParent(levels.BuyContentDialog.transform);
+        var unlock = Child<Button>(levels.BuyContentDialog.transform, "UnlockButton");
+        levels.UnlockBtn.transform.SetParent(unlock.transform);
+        unlock.onClick.AddListener(levels.PurchaseContent);
         levels.ReplayButton.onClick.AddListener(levels.SelectMode);
         levels.BackButton.onClick.AddListener(menu.SwitchCameraToMainSelection);
         menu.OptionsScreen.SoundSlider.maxValue = menu.OptionsScreen.MusicSlider.maxValue = 100f;
@@ -97,7 +104,7 @@ static class Scenes
         new GameObject("CurrentLevelState").AddComponent<CurrentLevelState>();
         new GameObject("PathFinder").AddComponent<NewPathFinder>();
         Music("LevelTheme", "Alarm");
-        MainCamera(new Vector3(0f, 2f, -10f));
+        InGameMenu(MainCamera(new Vector3(0f, 2f, -10f)).transform);
         Box(null, "Floor", new Vector3(8f, -0.5f, 0f), new Vector3(24f, 1f, 8f), false);
 
         var sellerio = Thing<Sellerio>("Sellerio", new Vector3(0f, 0f, 0f));
@@ -124,7 +131,7 @@ static class Scenes
         lever.LeverAudio = lever.gameObject.AddComponent<AudioSource>();
         Child<Transform>(lever, "Lever_0", new Vector3(0f, 0.3f, 0f));
         Child<ActiveObject>(lever, "Light");
-        GuiButton(lever);
+        Gui3<GUIButtonObject>(lever, "Button", new Vector3(0f, 0.5f, -0.5f), Vector3.one);
 
         var wobling = Thing<WoblingBonus>("Wobling", new Vector3(2f, 0f, 2.2f));
         wobling.gameObject.AddComponent<CharacterMovement>();
@@ -135,11 +142,61 @@ static class Scenes
         Set(wobling.gameObject.AddComponent<ScriptedMovement>(), "Waypoints", new[] { new Vector3(2f, 0f, 3.5f) });
         Set(wobling.gameObject.AddComponent<Collectible>(), "collectibleId", "Wobling");
         Child<ActiveObject>(wobling, "Light");
-        GuiButton(wobling);
+        Gui3<GUIButtonObject>(wobling, "Button", new Vector3(0f, 0.5f, -0.5f), Vector3.one);
 
         var exit = Thing<SellerioExit>("Exit", new Vector3(12f, 0f, 0f));
         exit.TriggerCollider = Child<TriggerHelper>(exit, "Trigger", new Vector3(0f, 1f, 0f));
         Box(exit.TriggerCollider, null, Vector3.zero, new Vector3(1f, 2f, 2f), true);
+    }
+
+    // The tap box of a menu's 3D text.
+    static readonly Vector3 MenuItem = new Vector3(1.8f, 0.6f, 0.2f);
+
+    // The menu button and the in-game menu: 3D texts on the GUI3 layer, held by the camera 5 m in front of it, one
+    // column of items per group (the menu shows one group at a time), the volume buttons beside the options' labels.
+    static void InGameMenu(Transform camera)
+    {
+        var invoke = Gui3<GUIButtonInvokeMenu>(camera, "MenuButton", new Vector3(-4.2f, 2.5f, 5f), MenuItem);
+        invoke.AudioClick = invoke.gameObject.AddComponent<AudioSource>();
+        invoke.VisibleParts = new[] { invoke.GetComponent<MeshRenderer>() };
+
+        var menu = Child<MenuInGame>(camera, "MenuInGame", new Vector3(0f, 0f, 5f));
+        menu.Glow = menu.gameObject.AddComponent<GlowEffect>();
+        menu.SelectionMark = Child<Transform>(menu, "SelectionMark").gameObject;
+        string[][] groups =
+        {
+            new[] { "TextsGameOver", "ResumeGame", "ReloadLastSavepoint", "RestartLevel", "ShowLeaderboards", "Options", "ExitToMenu" },
+            new[] { "TextsDemoOver", "PurchaseButton", "ExitToMenu" },
+            new[] { "TextsAds", "WatchAd", "RemoveAds", "UnlockAndRemove", "ExitToMenu" },
+            new[] { "TextsOptions", "SfxLevel", "MusicLevel", "Back" },
+        };
+        foreach (var group in groups)
+        {
+            var texts = Child<Transform>(menu, group[0]);
+            for (int i = 1; i < group.Length; i++)
+                Gui3<GUIButtonMenuItem>(texts, group[i], new Vector3(0f, 2.2f - 0.7f * i, 0f), MenuItem);
+        }
+        Child<TextMesh>(Child<Transform>(menu, "TextsHeaderFooter"), "HeaderLevelName", new Vector3(0f, 2.4f, 0f));
+        Child<TextMesh>(menu.transform.Find("TextsAds"), "WatchAdCountdown", new Vector3(2.4f, 1.5f, 0f));
+        var sound = menu.transform.Find("TextsOptions").gameObject.AddComponent<MainMenuSoundSettings>();
+        sound.SoundsDown = Gui3<GUIButtonLongPress>(sound, "SfxDown", new Vector3(-2.4f, 1.5f, 0f), MenuItem);
+        sound.SoundsUp = Gui3<GUIButtonLongPress>(sound, "SfxUp", new Vector3(2.4f, 1.5f, 0f), MenuItem);
+        sound.MusicDown = Gui3<GUIButtonLongPress>(sound, "MusicDown", new Vector3(-2.4f, 0.8f, 0f), MenuItem);
+        sound.MusicUp = Gui3<GUIButtonLongPress>(sound, "MusicUp", new Vector3(2.4f, 0.8f, 0f), MenuItem);
+        Child<TextMesh>(sound, "SfxValue", new Vector3(3.8f, 1.5f, 0f));
+        Child<TextMesh>(sound, "MusicValue", new Vector3(3.8f, 0.8f, 0f));
+    }
+
+    // A tap target (of a lever, a wobling, a menu's 3D text): a GUI3 script on a kinematic body with a trigger box on the
+    // GUI3 layer.
+    static T Gui3<T>(Component parent, string name, Vector3 localPosition, Vector3 size) where T : Gui3Object
+    {
+        var item = Child<T>(parent, name, localPosition);
+        item.gameObject.layer = 8;
+        item.gameObject.AddComponent<MeshRenderer>();
+        item.GetComponent<Rigidbody>().isKinematic = true;
+        Box(item, null, Vector3.zero, size, true);
+        return item;
     }
 
     // The scene's own music (it stays with the scene): one playlist per name (0 plays at the start, 1 on an alarm),
@@ -159,15 +216,6 @@ static class Scenes
             list.Add(playlist);
         }
         Set(music, "playlists", list);
-    }
-
-    // The tap target of a lever or wobling: a GUI3-layer trigger box on a kinematic body.
-    static void GuiButton(Component owner)
-    {
-        var button = Child<GUIButtonObject>(owner, "Button", new Vector3(0f, 0.5f, -0.5f));
-        button.gameObject.layer = 8;
-        button.GetComponent<Rigidbody>().isKinematic = true;
-        Box(button, null, Vector3.zero, Vector3.one, true);
     }
 
     static SpringCamera MainCamera(Vector3 position)

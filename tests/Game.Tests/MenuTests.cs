@@ -69,6 +69,10 @@ namespace Game.Tests
             Host.Run(0.2f);
             Host.Click(levels.LevelButtons[4]);
             Assert.True(levels.BuyContentDialog.activeSelf);
+            Host.Click(levels.ReplayButton);
+            Host.Click(menu.ModeSelectionScreen.NormalModeParent.GetComponent<Button>());
+            Host.Run(1f);
+            Assert.Equal(1, Application.loadedLevel);
 
             Host.Click(levels.LevelButtons[1]);
             Assert.Equal("02:05.43", levels.BestTimeValue.text);
@@ -327,6 +331,7 @@ namespace Game.Tests
                 levels.LevelButtons[i] = Child<Image>(levels, "Level" + (i + 1)).gameObject.AddComponent<Button>();
                 levels.LevelButtons[i].onClick.AddListener(() => levels.SetLevelDetails(level));
             }
+            levels.ReplayButton.transform.SetParent(levels.RegularContent.transform);
             levels.ReplayButton.onClick.AddListener(levels.SelectMode);
             Child<Button>(levels.BuyContentDialog, "Buy").onClick.AddListener(levels.PurchaseContent);
 
