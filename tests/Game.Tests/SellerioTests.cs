@@ -43,7 +43,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PinchZoomsTheCamera()
+        public void PinchOnlyZoomsTheCamera()
         {
             Level(null);
             Host.TouchDown(0, 300, 240);
@@ -53,6 +53,11 @@ namespace Game.Tests
             Host.TouchMove(1, 550, 240);
             Host.Run(0.1f);
             Assert.Equal(1.5f, camera.GetComponent<SpringCamera>().Zoom, 2);
+            Host.TouchUp(0, 250, 240);
+            Host.TouchUp(1, 550, 240);
+            Host.Run(1f);
+            Assert.IsType<SellerioIdle>(sellerio.CurrentState);
+            Assert.Equal(0f, sellerio.transform.position.x, 1);
         }
 
         [Fact]
@@ -66,7 +71,9 @@ namespace Game.Tests
                 Box(zone.gameObject, Vector3.zero, new Vector3(1f, 1f, 1f), true);
                 Set(pipe.AddComponent<JumpObstacle>(), "triggerHelper", zone);
             });
-            Swipe(new Vector3(4f, 0f, 0f), new Vector2(0f, 100f));
+            TapAt(new Vector3(4f, 0f, 0f));
+            Host.Run(0.2f);
+            Swipe(new Vector3(6f, 0f, 0f), new Vector2(0f, 100f));
             Host.Run(3f);
             Assert.Equal(4f, sellerio.transform.position.x, 1);
             Assert.Equal(0f, sellerio.transform.position.y, 1);

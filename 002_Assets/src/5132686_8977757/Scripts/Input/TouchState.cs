@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Turns one finger's touches into gestures. On touch down: TouchBegin and Tap, or DoubleTap when it comes
-/// within Gestures.DoubleTapTime and DoubleTapTolerancePx of the last tap. Moving past MinDragMovementPx
+/// Turns one finger's touches into gestures. On touch down: TouchBegin. Moving past MinDragMovementPx
 /// starts a pre-drag (PreDragStart, PreDrag), past DoubleTapTolerancePx a drag (Drag); on release
-/// PreDragEnd or DragEnd, then TouchEnd.
+/// PreDragEnd or DragEnd, or, when it never moved past MinDragMovementPx, Tap (DoubleTap when it comes
+/// within Gestures.DoubleTapTime and DoubleTapTolerancePx of the last tap); then TouchEnd.
 /// </summary>
 public class TouchState
 {
@@ -32,13 +32,6 @@ public class TouchState
 		{
 			startPosition = lastPosition = touch.position;
 			Add(GestureType.TouchBegin, touch);
-
-			float now = Time.realtimeSinceStartup;
-			bool doubleTap = now - lastTapTime <= Gestures.DoubleTapTime &&
-				Vector2.Distance(touch.position, lastTapPosition) <= Gestures.DoubleTapTolerancePx;
-			Add(doubleTap ? GestureType.DoubleTap : GestureType.Tap, touch);
-			lastTapTime = doubleTap ? float.NegativeInfinity : now;
-			lastTapPosition = touch.position;
 			return gestures;
 		}
 
@@ -47,6 +40,15 @@ public class TouchState
 		{
 			if (preDragging || dragging)
 				Add(dragging ? GestureType.DragEnd : GestureType.PreDragEnd, touch);
+			else if (touch.phase == TouchPhase.Ended && moved < Gestures.MinDragMovementPx)
+			{
+				float now = Time.realtimeSinceStartup;
+				bool doubleTap = now - lastTapTime <= Gestures.DoubleTapTime &&
+					Vector2.Distance(touch.position, lastTapPosition) <= Gestures.DoubleTapTolerancePx;
+				Add(doubleTap ? GestureType.DoubleTap : GestureType.Tap, touch);
+				lastTapTime = doubleTap ? float.NegativeInfinity : now;
+				lastTapPosition = touch.position;
+			}
 			Add(GestureType.TouchEnd, touch);
 		}
 		else if (dragging || preDragging && moved >= Gestures.DoubleTapTolerancePx)

@@ -17,7 +17,7 @@ public class GUIButtonLongPress : Gui3Object
 	
 	public override void HandleInput(Gesture gesture)
 	{
-		if (gesture.Type == GestureType.Tap)
+		if (gesture.Type == GestureType.TouchBegin)
 		{
 			renderer.material.SetColor("_Color", Color.gray);
 			_pressed = true;
