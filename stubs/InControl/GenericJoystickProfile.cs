@@ -29,7 +29,7 @@ namespace InControl
             };
         }
 
-        static InputControlMapping Map(InputControlType target, InputControlSource source)
+        internal static InputControlMapping Map(InputControlType target, InputControlSource source)
         {
             return new InputControlMapping { Target = target, Source = source };
         }

@@ -1,7 +1,8 @@
 // Stand-in for InControl's InputManager (the InControl plug-in is not available): on first use it attaches a
 // UnityInputDevice for each non-joystick profile class in the game that suits this platform, and once per frame, when
-// the game first asks, a generic gamepad device for each joystick the engine reports plugged in (detached when it
-// goes); the devices are read then, and the device whose input changed last is the active one.
+// the game first asks, a device for each joystick the engine reports plugged in (detached when it goes), with the
+// remote's profile when the joystick bears its name, else the generic gamepad's; the devices are read then, and the
+// device whose input changed last is the active one.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -63,8 +64,9 @@ namespace InControl
                     if (OnDeviceDetached != null)
                         OnDeviceDetached(old);
                 }
+                var remote = new AmazonFireTVRemoteProfile();
                 if (now != "")
-                    AttachDevice(new UnityInputDevice(new GenericJoystickProfile(), i + 1));
+                    AttachDevice(new UnityInputDevice(Array.IndexOf(remote.JoystickNames, now) >= 0 ? remote : (UnityInputDeviceProfile)new GenericJoystickProfile(), i + 1));
             }
             joysticks = names;
 

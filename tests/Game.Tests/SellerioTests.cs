@@ -30,7 +30,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GamepadRightWalksSellerioRightUntilReleased()
+        public void GamepadOrRemoteRightWalksSellerioRightUntilReleased()
         {
             Level(null);
             Host.KeyDown(KeyCode.D);
@@ -40,6 +40,16 @@ namespace Game.Tests
             Host.Run(1f);
             Assert.IsType<SellerioIdle>(sellerio.CurrentState);
             Assert.InRange(sellerio.transform.position.x, 1.5f, 2.5f);
+
+            Host.SetJoysticks("Amazon Fire TV Remote");
+            Host.SetAxis("joystick 1 analog 4", 1f);
+            Host.Run(1f);
+            Assert.IsType<RemoteProfile>(GameManager.Instance.Controls);
+            Assert.IsType<SellerioMove>(sellerio.CurrentState);
+            Host.SetAxis("joystick 1 analog 4", 0f);
+            Host.Run(1f);
+            Assert.IsType<SellerioIdle>(sellerio.CurrentState);
+            Assert.InRange(sellerio.transform.position.x, 3.5f, 4.5f);
         }
 
         [Fact]
