@@ -330,6 +330,43 @@ namespace Game.Tests
             director.Scripts = new[] { script };
         });
 
+        // J34: level 2's hiding tutorial focuses the camera on its info board, which then shows its text and takes the
+        // input; its OK (Action) opens what it guards.
+        [Fact]
+        public void FocusedInfoBoardShowsItsTextAndItsOkOpensWhatItGuards()
+        {
+            HoverBoard board = null;
+            HidingTutorial tutorial = null;
+            GameObject lamp = null;
+            Level(Vector3.zero, () =>
+            {
+                board = Thing<HoverBoard>("Board", new Vector3(2f, 1f, 0f));
+                Add<MeshRenderer>(board, "Text").gameObject.AddComponent<LocalizedTextMeshGamepad>().Key = "MAINMENU_TUTORIAL";
+                Add<GUIButtonObject>(board, "RailRight").gameObject.AddComponent<ActiveObject>();
+                Add<TextMesh>(board, "TextOK");
+                board.RevealTextAfterFocus = true;
+                var enabler = Thing<ObjectsEnabler>("Enabler", Vector3.zero);
+                enabler.Objects = new[] { lamp = new GameObject("Lamp") };
+                lamp.SetActive(false);
+                board.Targets = new Triggerable[] { enabler };
+                tutorial = Thing<HidingTutorial>("Tutorial", Vector3.zero);
+                Set(tutorial, "tutorialBoard", board);
+                Set(tutorial, "hidingSpotButton", Add<GUIButtonObject>(tutorial, "Spot"));
+            });
+            var text = board.transform.Find("Text");
+            Assert.False(text.GetComponent<MeshRenderer>().enabled);
+            tutorial.Trigger(0);
+            Host.Step();
+            Assert.True(text.GetComponent<MeshRenderer>().enabled);
+            Assert.Equal("OK", board.transform.Find("TextOK").GetComponent<TextMesh>().text);
+            Host.KeyDown(KeyCode.E);
+            Host.Step();
+            Host.KeyUp(KeyCode.E);
+            Host.Step();
+            Assert.True(lamp.activeSelf);
+            Assert.Null(GameManager.Instance.GetCapturedInput(true));
+        }
+
         // J36: a tap on a wobling sends Sellerio to free it; it counts in the level state and the score.
         [Fact]
         public void TappedWoblingCountsInTheLevelStateAndScore()

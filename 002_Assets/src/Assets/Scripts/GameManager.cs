@@ -957,6 +957,10 @@ public class GameManager : Singleton<GameManager>
 
             ActiveCamera.SetTempDistance(distance);
             ActiveCamera.SetTempRotation(0, 0);
+
+            IFocusable ifocus = obj.GetInterfaceComponent<IFocusable>();
+            if (ifocus != null)
+                ifocus.FocusBegins();
         }
     }
 

@@ -63,6 +63,10 @@ public class LevelStartHoverBoard : Singleton<LevelStartHoverBoard>, IFocusable
         ShowButton(true);
     }
 
+    public void FocusBegins()
+    {
+    }
+
     public void FocusEnds()
     {
         ShowButton(false);
