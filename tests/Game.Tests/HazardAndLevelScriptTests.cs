@@ -330,8 +330,8 @@ namespace Game.Tests
             director.Scripts = new[] { script };
         });
 
-        // J34: level 2's hiding tutorial focuses the camera on its info board, which then shows its text and takes the
-        // input; its OK (Action) opens what it guards.
+        // J34, J13: level 2's hiding tutorial focuses the camera on its info board, which then shows its text and takes
+        // the input; its OK (Action) opens what it guards; the tutorial's next step puts the shipped string on it.
         [Fact]
         public void FocusedInfoBoardShowsItsTextAndItsOkOpensWhatItGuards()
         {
@@ -365,6 +365,8 @@ namespace Game.Tests
             Host.Step();
             Assert.True(lamp.activeSelf);
             Assert.Null(GameManager.Instance.GetCapturedInput(true));
+            tutorial.Trigger(1);
+            Assert.Equal("Tap outside the cover to step out of it.", text.GetComponent<TextMesh>().text);
         }
 
         // J36: a tap on a wobling sends Sellerio to free it; it counts in the level state and the score.
