@@ -161,7 +161,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SmallSellerioFollowsSellerioWhenAskedAndLeavesThroughAnExitItSees()
+        public void SmallSellerioFollowsSellerioWhenAskedAgainAndLeavesThroughAnExitItSees()
         {
             Sellerio sellerio = null; SmallSellerio bot = null; Exit exit = null;
             Level(() =>
@@ -183,6 +183,9 @@ namespace Game.Tests
                 Box(exit.ExitTrigger, new Vector3(0, 0.5f, 0), new Vector3(0.5f, 1, 0.5f), true);
             });
             Host.Step();
+            bot.Follow(sellerio);
+            bot.StopFollow();
+            Assert.False(sellerio.HasFollower);
             bot.Follow(sellerio);
 
             Assert.True(sellerio.HasFollower);

@@ -34,6 +34,7 @@ public class SmallSellerioFollowing : SmallSellerioState
     public override void CancelFollow()
     {
         followSellerio.Stop();
+        target = null;
     }
 
     public override void ObjectDetected(Sensor sensor, GameObject other)
