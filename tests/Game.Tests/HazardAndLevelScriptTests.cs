@@ -439,6 +439,49 @@ namespace Game.Tests
             Assert.EndsWith("</body></html>" + Environment.NewLine, html);
         }
 
+        // J39: two taps on the mute button recorded, saved by Xml_Manager as the level goes, replay in its next run: the
+        // game reads each recorded touch once, in order; the first tap mutes, the second unmutes.
+        [Fact]
+        public void RecordedTapsOnTheMuteButtonReplayInTheLevelsNextRun()
+        {
+            Host.SetLayer(8, "GUI3");
+            string saved = Path.Combine("Assets", "Resources", "SavedGameplay");
+            bool replay = false;
+            Action build = () =>
+            {
+                var mute = Thing<GUIButtonUnMute>("Mute", new Vector3(2f, 1f, 0f));
+                mute.gameObject.layer = 8;
+                mute.GetComponent<Rigidbody>().isKinematic = true;
+                Box(mute.gameObject, Vector3.zero, Vector3.one, true);
+                Add<MeshRenderer>(mute, "Icon");
+                mute.AudioClick = mute.gameObject.AddComponent<AudioSource>();
+                var recorder = Thing<InputRecorder>("Recorder", Vector3.zero);
+                recorder.Record = !replay;
+                recorder.ReplayFile = replay ? Directory.GetFiles(saved, "Actions_*.xml")[0] : null;
+            };
+            Level(Vector3.zero, build);
+            Vector3 at = Camera.main.WorldToScreenPoint(new Vector3(2f, 1f, 0f));
+            for (int i = 0; i < 2; i++)
+            {
+                Host.Tap(at.x, at.y);
+                Host.Run(0.5f);
+            }
+            replay = true;
+            Level(Vector3.zero, build);
+            Directory.Delete(saved, true);
+            var phases = new List<TouchPhase>();
+            for (int frame = 0; frame < 48; frame++)
+            {
+                Host.Step();
+                if (InputBroker.touchCount > 0)
+                    phases.Add(InputBroker.GetTouch(0).phase);
+                if (frame == 18)
+                    Assert.True(MusicManager.Instance.IsMuted);
+            }
+            Assert.Equal(new[] { TouchPhase.Began, TouchPhase.Ended, TouchPhase.Began, TouchPhase.Ended }, phases);
+            Assert.False(MusicManager.Instance.IsMuted);
+        }
+
         static LevelManager Room(string logFile)
         {
             var logger = new GameObject("Logger").AddComponent<Logger>();

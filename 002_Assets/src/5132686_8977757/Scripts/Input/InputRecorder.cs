@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Records the player's input (a UserAction for each frame in which it changes) and saves it through Xml_Manager
-/// when destroyed, or replays a saved file (ReplayFile) through InputBroker, scaled to this screen.
+/// when destroyed, or replays a saved file (ReplayFile) through InputBroker, scaled to this screen: one action a
+/// frame, in order; a frame with none due keeps the last one's mouse but not its touches.
 /// fixed_update moves the game's input handling (Gestures, GameManager, the machines) to FixedUpdate, for replays
 /// that don't depend on the frame rate.
 /// </summary>
@@ -73,14 +74,15 @@ public class InputRecorder : MonoBehaviour
 			return;
 		}
 
-		bool replayed = false;
-		for (; next < actions.Count && actions[next].time <= time; replayed = true)
+		if (next < actions.Count && actions[next].time <= time)
 			InputBroker.Replayed = actions[next++];
-		if (!replayed && next >= actions.Count)
+		else if (next >= actions.Count)
 		{
 			InputBroker.Replayed = null;
 			actions = null;
 		}
+		else if (InputBroker.Replayed != null)
+			InputBroker.Replayed.touches.Clear();
 	}
 
 	private void RecordFrame(double time)
@@ -110,5 +112,6 @@ public class InputRecorder : MonoBehaviour
 			Xml_Manager.save_XML(actions);
 			actions = null;
 		}
+		Recording = false;
 	}
 }
