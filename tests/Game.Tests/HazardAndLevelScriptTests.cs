@@ -330,6 +330,45 @@ namespace Game.Tests
             director.Scripts = new[] { script };
         });
 
+        // J34, J13: level 2's hiding tutorial focuses the camera on its info board, which then shows its text and takes
+        // the input; its OK (Action) opens what it guards; the tutorial's next step puts the shipped string on it.
+        [Fact]
+        public void FocusedInfoBoardShowsItsTextAndItsOkOpensWhatItGuards()
+        {
+            HoverBoard board = null;
+            HidingTutorial tutorial = null;
+            GameObject lamp = null;
+            Level(Vector3.zero, () =>
+            {
+                board = Thing<HoverBoard>("Board", new Vector3(2f, 1f, 0f));
+                Add<MeshRenderer>(board, "Text").gameObject.AddComponent<LocalizedTextMeshGamepad>().Key = "MAINMENU_TUTORIAL";
+                Add<GUIButtonObject>(board, "RailRight").gameObject.AddComponent<ActiveObject>();
+                Add<TextMesh>(board, "TextOK");
+                board.RevealTextAfterFocus = true;
+                var enabler = Thing<ObjectsEnabler>("Enabler", Vector3.zero);
+                enabler.Objects = new[] { lamp = new GameObject("Lamp") };
+                lamp.SetActive(false);
+                board.Targets = new Triggerable[] { enabler };
+                tutorial = Thing<HidingTutorial>("Tutorial", Vector3.zero);
+                Set(tutorial, "tutorialBoard", board);
+                Set(tutorial, "hidingSpotButton", Add<GUIButtonObject>(tutorial, "Spot"));
+            });
+            var text = board.transform.Find("Text");
+            Assert.False(text.GetComponent<MeshRenderer>().enabled);
+            tutorial.Trigger(0);
+            Host.Step();
+            Assert.True(text.GetComponent<MeshRenderer>().enabled);
+            Assert.Equal("OK", board.transform.Find("TextOK").GetComponent<TextMesh>().text);
+            Host.KeyDown(KeyCode.E);
+            Host.Step();
+            Host.KeyUp(KeyCode.E);
+            Host.Step();
+            Assert.True(lamp.activeSelf);
+            Assert.Null(GameManager.Instance.GetCapturedInput(true));
+            tutorial.Trigger(1);
+            Assert.Equal("Tap outside the cover to step out of it.", text.GetComponent<TextMesh>().text);
+        }
+
         // J36: a tap on a wobling sends Sellerio to free it; it counts in the level state and the score.
         [Fact]
         public void TappedWoblingCountsInTheLevelStateAndScore()
@@ -398,6 +437,49 @@ namespace Game.Tests
             Assert.Contains("<span class=\"gamelogic\">gamelogic</span><span class=\"bullet\">&bull;</span>Loading level <i>SmallRoom</i> from Resources</p>", html);
             Assert.Contains("Layers processed</p>", html);
             Assert.EndsWith("</body></html>" + Environment.NewLine, html);
+        }
+
+        // J39: two taps on the mute button recorded, saved by Xml_Manager as the level goes, replay in its next run: the
+        // game reads each recorded touch once, in order; the first tap mutes, the second unmutes.
+        [Fact]
+        public void RecordedTapsOnTheMuteButtonReplayInTheLevelsNextRun()
+        {
+            Host.SetLayer(8, "GUI3");
+            string saved = Path.Combine("Assets", "Resources", "SavedGameplay");
+            bool replay = false;
+            Action build = () =>
+            {
+                var mute = Thing<GUIButtonUnMute>("Mute", new Vector3(2f, 1f, 0f));
+                mute.gameObject.layer = 8;
+                mute.GetComponent<Rigidbody>().isKinematic = true;
+                Box(mute.gameObject, Vector3.zero, Vector3.one, true);
+                Add<MeshRenderer>(mute, "Icon");
+                mute.AudioClick = mute.gameObject.AddComponent<AudioSource>();
+                var recorder = Thing<InputRecorder>("Recorder", Vector3.zero);
+                recorder.Record = !replay;
+                recorder.ReplayFile = replay ? Directory.GetFiles(saved, "Actions_*.xml")[0] : null;
+            };
+            Level(Vector3.zero, build);
+            Vector3 at = Camera.main.WorldToScreenPoint(new Vector3(2f, 1f, 0f));
+            for (int i = 0; i < 2; i++)
+            {
+                Host.Tap(at.x, at.y);
+                Host.Run(0.5f);
+            }
+            replay = true;
+            Level(Vector3.zero, build);
+            Directory.Delete(saved, true);
+            var phases = new List<TouchPhase>();
+            for (int frame = 0; frame < 48; frame++)
+            {
+                Host.Step();
+                if (InputBroker.touchCount > 0)
+                    phases.Add(InputBroker.GetTouch(0).phase);
+                if (frame == 18)
+                    Assert.True(MusicManager.Instance.IsMuted);
+            }
+            Assert.Equal(new[] { TouchPhase.Began, TouchPhase.Ended, TouchPhase.Began, TouchPhase.Ended }, phases);
+            Assert.False(MusicManager.Instance.IsMuted);
         }
 
         static LevelManager Room(string logFile)
