@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using InControl;
 using UnityEngine.Cloud.Analytics;
 using UnityEngine.Advertisements;
@@ -628,7 +627,14 @@ public class GameManager : Singleton<GameManager>
         GameState.UpdateLevelBestCollectibles(CurrentLevelIndex, CurrentLevelState.Instance.CollectedCount);
         GameState.UpdateLevelBestScore(CurrentLevelIndex, score);
         GameState.SaveData();
-        LiveTilesManager.UpdateLiveTile(Enumerable.Range(0, LevelPack.Instance.Levels.Count).Count(i => GameState.GetLevelBestTime(i) != TimeSpan.Zero), Enumerable.Range(0, LevelPack.Instance.Levels.Count).Sum(i => GameState.GetLevelCollectedCount(i)));
+        int levelsDone = 0, woblingsSaved = 0;
+        for (int i = 0; i < LevelPack.Instance.Levels.Count; i++)
+        {
+            if (GameState.GetLevelBestTime(i) != TimeSpan.Zero)
+                levelsDone++;
+            woblingsSaved += GameState.GetLevelCollectedCount(i);
+        }
+        LiveTilesManager.UpdateLiveTile(levelsDone, woblingsSaved);
 
         LastLevelTime = GameState.CurrentLevelTime;
         LastLevelCollectibles = CurrentLevelState.Instance.CollectedCount;

@@ -141,7 +141,7 @@ public class LevelManager : Singleton<LevelManager>
       DestroyImmediate(EnviroObjects.gameObjectTransform.GetChild(0).gameObject);
     }
     
-    Logger.Log("Loading level <i>" + levelName + "</i> from Resources", category: Logger.LogEventCategory.GameLogic, level: Logger.LogEventLevel.Debug);
+    Logger.Log("Loading level <i>" + levelName + "</i> from Resources", category: Logger.LogEventCategory.GameLogic, debugLevel: Logger.LogEventLevel.Debug);
     var asset = Resources.Load( "Levels/" + levelName, typeof(TextAsset)) as TextAsset;
 
     var reader = new TinyXmlReader(asset.text);
@@ -178,12 +178,12 @@ public class LevelManager : Singleton<LevelManager>
             ParseRoomLayer(reader, roomLevel);
             break;
           default:
-            Logger.Log("Unsupported layer name " + layerType, category: Logger.LogEventCategory.System, level: Logger.LogEventLevel.Error);
+            Logger.Log("Unsupported layer name " + layerType, category: Logger.LogEventCategory.System, debugLevel: Logger.LogEventLevel.Error);
             throw new Exception("Unsupported layer name. Allowed values are: 'Entities', 'Main', 'Deco' and 'Back'");
         }           
       }
     }
-    Logger.Log("Layers processed", category: Logger.LogEventCategory.GameLogic, level: Logger.LogEventLevel.Debug);
+    Logger.Log("Layers processed", category: Logger.LogEventCategory.GameLogic, debugLevel: Logger.LogEventLevel.Debug);
   }
 
   void ParseRoomLayer(TinyXmlReader reader, int roomLevel)
@@ -296,7 +296,7 @@ public class LevelManager : Singleton<LevelManager>
             break;        
 
           default:
-            Logger.Log("Unexpected index " + tileIndex, category: Logger.LogEventCategory.GameLogic, level: Logger.LogEventLevel.Error);
+            Logger.Log("Unexpected index " + tileIndex, category: Logger.LogEventCategory.GameLogic, debugLevel: Logger.LogEventLevel.Error);
             throw new Exception("Unexpected index " + tileIndex);
         }
         cellIndex++;
@@ -442,7 +442,7 @@ public class LevelManager : Singleton<LevelManager>
             break; 
         
           default:
-            Logger.Log("Unexpected index " + tileIndex, category: Logger.LogEventCategory.GameLogic, level: Logger.LogEventLevel.Error);
+            Logger.Log("Unexpected index " + tileIndex, category: Logger.LogEventCategory.GameLogic, debugLevel: Logger.LogEventLevel.Error);
             throw new Exception("Unexpected index " + tileIndex);
         }
         cellIndex++;
@@ -511,7 +511,7 @@ public class LevelManager : Singleton<LevelManager>
             CreateWaypoint(WaypointType.Patrolling, cellIndex, attribute);
             break;
            default:
-            Logger.Log("Unexpected index " + tileIndex, category: Logger.LogEventCategory.GameLogic, level: Logger.LogEventLevel.Error);
+            Logger.Log("Unexpected index " + tileIndex, category: Logger.LogEventCategory.GameLogic, debugLevel: Logger.LogEventLevel.Error);
             throw new Exception("Unexpected index " + tileIndex);
         }
         cellIndex++;
@@ -546,7 +546,7 @@ void ParseBackLayer(TinyXmlReader reader)
             SetupObject(cellIndex, attribute, InstantiateWithPrefab(wallBack));
             break;    
            default:
-            Logger.Log("Unexpected index " + tileIndex, category: Logger.LogEventCategory.GameLogic, level: Logger.LogEventLevel.Error);
+            Logger.Log("Unexpected index " + tileIndex, category: Logger.LogEventCategory.GameLogic, debugLevel: Logger.LogEventLevel.Error);
             throw new Exception("Unexpected index " + tileIndex);
         }
         cellIndex++;
@@ -663,7 +663,7 @@ void ParseBackLayer(TinyXmlReader reader)
 
 
           default:
-            Logger.Log("Unexpected index " + tileIndex, category: Logger.LogEventCategory.GameLogic, level: Logger.LogEventLevel.Error);
+            Logger.Log("Unexpected index " + tileIndex, category: Logger.LogEventCategory.GameLogic, debugLevel: Logger.LogEventLevel.Error);
             throw new Exception("Unexpected index " + tileIndex);
         }
         cellIndex++;

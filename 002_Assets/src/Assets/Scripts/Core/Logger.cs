@@ -99,8 +99,8 @@ public class Logger : Singleton<Logger>
     /// <param name="txt">The text to be logged</param>
     /// <param name="details">The detail of the event to be logged</param>
     /// <param name="category">The category to log to</param>
-    /// <param name="level">The level of the event to be logged</param>
-    public static void Log(string txt, string details = null, LogEventCategory category = LogEventCategory.GameLogic, LogEventLevel level = LogEventLevel.Debug)
+    /// <param name="debugLevel">The level of the event to be logged</param>
+    public static void Log(string txt, string details = null, LogEventCategory category = LogEventCategory.GameLogic, LogEventLevel debugLevel = LogEventLevel.Debug)
     {
         if (string.IsNullOrEmpty(txt)) return;
 
@@ -110,7 +110,7 @@ public class Logger : Singleton<Logger>
         {
             StringBuilder builder = new StringBuilder();
             string cssClass = string.Empty;
-            switch (level)
+            switch (debugLevel)
             {
                 case LogEventLevel.Debug:
                     cssClass = "event_debug";
@@ -122,7 +122,7 @@ public class Logger : Singleton<Logger>
                     cssClass = "event_warning";
                     break;
                 default:
-                    throw new System.ArgumentOutOfRangeException("level");
+                    throw new System.ArgumentOutOfRangeException("debugLevel");
             }
 
             builder.Append("<p class=\"" + cssClass + "\"><span class=\"time\">");

@@ -9,7 +9,7 @@ public class ActionTrigger : GameAction
         {
             if(trigger == null)
                 return false;
-            return actionEnabled && trigger.TriggerEnabled;
+            return trigger.TriggerEnabled;
         }
     }
     

@@ -20,9 +20,9 @@ public class AudioManager : GameBaseBehaviour {
     private System.Random rand;
 
     [SerializeThis]
-    private float _oldSfx = AudioListener.volume;
+    private float _oldSfx;
     [SerializeThis]
-    private int _oldMusic = GameState.MusicVolume;
+    private int _oldMusic;
 
     public void Mute() {
         IsMuted = true;
@@ -60,6 +60,8 @@ public class AudioManager : GameBaseBehaviour {
     private PlayQueue playQueue;
 
     private void Awake() {
+        _oldSfx = AudioListener.volume;
+        _oldMusic = GameState.MusicVolume;
         if (IsMuted)
             Mute();
         else

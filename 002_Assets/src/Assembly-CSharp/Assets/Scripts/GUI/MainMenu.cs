@@ -182,11 +182,11 @@ namespace Assets.Scripts.GUI
             
             if (_state == MainManuState.MainScreen)
             {
-                if (InputManager.ActiveDevice.Direction.Down.WasPressedThreshold(GameManager.GamepadThreshold))
+                if (InputManager.ActiveDevice.Direction.Down.WasPressedThreshold())
                 {
                     _menuMainSelectedItem++;
                 }
-                if (InputManager.ActiveDevice.Direction.Up.WasPressedThreshold(GameManager.GamepadThreshold))
+                if (InputManager.ActiveDevice.Direction.Up.WasPressedThreshold())
                 {
                     _menuMainSelectedItem--;
                 }
@@ -194,22 +194,22 @@ namespace Assets.Scripts.GUI
             }
             if (_state == MainManuState.ReplayLevel)
             {
-                if (InputManager.ActiveDevice.Direction.Left.WasPressedThreshold(GameManager.GamepadThreshold))
+                if (InputManager.ActiveDevice.Direction.Left.WasPressedThreshold())
                 {
                     HighlightMenuItem(-1);
                 }
-                if (InputManager.ActiveDevice.Direction.Right.WasPressedThreshold(GameManager.GamepadThreshold))
+                if (InputManager.ActiveDevice.Direction.Right.WasPressedThreshold())
                 {
                     HighlightMenuItem(1);
                 }
             }
             if (_state == MainManuState.Options)
             {
-                if (InputManager.ActiveDevice.Direction.Down.WasPressedThreshold(GameManager.GamepadThreshold))
+                if (InputManager.ActiveDevice.Direction.Down.WasPressedThreshold())
                 {
                     _menuMainSelectedItem++;
                 }
-                if (InputManager.ActiveDevice.Direction.Up.WasPressedThreshold(GameManager.GamepadThreshold))
+                if (InputManager.ActiveDevice.Direction.Up.WasPressedThreshold())
                 {
                     _menuMainSelectedItem--;
                 }
@@ -219,11 +219,11 @@ namespace Assets.Scripts.GUI
 
             if (_state == MainManuState.AudioOptions)
             {
-                if (InputManager.ActiveDevice.Direction.Down.WasPressedThreshold(GameManager.GamepadThreshold))
+                if (InputManager.ActiveDevice.Direction.Down.WasPressedThreshold())
                 {
                     _menuMainSelectedItem++;
                 }
-                if (InputManager.ActiveDevice.Direction.Up.WasPressedThreshold(GameManager.GamepadThreshold))
+                if (InputManager.ActiveDevice.Direction.Up.WasPressedThreshold())
                 {
                     _menuMainSelectedItem--;
                 }
@@ -231,19 +231,19 @@ namespace Assets.Scripts.GUI
 
                 HighlightMenuItem(_menuMainSelectedItem);
                 
-                if (InputManager.ActiveDevice.Direction.Right.IsPressedThreshold(GameManager.GamepadThreshold) && _menuMainSelectedItem%3 == 0)
+                if (InputManager.ActiveDevice.Direction.Right.IsPressedThreshold() && _menuMainSelectedItem%3 == 0)
                 {
                     SFXUp.Clicked();
                 }
-                else if (InputManager.ActiveDevice.Direction.Right.IsPressedThreshold(GameManager.GamepadThreshold) && _menuMainSelectedItem%3 == 1)
+                else if (InputManager.ActiveDevice.Direction.Right.IsPressedThreshold() && _menuMainSelectedItem%3 == 1)
                 {
                     MusicUp.Clicked();
                 }
-                else if (InputManager.ActiveDevice.Direction.Left.IsPressedThreshold(GameManager.GamepadThreshold) && _menuMainSelectedItem%3 == 0)
+                else if (InputManager.ActiveDevice.Direction.Left.IsPressedThreshold() && _menuMainSelectedItem%3 == 0)
                 {
                     SFXDown.Clicked();
                 }
-                else if (InputManager.ActiveDevice.Direction.Left.IsPressedThreshold(GameManager.GamepadThreshold) && _menuMainSelectedItem%3 == 1)
+                else if (InputManager.ActiveDevice.Direction.Left.IsPressedThreshold() && _menuMainSelectedItem%3 == 1)
                 {
                     MusicDown.Clicked();
                 }
@@ -251,36 +251,36 @@ namespace Assets.Scripts.GUI
             }
             if (_state == MainManuState.GraphicsOptions)
             {
-                if (InputManager.ActiveDevice.Direction.Down.WasPressedThreshold(GameManager.GamepadThreshold))
+                if (InputManager.ActiveDevice.Direction.Down.WasPressedThreshold())
                 {
                     _menuMainSelectedItem++;
                 }
-                if (InputManager.ActiveDevice.Direction.Up.WasPressedThreshold(GameManager.GamepadThreshold))
+                if (InputManager.ActiveDevice.Direction.Up.WasPressedThreshold())
                 {
                     _menuMainSelectedItem--;
                 }
                 if (_menuMainSelectedItem < 0) _menuMainSelectedItem += 3;
 
                 HighlightMenuItem(_menuMainSelectedItem);
-                if (InputManager.ActiveDevice.Direction.Right.IsPressedThreshold(GameManager.GamepadThreshold) && _menuMainSelectedItem%3 == 0)
+                if (InputManager.ActiveDevice.Direction.Right.IsPressedThreshold() && _menuMainSelectedItem%3 == 0)
                 {
                     _specularityState.text = "ON";
                     var manager = GameManager.Instance;
                     bool value = GameState.UseSpecularShaders = manager.UseSpecularShaders = true;
                 }
-                else if (InputManager.ActiveDevice.Direction.Left.IsPressedThreshold(GameManager.GamepadThreshold) && _menuMainSelectedItem%3 == 0)
+                else if (InputManager.ActiveDevice.Direction.Left.IsPressedThreshold() && _menuMainSelectedItem%3 == 0)
                 {
                     _specularityState.text = "OFF";
                     var manager = GameManager.Instance;
                     bool value = GameState.UseSpecularShaders = manager.UseSpecularShaders = false;
                 }
-                if (InputManager.ActiveDevice.Direction.Right.IsPressedThreshold(GameManager.GamepadThreshold) && _menuMainSelectedItem%3 == 1)
+                if (InputManager.ActiveDevice.Direction.Right.IsPressedThreshold() && _menuMainSelectedItem%3 == 1)
                 {
                     _postprocessState.text = "ON";
                     var manager = GameManager.Instance;
                     bool value = GameState.UsePostprocessEffects = manager.UsePostprocess = true;
                 }
-                else if (InputManager.ActiveDevice.Direction.Left.IsPressedThreshold(GameManager.GamepadThreshold) && _menuMainSelectedItem%3 == 1)
+                else if (InputManager.ActiveDevice.Direction.Left.IsPressedThreshold() && _menuMainSelectedItem%3 == 1)
                 {
                     _postprocessState.text = "OFF";
                     var manager = GameManager.Instance;
