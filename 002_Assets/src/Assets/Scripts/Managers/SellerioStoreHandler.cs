@@ -9,11 +9,6 @@ public static class SellerioStoreHandler
     public const string MoreLevelsItemId = "sellerio_more_levels";
     public const string RemoveAdsItemId = "sellerio_remove_ads";
 
-    static SellerioStoreHandler()
-    {
-        SoomlaStore.Initialize();
-    }
-
     public static bool IsMoreLevelsPurchased()
     {
         return StoreInventory.GetItemBalance(MoreLevelsItemId) > 0;
