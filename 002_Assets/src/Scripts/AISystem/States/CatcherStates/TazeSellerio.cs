@@ -31,15 +31,8 @@ namespace AISystem.States.CatcherStates
             catcher.Intruder.Capture(true);
 
             Transform sparkleT = catcher.FindChildRecursive("TaserSparkle");
-            if (sparkleT != null)
-            {
-                for (int i = 0; i < sparkleT.childCount; i++)
-                {
-                    var particles = sparkleT.GetChild(i).GetComponent<ParticleSystem>();
-                    if (particles != null)
-                        particles.Play();
-                }
-            }
+            for (int i = 0; i < sparkleT.childCount; i++)
+                sparkleT.GetChild(i).GetComponent<ParticleSystem>().Play();
 
             if (catcher.AudioTaser != null)
                 catcher.AudioTaser.Play();
