@@ -1,6 +1,3 @@
-/// <summary>
-/// Which way a CharacterRotation turns. ShortestPath is the default (a rotator set to anything else overrides every caller).
-/// </summary>
 public enum RotationType
 {
 	ShortestPath,

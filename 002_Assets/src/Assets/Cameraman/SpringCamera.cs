@@ -1,10 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The main camera: hangs on a critically damped spring behind its target (a GameObject plus Offset, or a fixed point),
-/// at Distance, turned by Yaw and Pitch. A temporary target takes over for a while and fires the Camera*TmpTarget*
-/// events as the camera gets there, stays its time and comes back.
-/// </summary>
 public class SpringCamera : GameBaseBehaviour
 {
     private const float ReachDistance = 0.1f;

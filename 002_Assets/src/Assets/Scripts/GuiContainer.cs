@@ -2,10 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-/// <summary>
-/// GUI object holding other GUI objects: updates and draws them in ZIndex order (lowest first), each at its opacity times the
-/// container's (which its own parent applies).
-/// </summary>
 public class GuiContainer : GuiObject
 {
 	private List<GuiObject> objects = new List<GuiObject>();

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// GUI object covering the whole screen with a texture.
-/// </summary>
 public class GuiFullScreenTexture : GuiObject
 {
 	private readonly Texture2D texture;

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Holds the GUI objects shown over every scene: updates them once a frame and draws them from OnGUI.
-/// Made on first use, on its own object that survives level loads.
-/// </summary>
 public class GuiManager : MonoBehaviour
 {
 	private static GuiManager instance;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-/// <summary> Parent of the objects LevelManager builds from the level data. </summary>
 public static class DynamicObjects
 {
     private static Transform root;
@@ -11,7 +10,6 @@ public static class DynamicObjects
     }
 }
 
-/// <summary> Parent of the waypoint collections of the level. </summary>
 public static class WaypointCollections
 {
     private static Transform root;
@@ -22,7 +20,6 @@ public static class WaypointCollections
     }
 }
 
-/// <summary> Parent of the environment objects (lifts, bridges, doors, generators) of the level. </summary>
 public static class EnviroObjects
 {
     private static Transform root;

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Pulses the self-illumination colour of the object's material: NormalColor, or AlertedColor while alerted.
-/// </summary>
 public class AnimatedIllumiShader : GameBaseBehaviour
 {
     public Color NormalColor = Color.white;

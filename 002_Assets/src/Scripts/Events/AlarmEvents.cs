@@ -1,6 +1,5 @@
 using UnityEngine;
 
-/// <summary> An alarm event at a position (where the intruder was found, lost, ...). </summary>
 public abstract class AlarmEvent : BaseEvent
 {
     protected AlarmEvent(object sender, Vector3 position) : base(sender)

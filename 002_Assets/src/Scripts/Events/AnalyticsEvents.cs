@@ -24,7 +24,6 @@ namespace Assets.Scripts.Events
         public EventSendAnalyticsError(object sender) : base(sender) { }
     }
 
-    /// <summary> Starts timing a room; Name is its id. </summary>
     public class EventStartAnalyticsTimedEvent : BaseEvent
     {
         public EventStartAnalyticsTimedEvent(object sender, string name) : base(sender)
@@ -37,7 +36,6 @@ namespace Assets.Scripts.Events
         public float TimeFromStartup { get; private set; }
     }
 
-    /// <summary> Stops timing a room and reports its time. </summary>
     public class EventStopAnalyticsTimedEvent : BaseEvent
     {
         public EventStopAnalyticsTimedEvent(object sender, string name, Dictionary<string, string> parameters) : base(sender)

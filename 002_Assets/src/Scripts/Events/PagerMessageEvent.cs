@@ -1,8 +1,5 @@
 namespace Assets.Scripts.Events
 {
-    /// <summary>
-    /// A message for the pager. An objective update without a message of its own shows the last objective again.
-    /// </summary>
     public class PagerMessageEvent : BaseEvent
     {
         private static string lastObjective = string.Empty;

@@ -2,9 +2,6 @@ using UnityEngine;
 
 namespace Assets.Scripts.GUI
 {
-    /// <summary>
-    /// Rolls the credits: Roll moves up at Speed until it has gone Length or the player cancels, then PostAction is done.
-    /// </summary>
     public class Credits : MonoBehaviour
     {
         public Transform Roll;

@@ -1,6 +1,5 @@
 namespace Assets.Scripts.GUI
 {
-    /// <summary> Texts shown while a level loads (splash loading screen, loading progress bar). </summary>
     public static class Pager
     {
         public static readonly string[] LoadingQuotes =

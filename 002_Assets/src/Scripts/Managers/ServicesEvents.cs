@@ -2,7 +2,6 @@ using System;
 
 namespace Assets.Scripts.Managers
 {
-    /// <summary> A new best time of the level LevelIndex, for the leaderboards. </summary>
     public class EventSubmitLevelTime : BaseEvent
     {
         public EventSubmitLevelTime(object sender, TimeSpan time, int levelIndex) : base(sender)
@@ -20,7 +19,6 @@ namespace Assets.Scripts.Managers
         public EventSubmitLevelScore(object sender) : base(sender) { }
     }
 
-    /// <summary> An achievement earned by reaching a place or a goal. </summary>
     public class EventAchievementReachedPlace : BaseEvent
     {
         public EventAchievementReachedPlace(object sender, AchievementType achievementType) : base(sender)

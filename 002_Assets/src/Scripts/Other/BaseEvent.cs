@@ -1,6 +1,3 @@
-/// <summary>
-/// Base of the events sent through the EventManager.
-/// </summary>
 public abstract class BaseEvent
 {
     protected BaseEvent(object sender)

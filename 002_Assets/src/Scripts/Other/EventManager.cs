@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 
-/// <summary>
-/// Game-wide event bus. A handler registered for an event type receives the events of that type
-/// and of the types derived from it.
-/// </summary>
 public static class EventManager
 {
     private static readonly Dictionary<Type, Delegate> handlers = new Dictionary<Type, Delegate>();

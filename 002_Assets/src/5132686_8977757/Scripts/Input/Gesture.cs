@@ -21,10 +21,7 @@ public enum GestureType
 	MouseDownLeft3D
 }
 
-/// <summary>
-/// One recognized input event: its type, the finger (-1 for pinches), the screen position (y from the top),
-/// the movement (drag: since the last frame; pinch: scale and rotation) and, for swipes, the direction.
-/// </summary>
+// Position has y from the top; Id is -1 for pinches, whose Delta holds scale and rotation.
 public struct Gesture
 {
 	public GestureType Type;

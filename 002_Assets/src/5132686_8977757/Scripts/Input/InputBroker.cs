@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The input the game reads: Unity's mouse and touches, or, while InputRecorder replays a recording,
-/// the recorded frame (Replayed).
-/// </summary>
 public static class InputBroker
 {
 	public static UserAction Replayed;

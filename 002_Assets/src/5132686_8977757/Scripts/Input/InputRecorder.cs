@@ -1,12 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Records the player's input (a UserAction for each frame in which it changes) and saves it through Xml_Manager
-/// when destroyed, or replays a saved file (ReplayFile) through InputBroker, scaled to this screen.
-/// fixed_update moves the game's input handling (Gestures, GameManager, the machines) to FixedUpdate, for replays
-/// that don't depend on the frame rate.
-/// </summary>
 public class InputRecorder : MonoBehaviour
 {
 	public static bool fixed_update;

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// Text log of the player's clicks kept while InputRecorder records; saved beside the recording.
-/// </summary>
 public static class Logger1
 {
 	private static readonly List<string> lines = new List<string>();

@@ -1,12 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Turns one finger's touches into gestures. On touch down: TouchBegin and Tap, or DoubleTap when it comes
-/// within Gestures.DoubleTapTime and DoubleTapTolerancePx of the last tap. Moving past MinDragMovementPx
-/// starts a pre-drag (PreDragStart, PreDrag), past DoubleTapTolerancePx a drag (Drag); on release
-/// PreDragEnd or DragEnd, then TouchEnd.
-/// </summary>
 public class TouchState
 {
 	private static float lastTapTime = float.NegativeInfinity;

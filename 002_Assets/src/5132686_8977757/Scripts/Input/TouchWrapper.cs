@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// A touch that can be recorded and replayed (Unity's Touch can't be built by hand).
-/// </summary>
+// A touch that can be recorded and replayed (Unity's Touch can't be built by hand).
 public class TouchWrapper
 {
 	public int fingerId;

@@ -1,11 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// One recorded input frame: its time since the recording started, the kind of input (0 mouse, 1 touch),
-/// the mouse buttons held (bit per button), the mouse position, the point where a click started this frame
-/// (else zero) and the touches.
-/// </summary>
+// One recorded input frame: type 0 mouse, 1 touch; press_type a bit per mouse button held; click where a click started.
 public class UserAction
 {
 	public double time;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary> Trigger volume telling whether a solid collider is inside it (e.g. a low ceiling above Sellerio). </summary>
 public class CollisionChecker : GameBaseBehaviour
 {
     private readonly List<Collider> colliders = new List<Collider>();

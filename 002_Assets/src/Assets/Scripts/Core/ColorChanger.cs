@@ -1,6 +1,5 @@
 using UnityEngine;
 
-/// <summary> Changes the colour of all the renderers of the object and its children to a colour over a time. </summary>
 public class ColorChanger : GameBaseBehaviour
 {
     private Material[] materials;

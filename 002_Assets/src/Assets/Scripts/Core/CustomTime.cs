@@ -1,6 +1,5 @@
 using UnityEngine;
 
-/// <summary> Time for the GUI, which keeps running while the game is paused (Time.timeScale 0). </summary>
 public static class CustomTime
 {
     /// <summary> Longest step allowed, as a frame after a stall must not jump the GUI forward. </summary>

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Base of the game's behaviours: cached components, recursive child look-up and prefab instancing.
-/// </summary>
 public class GameBaseBehaviour : MonoBehaviour
 {
     [System.NonSerialized] private Transform cachedTransform;

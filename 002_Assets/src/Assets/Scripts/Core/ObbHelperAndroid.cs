@@ -1,10 +1,6 @@
 using System.IO;
 using UnityEngine;
 
-/// <summary>
-/// The Android build's main expansion file (main.&lt;version&gt;.&lt;package&gt;.obb): its path in the shared storage comes
-/// from the game's Java helper (cc.telmeren.obbhelper), null when there is no shared storage.
-/// </summary>
 public static class ObbHelper
 {
     public static string GetMainObbPath()

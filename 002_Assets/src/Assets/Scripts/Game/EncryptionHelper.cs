@@ -3,9 +3,6 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 
-/// <summary>
-/// Encrypts the saved game state: AES with a key derived from a pass phrase, output as Base64 (IV first).
-/// </summary>
 public static class EncryptionHelper
 {
 	private static readonly byte[] Salt = Encoding.UTF8.GetBytes("Sellerio.GameState");

@@ -1,7 +1,4 @@
-/// <summary>
-/// GameState.GameMode values: Invisible is the normal game, TSA the hardcore one (scanners off, their detectors on),
-/// Countdown the time trial.
-/// </summary>
+// Invisible is the normal game, TSA the hardcore one (scanners off, their detectors on), Countdown the time trial.
 public enum GameMode
 {
 	Invisible,

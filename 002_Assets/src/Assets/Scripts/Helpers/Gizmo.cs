@@ -1,6 +1,5 @@
 using UnityEngine;
 
-/// <summary> Marks an object (a waypoint) with a coloured sphere in the editor. </summary>
 public class Gizmo : MonoBehaviour
 {
     public Color GizmoColor = Color.white;

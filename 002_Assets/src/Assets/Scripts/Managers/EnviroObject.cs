@@ -1,4 +1,3 @@
-/// <summary> The environment objects a level's data can place (parsed by name). </summary>
 public enum EnviroObject
 {
     Lift,

@@ -4,10 +4,6 @@ using UnityEngine;
 
 namespace Assets.Scripts.Managers
 {
-    /// <summary>
-    /// Google Play Games on Prime31's plug-in: sign-in and out, the player's name and avatar, achievements (those earned
-    /// while signed out are sent at the next sign-in) and the best time of each level on its leaderboard.
-    /// </summary>
     public class GooglePlayServicesManager : Singleton<GooglePlayServicesManager>
     {
         private const string LevelLeaderboardPrefix = "level_";

@@ -1,9 +1,5 @@
 using Soomla.Store;
 
-/// <summary>
-/// The game's two store items on the Soomla store: more levels (past GameManager.FreeLevelsCount) and no ads.
-/// Owned when the store's balance of the item is above zero; a purchase only asks the store, which records it once paid.
-/// </summary>
 public static class SellerioStoreHandler
 {
     public const string MoreLevelsItemId = "sellerio_more_levels";

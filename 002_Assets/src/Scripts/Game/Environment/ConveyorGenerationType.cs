@@ -1,4 +1,3 @@
-/// <summary> Whether a Conveyor generates objects (the level data's attribute of the tile). </summary>
 public enum ConveyorGenerationType
 {
 	None,

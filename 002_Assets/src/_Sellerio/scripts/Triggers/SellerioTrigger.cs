@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// CharacterTrigger that fires only for Sellerio.
-/// </summary>
 public class SellerioTrigger : CharacterTrigger
 {
     protected override void Triggered(GameObject obj)

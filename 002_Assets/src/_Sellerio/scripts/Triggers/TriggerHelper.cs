@@ -2,9 +2,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-/// <summary>
-/// Relays its collider's trigger messages as events; TriggerAllExit fires when the last collider inside has left.
-/// </summary>
 public class TriggerHelper : GameBaseBehaviour
 {
     public delegate void TriggerEventHandler(TriggerHelper sender, Collider other);

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Target of a Trigger: when enabled, records the state it is sent and acts on it in DoTrigger.
-/// </summary>
 public abstract class Triggerable : GameBaseBehaviour
 {
     [SerializeThis]

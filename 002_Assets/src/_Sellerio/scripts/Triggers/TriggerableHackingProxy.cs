@@ -4,9 +4,6 @@ using UnityEngine;
 
 namespace Assets.Scripts.Triggers
 {
-    /// <summary>
-    /// Triggered by a hacking push button: hands control to the first available Hackable target, and on to the next one.
-    /// </summary>
     public class TriggerableHackingProxy : Triggerable
     {
         public Hackable[] Targets;

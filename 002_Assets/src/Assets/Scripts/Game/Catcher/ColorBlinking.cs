@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// While enabled, Target's colour (a catcher's light cone) blinks between its own colour and BlinkColor.
-/// </summary>
 public class ColorBlinking : GameBaseBehaviour
 {
     public Renderer Target;

@@ -1,4 +1,3 @@
-/// <summary> An enemy that recharges at a Charger. </summary>
 public interface IChargeable
 {
     RagdollSwitcher RagdollSwitcher { get; }

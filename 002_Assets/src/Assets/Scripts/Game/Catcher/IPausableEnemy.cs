@@ -1,4 +1,3 @@
-/// <summary> An enemy the GameManager pauses while the camera looks elsewhere or a menu is open. </summary>
 public interface IPausableEnemy
 {
     void Pause();

@@ -2,10 +2,6 @@ using System;
 using Assets.Scripts.Game;
 using UnityEngine;
 
-/// <summary>
-/// A ladder between floors. Floors holds the spot at the foot of the ladder on each floor, lowest first.
-/// A tap on its button sends the active Sellerio to the spot on his floor; SellerioLadder then climbs.
-/// </summary>
 public class Ladder : GameAction
 {
     public Transform[] Floors;

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Highlight of an interactive object (button, lever, indicator): its material shows OnColor while on and the colour
-/// it was turned off with otherwise, changing over FadeTime when asked to change smoothly.
-/// </summary>
 public class ActiveObject : GameBaseBehaviour
 {
     public Color OnColor = Color.green;

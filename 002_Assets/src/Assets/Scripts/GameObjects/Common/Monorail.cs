@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A monorail cart that runs from where it stands to EndPosition, again and again after Delay (Shot3's carts that
-/// Sellerio jumps over or ducks under). DisableAfterRun lets the current run finish, then the cart is gone.
-/// </summary>
 public class Monorail : GameBaseBehaviour
 {
     public Vector3 EndPosition;

@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// One rail of the mini monorail: a polyline through Vertices (world positions), one Line per segment. At its last
-/// vertex it goes on to the first enabled of NextTracks (a switch), or ends at its RailEndPoint.
-/// </summary>
 public class RailTrack : GameBaseBehaviour
 {
     [Serializable]

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Knows the level's rail cars (each registers itself) and tracks: hands out car ids, finds a track by name and
-/// breaks a jam of cars waiting for one another in a ring.
-/// </summary>
 public class RailTrackManager : MonoBehaviour
 {
     public List<RailCar> Cars = new List<RailCar>();

@@ -1,4 +1,3 @@
-/// <summary> A Sellerio state that takes new data when its action is used again. </summary>
 public interface ISellerioActionState
 {
     void NewActionData(SellerioActionData data);

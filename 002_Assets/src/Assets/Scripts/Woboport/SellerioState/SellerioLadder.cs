@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Climbs a ladder: walks to its foot, climbs (no gravity) to TargetFloor, or to the far end when no other floor
-/// was chosen, and steps off onto the path of that floor.
-/// </summary>
 public class SellerioLadder : SellerioActionWithMove
 {
 	private const float ClimbSpeed = 1.5f;

@@ -1,7 +1,3 @@
-/// <summary>
-/// Pulls a floor lever: the push-button walk with the ground lever animation for the side the lever leans to;
-/// the lever is switched a quarter into the animation, as with the wall switch.
-/// </summary>
 public class SellerioLever : SellerioPushButton
 {
 	[SerializeThis]

@@ -1,10 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-/// <summary>
-/// The walk: CharacterMovement follows the path prepared on a click; a new click or tap re-plans it,
-/// a swipe jumps (or slides when dragging is set to jumping), and the state ends in idle when the movement stops.
-/// </summary>
 public class SellerioMove : SellerioState
 {
 	public SellerioMove() : this(null) { }

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Overcharges a charger while a catcher sits in it: sneaks to the charger's console on the side the catchers
-/// don't use (they walk in from the right) and works it like a push button; the charger's action starts the overcharge.
-/// </summary>
 public class SellerioOvercharge : SellerioPushButton
 {
 	public SellerioOvercharge() : this(null) { }

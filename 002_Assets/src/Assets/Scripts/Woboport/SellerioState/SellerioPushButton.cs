@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Walks up to a button, faces it and plays the button animation (console typing sound); the action fires
-/// part way through, and Sellerio steps back when the animation is over.
-/// </summary>
 public class SellerioPushButton : SellerioActionWithMove
 {
 	[SerializeThis]

@@ -1,10 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// Steps into a full-body scanner, faces out and lets it scan; when the scan is complete Sellerio starts to step
-/// out and the game is saved (the checkpoint a death returns to).
-/// </summary>
 public class SellerioSaveCheckpoint : SellerioActionWithMove
 {
 	[SerializeThis]

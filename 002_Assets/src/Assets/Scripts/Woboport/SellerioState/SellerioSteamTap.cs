@@ -1,6 +1,3 @@
-/// <summary>
-/// Turns a steam tap: the push-button walk with the steam tap animation.
-/// </summary>
 public class SellerioSteamTap : SellerioPushButton
 {
 	public SellerioSteamTap() : this(null) { }

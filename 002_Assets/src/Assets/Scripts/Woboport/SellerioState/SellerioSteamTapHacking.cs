@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Hacks a steam tap: the hacking state with the steam tap animation.
-/// </summary>
 public class SellerioSteamTapHacking : SellerioHacking
 {
 	public SellerioSteamTapHacking() : this(null) { }

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Steps backwards off the path into the shadow behind him (facing the camera) and waits there;
-/// ReturnFromShadow or a click brings him forward to the path again, then on to the clicked point or idle.
-/// </summary>
 public class SellerioStepBack : SellerioState
 {
 	private const float StepBackDistance = 0.6f;

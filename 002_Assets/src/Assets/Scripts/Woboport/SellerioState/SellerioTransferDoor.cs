@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Uses a transfer door: opens it, walks in behind it (HideOffset), closes it; then either leaves the level
-/// (IsLevelExit) or comes out of the target door, which opens, lets him walk back to the path and closes.
-/// </summary>
 public class SellerioTransferDoor : SellerioActionWithMove
 {
 	protected enum TransferState

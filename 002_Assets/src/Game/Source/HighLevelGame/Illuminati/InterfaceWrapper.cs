@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// Lets an object stand for an implementation of T on another object (Unity can't reference interfaces):
-/// GetInterfaceComponent&lt;T&gt; on this object answers Target's component.
-/// </summary>
+// Stands for the T on Target (Unity can't reference interfaces): GetInterfaceComponent<T> answers Target's component.
 public abstract class InterfaceWrapper<T> : GameBaseBehaviour where T : class
 {
     public GameObject Target;

@@ -1,10 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// The level finish board's figures: time, woblings saved and score of the level just finished, counted up from zero
-/// over CountingTime (or shown at once when skipped).
-/// </summary>
 public class LevelProgressHoverBoard : GameBaseBehaviour
 {
     public TextMesh TimeText;

@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Board a level starts on when it follows the previous one: the camera begins on it, the level time waits, and the
-/// camera goes to Sellerio once the player presses the board's button (or Action).
-/// </summary>
 public class LevelStartHoverBoard : Singleton<LevelStartHoverBoard>, IFocusable
 {
     private GameObject railRight, railRightButton;

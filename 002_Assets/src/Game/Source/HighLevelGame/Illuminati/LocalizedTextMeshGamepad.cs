@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Text mesh showing the localized text of Key, or of GamepadKey while a gamepad is connected.
-/// </summary>
 [RequireComponent(typeof(TextMesh))]
 public class LocalizedTextMeshGamepad : GameBaseBehaviour
 {

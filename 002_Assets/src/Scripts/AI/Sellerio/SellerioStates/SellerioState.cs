@@ -1,9 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-/// <summary>
-/// Base of Sellerio's states: input hooks (clicks, swipes, collisions) and the shared walk/jump helpers.
-/// </summary>
 public abstract class SellerioState : BaseState<Sellerio>
 {
     protected SellerioState(Sellerio machine) : base(machine, null) { }

@@ -4,7 +4,6 @@ using UnityEngine;
 
 namespace AISystem.States.CatcherStates
 {
-    /// <summary>Charges in the catcher's charger with its sight off; finished after ChargeTime unless locked in.</summary>
     [Serializable]
     [CanCreate]
     public class Charge : BaseCatcherState, IFinishable

@@ -4,7 +4,6 @@ using UnityEngine;
 
 namespace AISystem.States.CatcherStates
 {
-    /// <summary>Runs after the intruder; finished when it is within reach of the taser.</summary>
     [Serializable]
     [CanCreate]
     public class ChaseSellerio : BaseCatcherState, IFinishable

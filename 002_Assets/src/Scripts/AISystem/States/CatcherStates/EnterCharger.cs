@@ -3,7 +3,6 @@ using AISystem.Conditions.Misc;
 
 namespace AISystem.States.CatcherStates
 {
-    /// <summary>Walks into the catcher's charger; the path is kept so ExitCharger can walk it back.</summary>
     [Serializable]
     [CanCreate]
     public class EnterCharger : BaseCatcherState, IFinishable

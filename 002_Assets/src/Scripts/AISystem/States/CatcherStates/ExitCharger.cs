@@ -3,7 +3,6 @@ using AISystem.Conditions.Misc;
 
 namespace AISystem.States.CatcherStates
 {
-    /// <summary>Walks out of the charger the way the catcher came in (turning round at once when still walking in).</summary>
     [Serializable]
     [CanCreate]
     public class ExitCharger : BaseCatcherState, IFinishable

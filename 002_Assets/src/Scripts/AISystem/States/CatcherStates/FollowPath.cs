@@ -4,7 +4,6 @@ using AISystem.Conditions.Misc;
 
 namespace AISystem.States.CatcherStates
 {
-    /// <summary>Takes the steps of the catcher's path to its charger (or from it), opening and closing doors on the way.</summary>
     [Serializable]
     [CanCreate]
     public class FollowPath : BaseCatcherState, IFinishable, IMovePathControl

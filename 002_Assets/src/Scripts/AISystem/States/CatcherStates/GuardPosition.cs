@@ -4,7 +4,6 @@ using UnityEngine;
 
 namespace AISystem.States.CatcherStates
 {
-    /// <summary>Stands guard where the catcher is; finished after DefaultGuardTime (it goes on guarding).</summary>
     [Serializable]
     [CanCreate]
     public class GuardPosition : BaseCatcherState, IFinishable

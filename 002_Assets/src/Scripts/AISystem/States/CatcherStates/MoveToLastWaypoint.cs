@@ -3,7 +3,6 @@ using AISystem.Conditions.Misc;
 
 namespace AISystem.States.CatcherStates
 {
-    /// <summary>Walks the catcher back to its last waypoint, where it stands guard when it doesn't patrol.</summary>
     [Serializable]
     [CanCreate]
     public class MoveToLastWaypoint : BaseCatcherState, IFinishable

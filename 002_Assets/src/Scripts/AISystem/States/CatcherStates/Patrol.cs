@@ -4,10 +4,6 @@ using UnityEngine;
 
 namespace AISystem.States.CatcherStates
 {
-    /// <summary>
-    /// Walks the catcher's waypoints (the alarm ones while alarmed), waiting at each its time. Finished when a round
-    /// ends and the catcher should stop patrolling: PatrolOnce, no more Patrol, or a charge is due.
-    /// </summary>
     [Serializable]
     [CanCreate]
     public class Patrol : BaseCatcherState, IFinishable

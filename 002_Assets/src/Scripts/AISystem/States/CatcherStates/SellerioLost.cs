@@ -4,7 +4,6 @@ using UnityEngine;
 
 namespace AISystem.States.CatcherStates
 {
-    /// <summary>Runs to where the intruder was last seen and looks around there for DefaultGuardTime.</summary>
     [Serializable]
     [CanCreate]
     public class SellerioLost : BaseCatcherState, IFinishable

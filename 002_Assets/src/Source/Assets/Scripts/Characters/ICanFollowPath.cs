@@ -1,6 +1,5 @@
 using UnityEngine;
 
-/// <summary> A character that walks the steps of a MovePath. </summary>
 public interface ICanFollowPath
 {
     Transform CachedTransform { get; }

@@ -1,4 +1,3 @@
-/// <summary> Told by the MovePath steps what they did. </summary>
 public interface IMovePathControl
 {
     void Teleported();

@@ -1,4 +1,3 @@
-/// <summary> A character a ScriptedMovement leads through its waypoints. </summary>
 public interface IScriptedMovementTarget
 {
     CharacterMovement Movement { get; }

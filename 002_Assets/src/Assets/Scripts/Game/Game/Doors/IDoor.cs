@@ -1,4 +1,3 @@
-/// <summary> A door that can be opened and closed (blast, prison, vent doors, hiding containers, ...). </summary>
 public interface IDoor
 {
     bool IsOpen { get; }

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Builds the path finder's columns: the level is cut into columns one tile wide, and each column holds the gaps
-/// (floor to ceiling) left free by the static colliders on the walking layer (z near 0).
-/// </summary>
 public static class NewPathFinderHelper
 {
 	private const float GapTolerance = 0.001f;

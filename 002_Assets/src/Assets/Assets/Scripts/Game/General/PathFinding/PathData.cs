@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>
-/// Free space in one path-finder column: walkable floor (bottom) and ceiling (top), at the column's left and right edges.
-/// </summary>
+// Free space in one path-finder column: floor (bottom) and ceiling (top) at its left and right edges.
 [Serializable]
 public struct PathBounds
 {
@@ -22,18 +20,12 @@ public struct PathBounds
 	}
 }
 
-/// <summary>
-/// The gaps of one column, lowest first.
-/// </summary>
 [Serializable]
 public class PathColumn
 {
 	public List<PathBounds> Column = new List<PathBounds>();
 }
 
-/// <summary>
-/// The level's static gaps per column, from the left edge MinBoundsX in columns of the tile size.
-/// </summary>
 public class StaticPathfinderData : ScriptableObject
 {
 	public PathColumn[] StaticGaps;
@@ -41,9 +33,6 @@ public class StaticPathfinderData : ScriptableObject
 	public int MaxColumn;
 }
 
-/// <summary>
-/// One step of a path: how it is taken (walk, jump...), from where and to where.
-/// </summary>
 [Serializable]
 public struct PathStepVector
 {
@@ -59,9 +48,6 @@ public struct PathStepVector
 	}
 }
 
-/// <summary>
-/// A step in the path finder's grid: its type and the (column, gap) it leads to.
-/// </summary>
 public struct NewPathStep
 {
 	public PathStepType StepType;
@@ -74,9 +60,6 @@ public struct NewPathStep
 	}
 }
 
-/// <summary>
-/// A found path and whether it reaches the target (else it leads as near to it as possible).
-/// </summary>
 public class PathResult
 {
 	public bool LeadsToTarget { get; private set; }

@@ -1,6 +1,5 @@
 using System;
 
-/// <summary> Kinds of path steps; also a mask of the steps a path may use. </summary>
 [Flags]
 public enum PathStepType
 {

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// Queue of values by priority: Dequeue takes the lowest priority (the earliest queued of equal ones).
-/// </summary>
 public class PriorityQueue<TValue, TPriority>
 {
 	private readonly List<KeyValuePair<TPriority, TValue>> items = new List<KeyValuePair<TPriority, TValue>>();

@@ -1,4 +1,3 @@
-/// <summary> A character hazards act on. </summary>
 public interface IAffectable
 {
 }

@@ -1,8 +1,5 @@
 using System;
 
-/// <summary>
-/// Receives the animation events of Sellerio's model (footsteps) and passes them on as events.
-/// </summary>
 public class SellerioEventsReceiver : GameBaseBehaviour
 {
 	public event EventHandler Step;
