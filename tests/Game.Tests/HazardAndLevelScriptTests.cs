@@ -128,8 +128,10 @@ namespace Game.Tests
             Assert.IsType<SellerioCaptured>(sellerio.CurrentState);
             Assert.Empty(kills);
             var killer = cable;
+            var captured = sellerio;
             Host.Run(1f);
             Assert.Same(killer, Assert.Single(kills));
+            Assert.True(captured.RagdollSwitcher.Ragdoll);
         }
 
         [Fact]

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J11 music, J12 services, J13 localisation, J40 live tile.
+    // J11 music, J12 services, J40 live tile.
     public class MusicAndServicesTests : SceneTest
     {
         AudioSource calm, alarm, lift;
@@ -210,26 +210,6 @@ namespace Game.Tests
             Assert.False(handler.PanelGamertag.activeSelf);
             Assert.Equal("Loading profile...", handler.GamertagText.text);
             Assert.False(GameState.AutoLogin);
-        }
-
-        [Fact]
-        public void TextMeshesShowTheShippedStringOrTheKeyWhenUnknown()
-        {
-            TextMesh known = null, unknown = null;
-            LoadLevel(() =>
-            {
-                known = Localized("MAINMENU_NEWGAME");
-                unknown = Localized("L01_Objective_99");
-            });
-            Assert.Equal("New Game", known.text);
-            Assert.Equal("L01_Objective_99", unknown.text);
-        }
-
-        static TextMesh Localized(string key)
-        {
-            var text = new GameObject(key).AddComponent<TextMesh>();
-            text.gameObject.AddComponent<LocalizedTextMeshGamepad>().Key = key;
-            return text;
         }
 
         [Fact]

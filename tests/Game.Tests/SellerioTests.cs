@@ -212,30 +212,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ALiveCableCapturesSellerioAndEndsInSellerioKilledEvent()
-        {
-            int killed = 0;
-            Level(() =>
-            {
-                var cable = new GameObject("Cable");
-                cable.transform.position = new Vector3(2f, 0f, 0f);
-                Box(Child<TriggerHelper>(cable, "Detector", new Vector3(0f, 0.5f, 0f)).gameObject, Vector3.zero, new Vector3(0.4f, 1f, 1f), true);
-                Child<ParticleSystem>(cable, "Particles");
-                Child<Light>(cable, "Light");
-                cable.AddComponent<ElectricCable>();
-            });
-            EventManager.Register<SellerioKilledEvent>(e => killed++);
-            var captured = sellerio;
-            TapAt(new Vector3(4f, 0f, 0f));
-            Host.Run(1.5f);
-            Assert.IsType<SellerioCaptured>(captured.CurrentState);
-            Assert.Equal(0, killed);
-            Host.Run(2f);
-            Assert.True(captured.RagdollSwitcher.Ragdoll);
-            Assert.Equal(1, killed);
-        }
-
-        [Fact]
         public void AFallEndsInSellerioKilledEventTwoSecondsAfterLanding()
         {
             int killed = 0;
