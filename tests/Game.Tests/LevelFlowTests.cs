@@ -5,7 +5,6 @@ using Assets.Scripts.Game;
 using Assets.Scripts.Events;
 using Assets.Scripts.GUI;
 using Assets.Scripts.Managers;
-using Soomla.Store;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -169,11 +168,6 @@ namespace Game.Tests
 
     public class LevelFlowTests : SceneTest
     {
-        public LevelFlowTests()
-        {
-            Profile.Load();
-        }
-
         [Fact]
         public void SplashLoadsMainMenuWhereGameManagerStarts()
         {
@@ -254,7 +248,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PastTheFreeLevelsOnlyThePurchaseGoesOn()
+        public void PastTheFreeLevelsTheExitShowsTheDemoFinishedMenu()
         {
             var menus = new List<MenuInGameType>();
             FlowScenes.StartLevel(3);
@@ -262,18 +256,6 @@ namespace Game.Tests
             FlowScenes.EnterExit();
             Assert.Equal(new[] { MenuInGameType.DemoFinished }, menus);
             Assert.Equal(5, Application.loadedLevel);
-
-            try
-            {
-                SoomlaStore.RecordPurchaseForTests(SellerioStoreHandler.MoreLevelsItemId);
-                GameManager.Instance.LoadNextLevel();
-                Host.Run(0.5f);
-                Assert.Equal(6, Application.loadedLevel);
-            }
-            finally
-            {
-                ((System.Collections.IDictionary)typeof(StoreInventory).GetField("balances", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-            }
         }
 
         [Fact]

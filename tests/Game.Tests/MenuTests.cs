@@ -250,18 +250,11 @@ namespace Game.Tests
             Tap(menuInGame.transform.Find("TextsDemoOver/PurchaseButton"));
             Assert.True(GameManager.Instance.MenuDisplayed);
             Assert.False(GameManager.Instance.IsLevelAccessible(4));
-            try
-            {
-                Soomla.Store.SoomlaStore.RecordPurchaseForTests(SellerioStoreHandler.MoreLevelsItemId);
-                Host.Run(1f);
-                Assert.True(menuInGame == null);
-                Assert.Equal(5, Application.loadedLevel);
-                Assert.True(GameManager.Instance.IsLevelAccessible(4));
-            }
-            finally
-            {
-                ((System.Collections.IDictionary)typeof(Soomla.Store.StoreInventory).GetField("balances", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-            }
+            Soomla.Store.SoomlaStore.RecordPurchaseForTests(SellerioStoreHandler.MoreLevelsItemId);
+            Host.Run(1f);
+            Assert.True(menuInGame == null);
+            Assert.Equal(5, Application.loadedLevel);
+            Assert.True(GameManager.Instance.IsLevelAccessible(4));
         }
 
         void StartLevel(int level = 0)
