@@ -21,11 +21,11 @@ namespace Game.Tests
             FlowScenes.StartLevel(0, level =>
             {
                 var cam = GameObject.Find("Main Camera");
-                var cinematics = FlowScenes.Child<CinematicsCamera>(cam.transform, "Cinematics");
+                var cinematics = Child<CinematicsCamera>(cam.transform, "Cinematics");
                 cinematics.gameObject.AddComponent<CinematicsStripes>();
-                FlowScenes.Child<Transform>(cinematics, "TopStripe");
-                FlowScenes.Child<Transform>(cinematics, "BottomStripe");
-                var skip = FlowScenes.Child<GUIButtonSkipCinematics>(cam.transform, "Skip");
+                Child<Transform>(cinematics, "TopStripe");
+                Child<Transform>(cinematics, "BottomStripe");
+                var skip = Child<GUIButtonSkipCinematics>(cam.transform, "Skip");
                 skip.gameObject.layer = 8;
                 skip.GetComponent<Rigidbody>().isKinematic = true;
                 skip.gameObject.AddComponent<AudioSource>();
@@ -38,7 +38,7 @@ namespace Game.Tests
                 machine.transform.position = new Vector3(8f, 3f, 0f);
                 var trigger = new GameObject("LookTrigger").AddComponent<CharacterTrigger>();
                 trigger.transform.position = new Vector3(3f, 0f, 0f);
-                trigger.TriggerCollider = FlowScenes.Child<TriggerHelper>(trigger, "Area");
+                trigger.TriggerCollider = Child<TriggerHelper>(trigger, "Area");
                 trigger.TriggerCollider.gameObject.AddComponent<BoxCollider>().isTrigger = true;
                 trigger.TriggerCollider.transform.localPosition = Vector3.up;
                 trigger.Targets = new Triggerable[] { machine };

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.Crane;
 using Assets.Scripts.ProgressMeter;
@@ -182,7 +181,7 @@ namespace Game.Tests
                 game.gameObject.AddComponent<ManualTrigger>().Targets = new Triggerable[] { door = Door() };
                 for (int i = 0; i < 2; i++)
                     (buttons[i] = Device<PushButton>(Vector3.zero, game)).GetComponent<ManualTrigger>().TriggerState = i;
-                Set(game, ("InputSources", buttons));
+                Set(game, "InputSources", buttons);
             });
             var finished = Watch<MinigameFinishedEvent>();
             var meters = game.GetComponentsInChildren<ProgressMeter>();
@@ -269,16 +268,23 @@ namespace Game.Tests
                     Button((slots[i] = Child<Transform>(crane, "Slot" + i, new Vector3(3f * (i - 1), 3.5f, 0f)).gameObject).transform);
                 crate = Thing<PickableObject>("Crate", new Vector3(-3f, 0f, 2f));
                 crate.gameObject.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
-                Box(crate, new Vector3(1.8f, 2f, 1.8f), false).center = new Vector3(0f, 1f, 0f);
-                Set(crate, ("kinematicAfterFall", false));
+                Box(crate, new Vector3(0f, 1f, 0f), new Vector3(1.8f, 2f, 1.8f), false);
+                Set(crate, "kinematicAfterFall", false);
                 Child<ActiveObject>(crate, "Light");
                 Button(crate);
-                Set(crane, ("movementX", x), ("movementY", y), ("validPositions", slots), ("pickables", new[] { crate }),
-                    ("positionsToFill", new[] { 1 }), ("positionsToEmpty", new int[0]), ("awardMinigame", true));
+                Set(crane, "movementX", x);
+                Set(crane, "movementY", y);
+                Set(crane, "validPositions", slots);
+                Set(crane, "pickables", new[] { crate });
+                Set(crane, "positionsToFill", new[] { 1 });
+                Set(crane, "positionsToEmpty", new int[0]);
+                Set(crane, "awardMinigame", true);
                 proxy = Thing<TriggerableHackingProxy>("Console", Vector3.zero);
                 proxy.Targets = new Hackable[] { crane };
                 var setter = Thing<CraneGoalSetter>("GoalSetter", Vector3.zero);
-                Set(setter, ("crane", crane), ("positionsToFill", new[] { 2 }), ("positionsToEmpty", new int[0]));
+                Set(setter, "crane", crane);
+                Set(setter, "positionsToFill", new[] { 2 });
+                Set(setter, "positionsToEmpty", new int[0]);
                 (goal = setter.gameObject.AddComponent<ManualTrigger>()).Targets = new Triggerable[] { setter };
             });
             var finished = Watch<MinigameFinishedEvent>();
@@ -347,8 +353,9 @@ namespace Game.Tests
                 Child<Transform>(capsule, "Door");
                 Child<BoxCollider>(capsule, "Platform", new Vector3(0f, -0.25f, 0f)).size = new Vector3(1.6f, 0.5f, 1.6f);
                 var sensor = Child<TriggerHelper>(capsule, "Sensor", new Vector3(0f, 1f, 0f));
-                Box(sensor, new Vector3(1.5f, 2f, 1.5f), true);
-                Set(capsule, ("sellerioSensor", sensor), ("_guiButtonObject", Button(capsule)));
+                Box(sensor, Vector3.zero, new Vector3(1.5f, 2f, 1.5f), true);
+                Set(capsule, "sellerioSensor", sensor);
+                Set(capsule, "_guiButtonObject", Button(capsule));
                 selector = Child<FloorSelectorHexa>(capsule, "FloorSelector", new Vector3(1f, 1.5f, -0.5f));
                 selector.ActiveFloors = new[] { true, true, false, false, false };
                 string[] names = { "ButtonUp", "ButtonLeave", "ButtonDown" }, faces = { "FaceUp", "ButtonFace", "FaceDown" };
@@ -401,7 +408,7 @@ namespace Game.Tests
                 Child<Animator>(sellerio, "Model").gameObject.AddComponent<SellerioEventsReceiver>();
                 var sensor = sellerio.gameObject.AddComponent<ActionSensor>();
                 sensor.Trigger = Child<TriggerHelper>(sellerio, "ActionSensor", new Vector3(0f, 0.5f, 0f));
-                Box(sensor.Trigger, Vector3.one, true);
+                Box(sensor.Trigger, Vector3.zero, Vector3.one, true);
                 build();
             });
             Host.LoadScene(2);
@@ -429,7 +436,7 @@ namespace Game.Tests
             var button = Child<T>(owner, name, new Vector3(0f, 0.5f, -0.5f));
             button.gameObject.layer = 8;
             button.GetComponent<Rigidbody>().isKinematic = true;
-            Box(button, Vector3.one, true);
+            Box(button, Vector3.zero, Vector3.one, true);
             return button;
         }
 
@@ -457,30 +464,6 @@ namespace Game.Tests
             var g = new GameObject(name);
             g.transform.position = position;
             return g.GetComponent<T>() ?? g.AddComponent<T>();
-        }
-
-        static T Child<T>(Component parent, string name, Vector3 localPosition = default(Vector3)) where T : Component
-        {
-            var g = new GameObject(name);
-            g.transform.SetParent(parent.transform);
-            g.transform.localPosition = localPosition;
-            return g.GetComponent<T>() ?? g.AddComponent<T>();
-        }
-
-        static BoxCollider Box(Component owner, Vector3 size, bool trigger)
-        {
-            var box = owner.gameObject.AddComponent<BoxCollider>();
-            box.size = size;
-            box.isTrigger = trigger;
-            return box;
-        }
-
-        // A value the scene gives a script's [SerializeField] field.
-        static void Set(object script, params (string field, object value)[] values)
-        {
-            foreach (var (field, value) in values)
-                for (var t = script.GetType(); t != null; t = t.BaseType)
-                    t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.SetValue(script, value);
         }
     }
 }

@@ -373,23 +373,5 @@ namespace Game.Tests
             wp.WP.position = new Vector3(x, 0, 0);
             return wp;
         }
-
-        internal static T Child<T>(object parent, string name, Vector3 localPosition = default(Vector3)) where T : Component
-        {
-            var g = new GameObject(name);
-            g.transform.SetParent(parent is GameObject p ? p.transform : ((Component)parent).transform);
-            g.transform.localPosition = localPosition;
-            return g.GetComponent<T>() ?? g.AddComponent<T>();
-        }
-
-        internal static BoxCollider Box(object on, Vector3 center, Vector3 size, bool trigger)
-        {
-            var box = (on is GameObject g ? g : ((Component)on).gameObject).AddComponent<BoxCollider>();
-            box.center = center;
-            box.size = size;
-            box.isTrigger = trigger;
-            return box;
-        }
-
     }
 }

@@ -29,10 +29,10 @@ namespace Game.Tests
             Host.RegisterScene(scene, "Level", () =>
             {
                 var managers = new GameObject("Managers");
-                Add<GameManager>(managers, "GameManager");
-                Add<MusicManager>(managers, "MusicManager");
-                Add<LevelPackEpisode1>(managers, "LevelPack").Thumbnails = new Material[8];
-                Add<Gestures>(managers, "Gestures");
+                Child<GameManager>(managers, "GameManager");
+                Child<MusicManager>(managers, "MusicManager");
+                Child<LevelPackEpisode1>(managers, "LevelPack").Thumbnails = new Material[8];
+                Child<Gestures>(managers, "Gestures");
                 new GameObject("GameConfig").AddComponent<GameConfig>();
                 new GameObject("CurrentLevelState").AddComponent<CurrentLevelState>();
                 var camera = new GameObject("Main Camera") { tag = "MainCamera" };
@@ -51,18 +51,18 @@ namespace Game.Tests
                 var body = s.AddComponent<Rigidbody>();
                 body.useGravity = false;
                 body.constraints = RigidbodyConstraints.FreezeRotation;
-                var model = Add<Animator>(s, "Model");
+                var model = Child<Animator>(s, "Model");
                 model.gameObject.AddComponent<SellerioEventsReceiver>();
-                Add<ParticleSystem>(s, "BlowParticles");
+                Child<ParticleSystem>(s, "BlowParticles");
                 var ragdoll = s.AddComponent<RagdollSwitcher>();
                 Set(ragdoll, "Model", model.gameObject);
                 Set(ragdoll, "DisableOnSwitch", new GameObject[0]);
                 sellerio = s.AddComponent<Sellerio>();
-                sellerio.mainCollider = Add<CapsuleCollider>(s, "Collider", new Vector3(0f, 0.55f, 0f));
+                sellerio.mainCollider = Child<CapsuleCollider>(s, "Collider", new Vector3(0f, 0.55f, 0f));
                 sellerio.mainCollider.radius = 0.25f;
                 sellerio.mainCollider.height = 1.1f;
                 var sensor = s.AddComponent<ActionSensor>();
-                sensor.Trigger = Add<TriggerHelper>(s, "ActionSensor", new Vector3(0f, 0.5f, 0f));
+                sensor.Trigger = Child<TriggerHelper>(s, "ActionSensor", new Vector3(0f, 0.5f, 0f));
                 Box(sensor.Trigger.gameObject, Vector3.zero, Vector3.one, true);
                 build();
             });
@@ -111,9 +111,9 @@ namespace Game.Tests
             Level(new Vector3(-3f, 0f, 0f), () =>
             {
                 cable = Thing<ElectricCable>("ElectricCable", Vector3.zero);
-                Box(Add<TriggerHelper>(cable, "Detector").gameObject, Vector3.zero, new Vector3(1f, 1f, 2f), true);
-                Add<ParticleSystem>(cable, "Particles");
-                Add<Light>(cable, "Light");
+                Box(Child<TriggerHelper>(cable, "Detector").gameObject, Vector3.zero, new Vector3(1f, 1f, 2f), true);
+                Child<ParticleSystem>(cable, "Particles");
+                Child<Light>(cable, "Light");
                 generator = Generator(false, cable.gameObject);
             });
             sellerio.transform.position = Vector3.zero;
@@ -163,7 +163,7 @@ namespace Game.Tests
                 var handler = Thing<SpecialHandler>("SpecialHandler", Vector3.zero);
                 handler.SteamVents = new[] { vent.gameObject };
                 zone = Thing<SellerioTrigger>("StealthTutorial", new Vector3(3f, 0f, 0f));
-                zone.TriggerCollider = Add<TriggerHelper>(zone, "Zone", new Vector3(0f, 1f, 0f));
+                zone.TriggerCollider = Child<TriggerHelper>(zone, "Zone", new Vector3(0f, 1f, 0f));
                 Box(zone.TriggerCollider.gameObject, Vector3.zero, new Vector3(1f, 2f, 2f), true);
                 zone.Targets = new Triggerable[] { handler, handler };
                 zone.TriggerStates = new[] { 4, 5 };
@@ -234,8 +234,8 @@ namespace Game.Tests
                 start.Generator = true;
                 start.RailTrack = track;
                 car = Thing<RailCar>("Car", Vector3.zero);
-                Add<Transform>(car, "Physics");
-                Add<Transform>(car, "MonorailMiniCar");
+                Child<Transform>(car, "Physics");
+                Child<Transform>(car, "MonorailMiniCar");
                 car.Speed = 2f;
                 var controller = Thing<MiniMonorailController>("Monorail", Vector3.zero);
                 controller.Cars = new List<RailCar> { car };
@@ -304,21 +304,21 @@ namespace Game.Tests
         void DialogueLevel(bool cinematics) => Level(Vector3.zero, () =>
         {
             var p = Thing<Gui3Pager>("Pager", Vector3.zero);
-            p.Pager = Add<Transform>(p, "Screen").gameObject;
-            pager = p.Text = Add<Text>(p.Pager, "Text");
-            var cinema = Add<CinematicsCamera>(GameObject.Find("Main Camera"), "Cinematics");
-            var stripes = Add<CinematicsStripes>(cinema, "Stripes");
-            Add<Transform>(stripes, "TopStripe");
-            Add<Transform>(stripes, "BottomStripe");
-            var skip = Add<GUIButtonSkipCinematics>(cinema, "Skip");
+            p.Pager = Child<Transform>(p, "Screen").gameObject;
+            pager = p.Text = Child<Text>(p.Pager, "Text");
+            var cinema = Child<CinematicsCamera>(GameObject.Find("Main Camera"), "Cinematics");
+            var stripes = Child<CinematicsStripes>(cinema, "Stripes");
+            Child<Transform>(stripes, "TopStripe");
+            Child<Transform>(stripes, "BottomStripe");
+            var skip = Child<GUIButtonSkipCinematics>(cinema, "Skip");
             skip.gameObject.AddComponent<AudioSource>();
             skip.CinematicsCamera = cinema;
             cinema.SkipButton = skip.gameObject;
             director = Thing<DialogueDirector>("Dialogues", Vector3.zero);
             var audio = director.SpeakersAudio = director.gameObject.AddComponent<DialogueSpeakersAudio>();
-            audio.OverseerAudio = Add<AudioSource>(director, "OverseerAudio");
-            audio.SellerioAudio = Add<AudioSource>(director, "SellerioAudio");
-            audio.ImprisonedSellerioAudio = Add<AudioSource>(director, "ImprisonedAudio");
+            audio.OverseerAudio = Child<AudioSource>(director, "OverseerAudio");
+            audio.SellerioAudio = Child<AudioSource>(director, "SellerioAudio");
+            audio.ImprisonedSellerioAudio = Child<AudioSource>(director, "ImprisonedAudio");
             overseer = Display(director, SpeakerName.Overseer);
             own = Display(director, SpeakerName.Sellerio);
             var script = director.gameObject.AddComponent<DialogueScript>();
@@ -348,8 +348,8 @@ namespace Game.Tests
                 wobling.WoblingBonusAudio = wobling.gameObject.AddComponent<AudioSource>();
                 Set(wobling.gameObject.AddComponent<ScriptedMovement>(), "Waypoints", new[] { new Vector3(-1.5f, 0f, 3.5f) });
                 Set(wobling.gameObject.AddComponent<Collectible>(), "collectibleId", "Wobling1");
-                Add<ActiveObject>(wobling, "Light");
-                var button = Add<GUIButtonObject>(wobling, "Button", new Vector3(0f, 0.5f, -0.5f));
+                Child<ActiveObject>(wobling, "Light");
+                var button = Child<GUIButtonObject>(wobling, "Button", new Vector3(0f, 0.5f, -0.5f));
                 button.gameObject.layer = 8;
                 button.GetComponent<Rigidbody>().isKinematic = true;
                 Box(button.gameObject, Vector3.zero, Vector3.one, true);
@@ -415,7 +415,7 @@ namespace Game.Tests
             levels.pushButton.Targets = new Triggerable[1];
             var enviro = new GameObject("EnviroManager").AddComponent(typeof(LevelManager).Assembly.GetType("EnviroManager"));
             var door = Host.Prefab("BlastDoor");
-            Add<Transform>(door, "Door");
+            Child<Transform>(door, "Door");
             Set(enviro, "BlastDoor", door.AddComponent<BlastDoor>());
             return levels;
         }
@@ -431,8 +431,8 @@ namespace Game.Tests
         static DialogueDisplay Display(DialogueDirector director, SpeakerName speaker)
         {
             var display = Thing<DialogueDisplay>(speaker + "Display", Vector3.zero);
-            display.DialogueCanvas = Add<Canvas>(display, "Canvas");
-            display.DialogueText = Add<Text>(display.DialogueCanvas, "Text");
+            display.DialogueCanvas = Child<Canvas>(display, "Canvas");
+            display.DialogueText = Child<Text>(display.DialogueCanvas, "Text");
             director.Speakers.Add(new DialogueSpeaker { Speaker = speaker, Display = display });
             return display;
         }
@@ -441,8 +441,8 @@ namespace Game.Tests
         {
             var coil = Thing<TeslaCoil>("TeslaCoil", Vector3.zero);
             coil.UpperIntervals = intervals;
-            Box(Add<TriggerHelper>(coil, "UpperDetector").gameObject, Vector3.zero, new Vector3(1f, 2f, 1f), true);
-            Add<Transform>(coil, "UpperSparks");
+            Box(Child<TriggerHelper>(coil, "UpperDetector").gameObject, Vector3.zero, new Vector3(1f, 2f, 1f), true);
+            Child<Transform>(coil, "UpperSparks");
             return coil;
         }
 
@@ -451,15 +451,15 @@ namespace Game.Tests
             var vent = Thing<SteamVentTimed>("SteamVent", at);
             vent.gameObject.AddComponent<KillSellerioWithDelay>();
             vent.IsEnabledFromStart = false;
-            Box(Add<TriggerHelper>(vent, "Steam").gameObject, new Vector3(0f, 0.5f, 0f), new Vector3(1f, 1f, 1f), true);
-            Add<ParticleSystem>(vent, "Particles");
+            Box(Child<TriggerHelper>(vent, "Steam").gameObject, new Vector3(0f, 0.5f, 0f), new Vector3(1f, 1f, 1f), true);
+            Child<ParticleSystem>(vent, "Particles");
             return vent;
         }
 
         PowerGenerator Generator(bool on, params GameObject[] powered)
         {
             var g = new GameObject("Generator");
-            Add<MeshRenderer>(g, "PowerGenerator").material = new Material(Shader.Find("Mobile/Diffuse"));
+            Child<MeshRenderer>(g, "PowerGenerator").material = new Material(Shader.Find("Mobile/Diffuse"));
             var generator = g.AddComponent<PowerGenerator>();
             generator.PowerGeneratorOnline = g.AddComponent<AudioSource>();
             generator.DefaultPowerEnabled = on;
@@ -472,23 +472,6 @@ namespace Game.Tests
             var g = new GameObject(name);
             g.transform.position = position;
             return g.AddComponent<T>();
-        }
-
-        static T Add<T>(object parent, string name, Vector3 localPosition = default(Vector3)) where T : Component
-        {
-            var g = new GameObject(name);
-            g.transform.SetParent(parent is GameObject p ? p.transform : ((Component)parent).transform);
-            g.transform.localPosition = localPosition;
-            return g.GetComponent<T>() ?? g.AddComponent<T>();
-        }
-
-        static BoxCollider Box(GameObject g, Vector3 center, Vector3 size, bool trigger)
-        {
-            var box = g.AddComponent<BoxCollider>();
-            box.center = center;
-            box.size = size;
-            box.isTrigger = trigger;
-            return box;
         }
 
 

@@ -146,13 +146,6 @@ namespace Game.Tests
             Host.Run(0.5f);
         }
 
-        public static T Child<T>(Component parent, string name) where T : Component
-        {
-            var g = new GameObject(name);
-            g.transform.SetParent(parent.transform);
-            return g.GetComponent<T>() ?? g.AddComponent<T>();
-        }
-
 
         // Starts at the main menu (as after the splash) and loads the level through GameManager.
         public static void StartLevel(int level, Action<int> extras = null)
@@ -264,7 +257,7 @@ namespace Game.Tests
             FlowScenes.StartLevel(7, level =>
             {
                 var credits = new GameObject("Credits").AddComponent<Credits>();
-                credits.Roll = FlowScenes.Child<Transform>(credits, "Roll");
+                credits.Roll = Child<Transform>(credits, "Roll");
                 credits.gameObject.SetActive(false);
                 Set(new GameObject("References").AddComponent<ReferencesHelper>(), "credits", credits);
             });

@@ -475,14 +475,5 @@ namespace Game.Tests
                     f.SetValue(script, f.FieldType == typeof(GameObject) ? g : g.AddComponent(f.FieldType));
                 }
         }
-
-        static T Child<T>(Component parent, string name) where T : Component { return Child<T>(parent.gameObject, name); }
-
-        static T Child<T>(GameObject parent, string name) where T : Component
-        {
-            var g = new GameObject(name);
-            g.transform.SetParent(parent.transform);
-            return g.GetComponent<T>() ?? g.AddComponent<T>();
-        }
     }
 }

@@ -43,6 +43,25 @@ namespace Game.Tests
             return camera;
         }
 
+        // A child of parent (a GameObject or a component's object) at localPosition, with a T on it.
+        internal static T Child<T>(object parent, string name, Vector3 localPosition = default(Vector3)) where T : Component
+        {
+            var g = new GameObject(name);
+            g.transform.SetParent(parent is GameObject p ? p.transform : ((Component)parent).transform);
+            g.transform.localPosition = localPosition;
+            return g.GetComponent<T>() ?? g.AddComponent<T>();
+        }
+
+        // A box collider on `on` (a GameObject or a component's object).
+        internal static BoxCollider Box(object on, Vector3 center, Vector3 size, bool trigger)
+        {
+            var box = (on is GameObject g ? g : ((Component)on).gameObject).AddComponent<BoxCollider>();
+            box.center = center;
+            box.size = size;
+            box.isTrigger = trigger;
+            return box;
+        }
+
         // A value the scene gives a script's private [SerializeField] field.
         internal static void Set(object script, string field, object value)
         {

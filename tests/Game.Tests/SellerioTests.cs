@@ -60,7 +60,9 @@ namespace Game.Tests
         {
             Level(() =>
             {
-                var pipe = Box(null, new Vector3(1.3f, 0.15f, 0f), new Vector3(0.2f, 0.3f, 1f), false).gameObject;
+                var pipe = new GameObject("Pipe");
+                pipe.transform.position = new Vector3(1.3f, 0.15f, 0f);
+                Box(pipe, Vector3.zero, new Vector3(0.2f, 0.3f, 1f), false);
                 pipe.AddComponent<Rigidbody>().isKinematic = true;
                 var zone = Child<TriggerHelper>(pipe, "Zone");
                 Box(zone.gameObject, Vector3.zero, new Vector3(1f, 1f, 1f), true);
@@ -234,7 +236,7 @@ namespace Game.Tests
             Host.RegisterScene(2, "Ep1-Lvl01", () =>
             {
                 camera = LevelManagers();
-                Box(null, new Vector3(8f, -0.5f, 0f), new Vector3(24f, 1f, 8f), false);
+                Box(new GameObject("Floor"), new Vector3(8f, -0.5f, 0f), new Vector3(24f, 1f, 8f), false);
 
                 var s = new GameObject("Sellerio");
                 sellerio = s.AddComponent<Sellerio>();
@@ -313,27 +315,5 @@ namespace Game.Tests
             Host.TouchUp(0, p.x + by.x, p.y + by.y);
             Host.Run(0.2f);
         }
-
-        static T Child<T>(GameObject parent, string name, Vector3 localPosition = default(Vector3)) where T : Component
-        {
-            var g = new GameObject(name);
-            g.transform.SetParent(parent.transform);
-            g.transform.localPosition = localPosition;
-            return g.GetComponent<T>() ?? g.AddComponent<T>();
-        }
-
-        static BoxCollider Box(GameObject owner, Vector3 position, Vector3 size, bool trigger)
-        {
-            if (owner == null)
-            {
-                owner = new GameObject("Box");
-                owner.transform.position = position;
-            }
-            var box = owner.AddComponent<BoxCollider>();
-            box.size = size;
-            box.isTrigger = trigger;
-            return box;
-        }
-
     }
 }
