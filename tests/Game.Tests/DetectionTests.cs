@@ -9,7 +9,7 @@ using static Game.Tests.EnemyTests;
 
 namespace Game.Tests
 {
-    // J24-J27: detection and the devices that raise the alarm, the alarm, the Overseer's orders, the small helper bot.
+    // Detection and the devices that raise the alarm, the alarm, the Overseer's orders, the small helper bot.
     public class DetectionTests : SceneTest
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Level devices (J18, J19, J28-J31) in small scenes built from the game's own components.
+    // Level devices in small scenes built from the game's own components.
     public class DeviceTests : SceneTest
     {
         Sellerio sellerio;

@@ -10,7 +10,7 @@ using TS = AISystem.States.TaskableCatcherAI;
 
 namespace Game.Tests
 {
-    // J22-J23: the catchers (Catcher, TaskableCatcher, CatcherAI) in a small level with its managers.
+    // The catchers (Catcher, TaskableCatcher, CatcherAI) in a small level with its managers.
     public class EnemyTests : SceneTest
     {
         [Fact]

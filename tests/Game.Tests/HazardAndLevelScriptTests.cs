@@ -17,7 +17,7 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-    // Hazards, transport, dialogues, level scripts, collectibles, levels from data and debug tools (J32-J36, J38, J39).
+    // Hazards, transport, dialogues, level scripts, collectibles, levels from data and debug tools.
     public class HazardAndLevelScriptTests : SceneTest
     {
         Sellerio sellerio;
@@ -71,7 +71,6 @@ namespace Game.Tests
             Host.Run(0.1f);
         }
 
-        // J32
         [Fact]
         public void PoweredTeslaCoilKillsSellerioUnpoweredDoesNot()
         {
@@ -151,7 +150,7 @@ namespace Game.Tests
             Assert.Same(killer, Assert.Single(kills));
         }
 
-        // J35: level 1's handler, on Sellerio entering its trigger, unlocks stealth and starts the steam vents.
+        // Level 1's handler, on Sellerio entering its trigger, unlocks stealth and starts the steam vents.
         [Fact]
         public void Level1HandlerRunsItsStepsWhenSellerioEntersTheTrigger()
         {
@@ -180,7 +179,6 @@ namespace Game.Tests
             Assert.False(zone.gameObject.activeSelf);
         }
 
-        // J33
         [Fact]
         public void ConveyorSpawnsItsObjectsInTurnEachInterval()
         {
@@ -254,7 +252,7 @@ namespace Game.Tests
             Assert.InRange(car.transform.position.x, 0f, 0.5f);
         }
 
-        // J34: each line shows on its speaker's display in turn; the post-dialogue trigger puts a message on the pager.
+        // Each line shows on its speaker's display in turn; the post-dialogue trigger puts a message on the pager.
         [Fact]
         public void DialogueShowsItsLinesThenItsTriggerPutsAMessageOnThePager()
         {
@@ -332,7 +330,7 @@ namespace Game.Tests
             director.Scripts = new[] { script };
         });
 
-        // J36: a tap on a wobling sends Sellerio to free it; it counts in the level state and the score.
+        // A tap on a wobling sends Sellerio to free it; it counts in the level state and the score.
         [Fact]
         public void TappedWoblingCountsInTheLevelStateAndScore()
         {
@@ -365,7 +363,7 @@ namespace Game.Tests
             Assert.Equal(score + CurrentLevelState.CollectibleScore, level.GetScore(false));
         }
 
-        // J38: the small room shipped under Resources/Levels: tiles, Sellerio's spawner, a push button opening a blast door.
+        // The small room shipped under Resources/Levels: tiles, Sellerio's spawner, a push button opening a blast door.
         [Fact]
         public void LevelManagerBuildsTheRoomFromItsXml()
         {
@@ -384,7 +382,7 @@ namespace Game.Tests
             Assert.True(door.IsClosed);
         }
 
-        // J39: the logger writes what the game logs into its HTML file, closed when the logger goes.
+        // The logger writes what the game logs into its HTML file, closed when the logger goes.
         [Fact]
         public void LoggerWritesTheLevelLoadIntoItsHtmlLog()
         {
@@ -475,7 +473,7 @@ namespace Game.Tests
         }
 
 
-        // J39: with a gamepad plugged in, the bumpers enter the cheat codes: LLLLR hides the GUI, RRRRL shows it, LLLLL
+        // With a gamepad plugged in, the bumpers enter the cheat codes: LLLLR hides the GUI, RRRRL shows it, LLLLL
         // turns it off for good.
         [Fact]
         public void GamepadBumperCheatCodesToggleTheGui()

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The menus (J2-J5, J9): the main menu and its panels, level selection with the purchase gate, the older 3D main
+    // The menus: the main menu and its panels, level selection with the purchase gate, the older 3D main
     // menu and the in-game menu, clicked as a player clicks them.
     public class MenuTests : SceneTest
     {

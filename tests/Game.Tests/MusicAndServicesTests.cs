@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J11 music, J12 services, J40 live tile.
+    // Music, services and the live tile.
     public class MusicAndServicesTests : SceneTest
     {
         AudioSource calm, alarm, lift;
