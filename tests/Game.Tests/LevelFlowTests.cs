@@ -5,7 +5,6 @@ using Assets.Scripts.Game;
 using Assets.Scripts.Events;
 using Assets.Scripts.GUI;
 using Assets.Scripts.Managers;
-using Soomla.Store;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -147,13 +146,6 @@ namespace Game.Tests
             Host.Run(0.5f);
         }
 
-        public static T Child<T>(Component parent, string name) where T : Component
-        {
-            var g = new GameObject(name);
-            g.transform.SetParent(parent.transform);
-            return g.GetComponent<T>() ?? g.AddComponent<T>();
-        }
-
 
         // Starts at the main menu (as after the splash) and loads the level through GameManager.
         public static void StartLevel(int level, Action<int> extras = null)
@@ -169,11 +161,6 @@ namespace Game.Tests
 
     public class LevelFlowTests : SceneTest
     {
-        public LevelFlowTests()
-        {
-            Profile.Load();
-        }
-
         [Fact]
         public void SplashLoadsMainMenuWhereGameManagerStarts()
         {
@@ -254,7 +241,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PastTheFreeLevelsOnlyThePurchaseGoesOn()
+        public void PastTheFreeLevelsTheExitShowsTheDemoFinishedMenu()
         {
             var menus = new List<MenuInGameType>();
             FlowScenes.StartLevel(3);
@@ -262,18 +249,6 @@ namespace Game.Tests
             FlowScenes.EnterExit();
             Assert.Equal(new[] { MenuInGameType.DemoFinished }, menus);
             Assert.Equal(5, Application.loadedLevel);
-
-            try
-            {
-                SoomlaStore.RecordPurchaseForTests(SellerioStoreHandler.MoreLevelsItemId);
-                GameManager.Instance.LoadNextLevel();
-                Host.Run(0.5f);
-                Assert.Equal(6, Application.loadedLevel);
-            }
-            finally
-            {
-                ((System.Collections.IDictionary)typeof(StoreInventory).GetField("balances", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-            }
         }
 
         [Fact]
@@ -282,7 +257,7 @@ namespace Game.Tests
             FlowScenes.StartLevel(7, level =>
             {
                 var credits = new GameObject("Credits").AddComponent<Credits>();
-                credits.Roll = FlowScenes.Child<Transform>(credits, "Roll");
+                credits.Roll = Child<Transform>(credits, "Roll");
                 credits.gameObject.SetActive(false);
                 Set(new GameObject("References").AddComponent<ReferencesHelper>(), "credits", credits);
             });

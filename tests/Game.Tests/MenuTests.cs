@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The menus (J2-J5, J9): the main menu and its panels, level selection with the purchase gate, the older 3D main
+    // The menus: the main menu and its panels, level selection with the purchase gate, the older 3D main
     // menu and the in-game menu, clicked as a player clicks them.
     public class MenuTests : SceneTest
     {
@@ -254,18 +254,11 @@ namespace Game.Tests
             Tap(menuInGame.transform.Find("TextsDemoOver/PurchaseButton"));
             Assert.True(GameManager.Instance.MenuDisplayed);
             Assert.False(GameManager.Instance.IsLevelAccessible(4));
-            try
-            {
-                Soomla.Store.SoomlaStore.RecordPurchaseForTests(SellerioStoreHandler.MoreLevelsItemId);
-                Host.Run(1f);
-                Assert.True(menuInGame == null);
-                Assert.Equal(5, Application.loadedLevel);
-                Assert.True(GameManager.Instance.IsLevelAccessible(4));
-            }
-            finally
-            {
-                ((System.Collections.IDictionary)typeof(Soomla.Store.StoreInventory).GetField("balances", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-            }
+            Soomla.Store.SoomlaStore.RecordPurchaseForTests(SellerioStoreHandler.MoreLevelsItemId);
+            Host.Run(1f);
+            Assert.True(menuInGame == null);
+            Assert.Equal(5, Application.loadedLevel);
+            Assert.True(GameManager.Instance.IsLevelAccessible(4));
         }
 
         void StartLevel(int level = 0)
@@ -486,15 +479,6 @@ namespace Game.Tests
                     g.transform.SetParent(script.transform);
                     f.SetValue(script, f.FieldType == typeof(GameObject) ? g : g.AddComponent(f.FieldType));
                 }
-        }
-
-        static T Child<T>(Component parent, string name) where T : Component { return Child<T>(parent.gameObject, name); }
-
-        static T Child<T>(GameObject parent, string name) where T : Component
-        {
-            var g = new GameObject(name);
-            g.transform.SetParent(parent.transform);
-            return g.GetComponent<T>() ?? g.AddComponent<T>();
         }
     }
 }
