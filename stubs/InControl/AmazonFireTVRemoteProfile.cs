@@ -1,5 +1,5 @@
 // Stand-in for InControl's Amazon Fire TV remote profile (the InControl plug-in is not available): a remote, chosen for a
-// joystick of that name, with two buttons (select is button 0, Back the Escape key) and its d-pad on axes 4/5 (y down),
+// joystick of that name, with two buttons (select is button 0, Back button 1) and its d-pad on axes 4/5 (y down),
 // which moves the left stick as the generic pad's d-pad does.
 namespace InControl
 {
@@ -12,7 +12,7 @@ namespace InControl
             ButtonMappings = new[]
             {
                 GenericJoystickProfile.Map(InputControlType.Action1, new UnityButtonSource(0)),
-                GenericJoystickProfile.Map(InputControlType.Back, new KeyBindingSource(Key.Escape))
+                GenericJoystickProfile.Map(InputControlType.Back, new UnityButtonSource(1))
             };
             AnalogMappings = new[]
             {
