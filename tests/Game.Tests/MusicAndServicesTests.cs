@@ -153,6 +153,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PlayQueueStoppedMidCrossfadeSilencesBothSongs()
+        {
+            var queue = new PlayQueue(2);
+            var owner = new GameObject("Audio");
+            for (int i = 0; i < 2; i++)
+            {
+                var song = ScriptableObject.CreateInstance<Song>();
+                song.audioSource = owner.AddComponent<AudioSource>();
+                song.audioSource.clip = AudioClip.Create("song" + i, 1000, 1, 1000, false);
+                song.crossfade = 0.5f;
+                queue.AddSong(song);
+            }
+            queue.Play();
+            Host.Run(0.7f);
+            queue.UpdateQueue();
+            Assert.True(queue.songs[1].audioSource.isPlaying);
+
+            queue.Stop();
+            Assert.False(queue.songs[0].audioSource.isPlaying || queue.songs[1].audioSource.isPlaying);
+        }
+
+        [Fact]
         public void RoomTimeReachesAnalyticsWithItsParameters()
         {
             LoadLevel(() =>

@@ -63,6 +63,8 @@ public class PlayQueue {
             Song song = songs[currentSong];
             AudioSource source = song.audioSource;
             source.Stop();
+            if (currentSong < songs.Count - 1)
+                songs[currentSong + 1].audioSource.Stop();
         }
 
         currentSong = -1;
