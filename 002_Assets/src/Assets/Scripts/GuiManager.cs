@@ -4,7 +4,7 @@ public class GuiManager : MonoBehaviour
 {
 	private static GuiManager instance;
 
-	private readonly GuiContainer root = new GuiContainer();
+	private GuiContainer root;
 	private int updatedFrame = -1;
 
 	public static GuiManager Instance
@@ -19,6 +19,11 @@ public class GuiManager : MonoBehaviour
 			}
 			return instance;
 		}
+	}
+
+	private void Awake()
+	{
+		this.root = new GuiContainer();
 	}
 
 	public void AddObject(GuiObject obj)
