@@ -166,6 +166,7 @@ public class MusicManager : Singleton<MusicManager>, ITriggerableByProxy
 		{
 			this.CurrentPlaylist.Stop();
 		}
+		this.currentPlaylistIdx = -1;
 	}
 
 	public void Mute()
