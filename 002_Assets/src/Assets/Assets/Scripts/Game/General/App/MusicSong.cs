@@ -36,7 +36,7 @@ public class MusicSong
 		{
 			return;
 		}
-		this.time = 0f;
+		this.time = (this.state == MusicSong.State.FadingIn) ? this.fadeTime - this.time : 0f;
 		this.fadeTime = this.playlist.Manager.CrossfadeTime;
 		this.state = MusicSong.State.FadingOut;
 	}
