@@ -68,7 +68,7 @@ namespace Assets.Scripts.GUI
         {
             while (true)
             {
-                messageBox.text = Pager.LoadingQuotes[(int)(UnityEngine.Random.value * Pager.LoadingQuotes.Length - 1)];
+                messageBox.text = Pager.LoadingQuotes[UnityEngine.Random.Range(0, Pager.LoadingQuotes.Length)];
                 yield return new WaitForSeconds(3f);
             }
         }

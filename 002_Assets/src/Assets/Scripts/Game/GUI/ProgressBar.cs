@@ -21,7 +21,7 @@ public class ProgressBar : GuiObject
         _mainTexture = TextureFromColor(new Color(0.94509804f, 0.42745098f, 0.15294118f));
         _progressRect = new Rect(rect);
         _loadingTime = DateTime.Now;
-        _loadingText = Pager.LoadingQuotes[(int)(UnityEngine.Random.value*Pager.LoadingQuotes.Length-1)];
+        _loadingText = Pager.LoadingQuotes[UnityEngine.Random.Range(0, Pager.LoadingQuotes.Length)];
     }
 
     public void SetProgress(float progress)
@@ -51,7 +51,7 @@ public class ProgressBar : GuiObject
         // Change information to be shown during the loading periods
         if(DateTime.Now - _loadingTime > TimeSpan.FromSeconds(1.5))
         {
-            _loadingText = Pager.LoadingQuotes[(int)(UnityEngine.Random.value * Pager.LoadingQuotes.Length - 1)];
+            _loadingText = Pager.LoadingQuotes[UnityEngine.Random.Range(0, Pager.LoadingQuotes.Length)];
             _loadingTime = DateTime.Now;
             Debug.Log(_loadingText);
         }
