@@ -141,15 +141,15 @@ public class CurrentLevelState : Singleton<CurrentLevelState>
             scoreLines[4].Score = 0;
         }
 
-        score += enemiesDestroyed * CollectibleScore;
+        score += enemiesDestroyed * EnemyDestroyedScore;
         scoreLines[5].Label = string.Format(Language.Get("SCORE_ENEMY"), enemiesDestroyed.ToString());
-        scoreLines[5].Score = enemiesDestroyed * CollectibleScore;
+        scoreLines[5].Score = enemiesDestroyed * EnemyDestroyedScore;
 
         score += minigamesFinished * MinigameFinishedScore;
         scoreLines[6].Label = string.Format(Language.Get("SCORE_MINIGAME"), minigamesFinished.ToString());
         scoreLines[6].Score = minigamesFinished * MinigameFinishedScore;
 
-        if (GameState.CurrentLevelTime < Singleton<LevelPack>.Instance.GetParTime(Singleton<GameManager>.Instance.CurrentLevelIndex))
+        if (levelFinished && GameState.CurrentLevelTime < Singleton<LevelPack>.Instance.GetParTime(Singleton<GameManager>.Instance.CurrentLevelIndex))
         {
             score += ParTimeScore;
             scoreLines[7].Score = ParTimeScore;
