@@ -77,7 +77,7 @@ public class Logger : Singleton<Logger>
     /// </summary>
     private void OnDestroy()
     {
-        if (LogToFile)
+        if (LogToFile && sw != null)
         {
             WriteHtmlOutro();
             sw.Close();
