@@ -21,6 +21,7 @@ public class OrtoShotTaker : MonoBehaviour {
         screenshot.ReadPixels(new Rect(0, 0, OrthoCam.targetTexture.width, OrthoCam.targetTexture.height), 0, 0);
         screenshot.Apply();
         byte[] bytes = screenshot.EncodeToJPG(100);
+        Destroy(screenshot);
         File.WriteAllBytes(FilePath + "\\Screenshot" + ScreenshotIndex + ".jpg", bytes);
         Debug.Log("Saved screenshot: " + FilePath + "\\Screenshot" + ScreenshotIndex + ".jpg");
         ScreenshotIndex++;
