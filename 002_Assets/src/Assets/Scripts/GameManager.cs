@@ -557,6 +557,9 @@ public class GameManager : Singleton<GameManager>
         deleteSavesOnLoad = true;
         startLevelOnInfoScreen = false;
         levelFinishedDisplayed = false;
+        InputManager.OnDeviceAttached -= ControllerModified;
+        InputManager.OnDeviceDetached -= ControllerModified;
+        InputManager.OnActiveDeviceChanged -= ActiveDeviceChanged;
         InputManager.OnDeviceAttached += ControllerModified;
         InputManager.OnDeviceDetached += ControllerModified;
         InputManager.OnActiveDeviceChanged += ActiveDeviceChanged;
