@@ -55,7 +55,7 @@ namespace Game.Tests
         [Fact]
         public void TaskableCatcherTakesItsTasksInTurnPatrolGuardChargeByTheirPaths()
         {
-            TaskableCatcher c = null; Charger charger = null;
+            TaskableCatcher c = null; Charger charger = null; CatcherTasksManager manager = null; CatcherTasksGroup other = null;
             Level(() =>
             {
                 charger = MakeCharger(new Vector3(0, 0, 1));
@@ -66,7 +66,10 @@ namespace Game.Tests
                 Set(path, "steps", new MovePathStep[] { vent });
                 Set(patrol, "pathToNextTask", path);
                 c = Taskable(Vector3.zero, patrol, Task<CatcherGuardTask>("waypoint", Wp(-2).WP), Task<CatcherChargeTask>("chargerToUse", charger));
-                var manager = new GameObject("Tasks").AddComponent<CatcherTasksManager>();
+                other = new CatcherTasksGroup();
+                Set(other, "tasks", new CatcherTask[] { Task<CatcherPatrolTask>("waypoints", new[] { Wp(3) }) });
+                Set(c, "tasksGroups", new[] { c.TasksGroups[0], other });
+                manager = new GameObject("Tasks").AddComponent<CatcherTasksManager>();
                 Set(manager, "catchers", new[] { c });
                 manager.TaskSwitchInterval = 5;
             });
@@ -80,6 +83,10 @@ namespace Game.Tests
             Assert.Same(c, charger.ChargingCatcher);
             Assert.True(RunUntil(() => c.AIController.CurrentState is TS.Patrol, 10));
             Assert.False(charger.Charging);
+            Assert.True(RunUntil(() => c.AIController.CurrentState is TS.Guard, 6));
+            manager.SwitchTasksGroup(1);
+            Assert.True(RunUntil(() => c.AIController.CurrentState is TS.Patrol, 6));
+            Assert.Same(other.Tasks[0], c.CurrentTask);
         }
 
         [Fact]

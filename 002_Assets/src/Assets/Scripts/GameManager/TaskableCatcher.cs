@@ -186,6 +186,11 @@ public class TaskableCatcher : GameBaseBehaviour, IDestroyableEnemy, IPausableEn
 	/// </summary>
 	public void UpdateTask()
 	{
+		if (TaskGroupSwitched)
+		{
+			taskIdx = targetTaskIdx = 0;
+			taskSwitched = taskUpdateReady = false;
+		}
 		taskGroupIdx = targetTaskGroupIdx;
 		
 		if (TaskSwitched && taskUpdateReady)
