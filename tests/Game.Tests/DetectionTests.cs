@@ -59,6 +59,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SearchLightThatDoesNotChaseRaisesTheAlarmOnceADetection()
+        {
+            Level(() =>
+            {
+                MakeSellerio(Vector3.zero);
+                Devices["SearchLight"]().GetComponent<SearchLight>().ChaseSellerio = false;
+            });
+            var found = Events<IntruderFoundAlarmEvent>();
+
+            Assert.True(RunUntil(() => found.Count > 0, 3));
+            Host.Run(1);
+            Assert.Single(found);
+        }
+
+        [Fact]
         public void SecurityScannerScansOnlyWhileItsGeneratorIsOn()
         {
             PowerGenerator generator = null;

@@ -82,6 +82,10 @@ public class SLDetection : SLState
             {
                 Machine.ChangeState(Machine.GetState<SLFollowingIntruder>());
             }
+            else
+            {
+                Machine.ChangeState(Machine.GetState<SLMoveToNextWP>());
+            }
         }
 
 	}
