@@ -533,12 +533,6 @@ public class Catcher : BaseMachine<CatcherState>, IPausableEnemy
 	{
 		Debug.Log("Catcher -> Detected.\n");
 
-		if (audioIdle != null && audioIdle.clip != null && audioIdle.isPlaying)
-			audioIdle.Stop();
-		if (audioHey != null && audioHey.clip != null)
-			audioHey.PlayDelayed(0f);
-
-
 		DetectedBy detectedBy = GetSensorType(sensor);
 		if ((detectedBy & enabledSensors) == 0)
 		{
@@ -556,6 +550,11 @@ public class Catcher : BaseMachine<CatcherState>, IPausableEnemy
 		{
 			return;
 		}
+
+		if (audioIdle != null && audioIdle.clip != null && audioIdle.isPlaying)
+			audioIdle.Stop();
+		if (audioHey != null && audioHey.clip != null)
+			audioHey.PlayDelayed(0f);
 
 		intruderDetection |= detectedBy;
 		if (Intruder == null)
