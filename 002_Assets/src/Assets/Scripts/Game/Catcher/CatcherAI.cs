@@ -390,7 +390,7 @@ public class CatcherAI : GameBaseBehaviour, IDestroyableEnemy,IPausableEnemy, IC
             {
                 if(!RagdollSwitcher.Ragdoll)
                 {
-                    if(eyeLight.activeSelf)
+                    if((eyeLight == null || eyeLight.activeSelf) && CommonPhrases.Length > 0)
                     {
                         if ((AIController.CurrentState is Patrol ||
                             AIController.CurrentState is MoveToLastWaypoint ||
