@@ -19,6 +19,7 @@ public class CatcherTazeIntruder : CatcherState
 	public override void Start()
 	{
 		killed = false;
+		time = 0;
         Machine.Intruder.Capture(explode: true);
         
         var sparkleParent = Machine.FindChildRecursive("TaserSparkle");
@@ -33,7 +34,7 @@ public class CatcherTazeIntruder : CatcherState
             this.sparkles[i].Play();
         }
         
-        if (Machine.audioLaughterEvil != null)
+        if (Machine.TaserAudio != null)
         {
             Machine.TaserAudio.Play(PlayAudioFlags.ChatterColleague);
         }
