@@ -128,6 +128,8 @@ public class ActorTimeIcon : GameBaseBehaviour
         }
         else
         {
+            if (_state == TimeIconState.Shown)
+                _popCurrTime = 0;
             _state    = TimeIconState.Hiding;
             Progress = 0;
         }
