@@ -14,8 +14,10 @@ public class TrackedMovement : CharacterMovement
         leftLeg = FindChildRecursive(transform, "LeftLeg");
         rightLeg = FindChildRecursive(transform, "RightLeg");
 
-        origLeftRotation = leftLeg.localRotation;
-        origRightRotation = rightLeg.localRotation;
+        if (leftLeg != null)
+            origLeftRotation = leftLeg.localRotation;
+        if (rightLeg != null)
+            origRightRotation = rightLeg.localRotation;
     }
 
 	// Update is called once per frame
