@@ -167,6 +167,9 @@ public class SecurityScanner : GameBaseBehaviour
 			if (time < this.InitialDelay) return;
 			time = 0f;
 			this.state = SecurityScannerState.On;
+			this.EnableSensor();
+			if (this.SecurityScannerAudioSource != null)
+				this.SecurityScannerAudioSource.Play();
 			return;
 		}
 
