@@ -332,7 +332,7 @@ public class SearchLight : BaseMachine<SLState>, IPausableEnemy
 	{
 		if (AudioAlert != null)
 		{
-			AudioAlert.Play();
+			AudioAlert.Stop();
 		}
 
 		Singleton<GameManager>.Instance.RegisterPausableEnemy(this);
