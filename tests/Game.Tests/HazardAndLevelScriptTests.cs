@@ -270,6 +270,11 @@ namespace Game.Tests
             Assert.False(own.DialogueCanvas.gameObject.activeSelf);
             Assert.Equal("Find the exit ", pager.text);
             Assert.True(pager.gameObject.activeInHierarchy);
+            EventManager.FireEvent(new PagerMessageEvent(this) { MessageType = PagerMessageType.ObjectiveUpdate, Message = "1\n2\n3\n4\n5\n6\n7" });
+            Host.Run(10f);
+            Assert.Equal("4\n5\n6\n7\n", pager.text);
+            Host.Run(4f);
+            Assert.Equal("", pager.text);
         }
 
         // In cinematics the skip button comes after the input block; Cancel (Left Shift) ends the dialogue at once,

@@ -213,7 +213,7 @@ namespace Assets.Scripts.Game.Gui3
                 0.3f, ANIM_TIME,  ANIM_TIME, ANIM_TIME, ANIM_TIME, ANIM_TIME, ANIM_TIME, 1.5f
             };
 
-            for (int i = 0; i < 3; i++)
+            for (int i = 1; i < Math.Max(text.Length, MAX_LINES); i++)
             {
                 timesF.Add(ANIM_TIME);
             }
