@@ -234,6 +234,9 @@ namespace Game.Tests
         {
             StartLevel();
             var menuInGame = UnityEngine.Object.FindObjectOfType<MenuInGame>();
+            Tap(GameObject.Find("MenuButton").transform);
+            Press(KeyCode.W);
+            Tap(menuInGame.transform.Find("TextsGameOver/ResumeGame"));
             EventManager.FireEvent(new DisplayMenuEvent(this, MenuInGameType.ShowAds));
             Host.Run(1f);
             Assert.Equal(0f, Time.timeScale);

@@ -349,6 +349,7 @@ namespace Assets.Scripts.GUI
                     break;
                 case MenuInGameType.ShowAds:
                     _countdown = 4;
+                    selection = 0;
                     _countDownRunning = true;
                     _adsCountdown.gameObject.SetActive(_countDownRunning);
                     Radical.DeactivateChildren(Radical.FindChildIncludingDeactivated(transform, "TextsDemoOver"));
