@@ -261,7 +261,8 @@ static class Scenes
         var g = new GameObject(name);
         g.transform.SetParent(parent.transform);
         g.transform.localPosition = localPosition;
-        return g.GetComponent<T>() ?? g.AddComponent<T>();
+        var c = g.GetComponent<T>();
+        return c != null ? c : g.AddComponent<T>();
     }
 
     static BoxCollider Box(Component parent, string name, Vector3 localPosition, Vector3 size, bool trigger)
