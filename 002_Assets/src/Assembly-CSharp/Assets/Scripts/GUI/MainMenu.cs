@@ -683,7 +683,7 @@ namespace Assets.Scripts.GUI
 
         private IEnumerator FadeToLoading()
         {
-            FadeToIntroCanvas.gameObject.SetActive(true);
+            FadeToLoadingCanvas.gameObject.SetActive(true);
             yield return new WaitForSeconds(.5f);
             Singleton<GameManager>.Instance.continueBtn_Click(this, null);
             yield return null;
