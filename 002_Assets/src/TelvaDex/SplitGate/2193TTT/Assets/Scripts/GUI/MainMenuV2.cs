@@ -269,7 +269,7 @@ namespace Assets.Scripts.GUI
         {
             if (State != MainMenuState.MainScreen) return;
 
-            if (allowExitGame && GameManager.Instance.Controls.Back() || Input.GetKeyDown(KeyCode.Escape))
+            if (allowExitGame && (GameManager.Instance.Controls.Back() || Input.GetKeyDown(KeyCode.Escape)))
             {
                 Application.Quit();
                 return;
