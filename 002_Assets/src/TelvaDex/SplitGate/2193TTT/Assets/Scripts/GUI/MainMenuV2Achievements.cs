@@ -59,7 +59,7 @@ public class MainMenuV2Achievements : MonoBehaviour
             _cursorPos.Y--;
             if (_cursorPos.Y < 0)
             {
-                _cursorPos.Y = 1;
+                _cursorPos.Y = 2;
             }
             RepositionMarker();
         }
