@@ -131,6 +131,7 @@ namespace Assets.Scripts.Game.Dialogues
 
                 coded[i] = new string(word);
                 builder.Append(coded[i]);
+                builder.Append(" ");
             }
 
             DialogueText.text = builder.ToString();
