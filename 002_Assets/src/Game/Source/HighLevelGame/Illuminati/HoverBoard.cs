@@ -104,6 +104,7 @@ public class HoverBoard : Trigger, IFocusable
 
     private void TextVisible(bool isVisible)
     {
+        bool revealed = isVisible && !_textIsEnabled;
         _textIsEnabled = isVisible;
         
         if (_text != null)
@@ -131,7 +132,7 @@ public class HoverBoard : Trigger, IFocusable
             _activeObject.enabled = isVisible;
         }
 
-	if (TextRevealAudio && _text != null && _text.enabled)
+	if (TextRevealAudio && revealed && _text != null && _text.enabled)
 	  {
 	    TextRevealAudio.Play();
 	  }
