@@ -10,7 +10,8 @@ public class GUIButtonNumbered : Assets.Scripts.Game.GUIButtonObject
 	
 	public override void Clicked()
 	{	
-		ButtonAudio.Play();
+		if (ButtonAudio != null)
+			ButtonAudio.Play();
 		base.Clicked();
 	}
 }
