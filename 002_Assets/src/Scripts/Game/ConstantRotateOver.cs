@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class ConstantRotateBounds : GameBaseBehaviour
+public class ConstantRotateOver : GameBaseBehaviour
 {
     public float Speed;
     public Vector3 Axis = Vector3.up;
