@@ -150,6 +150,23 @@ namespace Game.Tests
             Assert.Same(killer, Assert.Single(kills));
         }
 
+        [Fact]
+        public void TunnelFanAirflowSoundPlaysThroughWhileItsRotorSpins()
+        {
+            TunnelFan fan = null;
+            Level(new Vector3(-8f, 0f, 0f), () =>
+            {
+                fan = Thing<TunnelFan>("TunnelFan", new Vector3(5f, 0f, 0f));
+                for (int i = 0; i < 4; i++)
+                    Box(Child<TriggerHelper>(fan, "Detector" + i), Vector3.zero, Vector3.one, true);
+                Child<Transform>(fan, "TunnelFanRotor");
+                fan.AudioFlow = fan.gameObject.AddComponent<AudioSource>();
+                fan.AudioFlow.clip = AudioClip.Create("Airflow", 60000, 1, 1000, false);
+            });
+            Host.Run(2f);
+            Assert.InRange(fan.AudioFlow.time, 1.5f, 2.2f);
+        }
+
         // Level 1's handler, on Sellerio entering its trigger, unlocks stealth and starts the steam vents.
         [Fact]
         public void Level1HandlerRunsItsStepsWhenSellerioEntersTheTrigger()

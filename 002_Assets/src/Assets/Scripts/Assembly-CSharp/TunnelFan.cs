@@ -169,7 +169,10 @@ public class TunnelFan : KillSellerioWithDelay, IPowered
 		{
 			if (state == FanState.On && IsPowered && IsMoving)
 			{
-				AudioFlow.Play();
+				if (!AudioFlow.isPlaying)
+				{
+					AudioFlow.Play();
+				}
 			}
 			else
 			{
