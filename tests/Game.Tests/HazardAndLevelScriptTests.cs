@@ -234,6 +234,31 @@ namespace Game.Tests
             Assert.Equal(stopped, crate.position.x);
         }
 
+        // A pooled body deactivated inside the pusher leaves it without a trigger exit; put back elsewhere, it is not pushed.
+        [Fact]
+        public void PusherForgetsABodyDeactivatedInsideIt()
+        {
+            Rigidbody crate = null;
+            Level(new Vector3(-8f, 0f, 0f), () =>
+            {
+                var pusher = Thing<Pusher>("Pusher", new Vector3(5f, 0.5f, 0f));
+                Set(pusher, "applyForce", new Vector3(0f, 0f, 0.1f));
+                Box(pusher, Vector3.zero, new Vector3(2f, 1f, 2f), true);
+                crate = Thing<Rigidbody>("Crate", new Vector3(5f, 0.5f, 0f));
+                crate.useGravity = false;
+                crate.gameObject.AddComponent<Pushable>();
+                Box(crate, Vector3.zero, new Vector3(0.5f, 0.5f, 0.5f), false);
+            });
+            Assert.True(crate.velocity.z > 0f);
+            crate.gameObject.SetActive(false);
+            Host.Run(0.5f);
+            crate.transform.position = new Vector3(-3f, 0.5f, 0f);
+            crate.velocity = Vector3.zero;
+            crate.gameObject.SetActive(true);
+            Host.Run(0.5f);
+            Assert.Equal(0f, crate.velocity.z);
+        }
+
         [Fact]
         public void RailCarRunsItsTrackAndComesBackAfterTheEnd()
         {

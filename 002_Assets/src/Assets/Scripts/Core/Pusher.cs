@@ -23,6 +23,7 @@ public class Pusher : GameBaseBehaviour {
 
     void FixedUpdate()
     {
+        affectedObjects.RemoveAll(p => !p || !p.gameObject.activeInHierarchy);
         for (int i = 0; i < affectedObjects.Count; i++)
         {
             affectedObjects[i].CachedRigidbody.AddForce(applyForce, ForceMode.Impulse);
