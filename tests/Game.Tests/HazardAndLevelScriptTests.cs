@@ -260,6 +260,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ThrowAwayBoxFliesOffWithin25DegreesOfItsAxis()
+        {
+            var box = Thing<ThrowAwayBox>("Box", Vector3.zero);
+            var body = box.gameObject.AddComponent<Rigidbody>();
+            body.useGravity = false;
+            for (int i = 0; i < 8; i++)
+            {
+                body.velocity = Vector3.zero;
+                box.DrillerCrashed(Vector3.zero);
+                Host.Run(0.05f);
+                Assert.InRange(Mathf.Atan2(body.velocity.z, body.velocity.x) * Mathf.Rad2Deg, -25f, 25f);
+            }
+        }
+
+        [Fact]
         public void RailCarRunsItsTrackAndComesBackAfterTheEnd()
         {
             RailCar car = null;
