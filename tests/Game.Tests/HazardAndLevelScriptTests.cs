@@ -275,6 +275,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ConstantRotateOverTurnsAboutItsAxis()
+        {
+            var thing = Thing<BoxCollider>("Fan", new Vector3(2f, 1f, 0f));
+            var rotate = thing.gameObject.AddComponent<ConstantRotateOver>();
+            rotate.Axis = Vector3.right;
+            rotate.Speed = 90f;
+            Host.Run(1f);
+            Assert.InRange(thing.transform.right.x, 0.99f, 1f);
+            Assert.InRange(thing.transform.up.y, -0.05f, 0.05f);
+        }
+
+        [Fact]
         public void RailCarRunsItsTrackAndComesBackAfterTheEnd()
         {
             RailCar car = null;

@@ -7,6 +7,6 @@ public class ConstantRotateOver : GameBaseBehaviour
 
     void Update()
     {
-        this.CachedTransform.RotateAround(this.collider.bounds.center, Vector3.up, Speed * Time.deltaTime);
+        this.CachedTransform.RotateAround(this.collider.bounds.center, Axis, Speed * Time.deltaTime);
     }
 }
