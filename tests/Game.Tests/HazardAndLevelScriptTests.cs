@@ -287,6 +287,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TrashDumperCeilingBobsInPlace()
+        {
+            var ceiling = Thing<MeshRenderer>("Ceiling", new Vector3(3f, 2f, 1f)).gameObject.AddComponent<TrashDumperCeiling>();
+            Host.Run(1.5f);
+            Assert.Equal(3f, ceiling.transform.position.x);
+            Assert.Equal(1f, ceiling.transform.position.z);
+            Assert.InRange(ceiling.transform.position.y, 2.05f, 2.1f);
+        }
+
+        [Fact]
         public void RailCarRunsItsTrackAndComesBackAfterTheEnd()
         {
             RailCar car = null;

@@ -18,6 +18,6 @@ public class TrashDumperCeiling : GameBaseBehaviour
 
 	private void Update()
 	{
-		base.renderer.transform.position = new Vector3(0f, y + (float)Math.Sin(Time.time * 0.001f), 0f);
+		base.renderer.transform.position = new Vector3(base.renderer.transform.position.x, y + (float)Math.Sin(Time.time * speed) * amount, base.renderer.transform.position.z);
 	}
 }
