@@ -498,6 +498,10 @@ namespace Game.Tests
             Assert.True(door.IsOpen);
             Host.Run(3f);
             Assert.True(door.IsClosed);
+
+            var enviro = Object.FindObjectOfType(typeof(LevelManager).Assembly.GetType("EnviroManager"));
+            enviro.GetType().GetMethod("AddEnviroObject").Invoke(enviro, new object[] { EnviroObject.PowerGenerator, 3, 1, null });
+            Assert.Equal(new[] { "BlastDoor(0.0, 4.0, 0.0)", "PowerGenerator(2.0, 4.0, 0.0)" }, Children("EnviroObjects"));
         }
 
         // The logger writes what the game logs into its HTML file, closed when the logger goes.
@@ -576,6 +580,10 @@ namespace Game.Tests
             var door = Host.Prefab("BlastDoor");
             Child<Transform>(door, "Door");
             Set(enviro, "BlastDoor", door.AddComponent<BlastDoor>());
+            var generator = Host.Prefab("PowerGenerator");
+            Child<MeshRenderer>(generator, "PowerGenerator").material = new Material(Shader.Find("Mobile/Diffuse"));
+            Set(enviro, "PowerGenerator", generator.AddComponent<PowerGenerator>());
+            generator.GetComponent<PowerGenerator>().PowerGeneratorOnline = generator.AddComponent<AudioSource>();
             return levels;
         }
 

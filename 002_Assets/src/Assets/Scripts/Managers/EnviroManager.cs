@@ -15,7 +15,7 @@ class EnviroManager : Singleton<EnviroManager>
 
     private int _gridWidth, _gridHeight;
     private float _tileSize;
-    private Dictionary<int, GameBaseBehaviour> objects;
+    private Dictionary<string, GameBaseBehaviour> objects;
 
     internal void Initialize(int gridWidth, int gridHeight, float tileSize)
     {
@@ -23,7 +23,7 @@ class EnviroManager : Singleton<EnviroManager>
         _gridHeight = gridHeight;
         _tileSize = tileSize;
 
-        objects = new Dictionary<int, GameBaseBehaviour>();
+        objects = new Dictionary<string, GameBaseBehaviour>();
     }
 
     public void AddEnviroObject(EnviroObject type, int cellIndex, int attribute, Dictionary<string, object> param)
@@ -66,7 +66,7 @@ class EnviroManager : Singleton<EnviroManager>
     public Lift GetLift(int attribute, Dictionary<string, object> param)
     {
         GameBaseBehaviour lift;
-        bool found = objects.TryGetValue(attribute, out lift);
+        bool found = objects.TryGetValue("" + EnviroObject.Lift + attribute, out lift);
 
         if(found)
         {
@@ -88,14 +88,14 @@ class EnviroManager : Singleton<EnviroManager>
             throw new Exception("Lift has 0 waypoints");
         }
 
-        objects[attribute] = newLift;
+        objects["" + EnviroObject.Lift + attribute] = newLift;
         return newLift;
     }
 
     public Bridge GetBridge(int attribute, Dictionary<string, object> param)
     {
         GameBaseBehaviour bridge;
-        bool found = objects.TryGetValue(attribute, out bridge);
+        bool found = objects.TryGetValue("" + EnviroObject.Bridge + attribute, out bridge);
 
         if(found)
         {
@@ -106,14 +106,14 @@ class EnviroManager : Singleton<EnviroManager>
         newBridge.transform.parent = EnviroObjects.gameObjectTransform;
         newBridge.Initialize((int)param["buildType"], (float)param["time"]);
 
-        objects[attribute] = newBridge;
+        objects["" + EnviroObject.Bridge + attribute] = newBridge;
         return newBridge;
     }
 
     public BlastDoor GetBlastDoor(int attribute, Dictionary<string, object> param)
     {
         GameBaseBehaviour blastDoor;
-        bool found = objects.TryGetValue(attribute, out blastDoor);
+        bool found = objects.TryGetValue("" + EnviroObject.BlastDoor + attribute, out blastDoor);
 
         if(found)
         {
@@ -124,14 +124,14 @@ class EnviroManager : Singleton<EnviroManager>
         newBlastDoor.transform.parent = EnviroObjects.gameObjectTransform;
         newBlastDoor.Initialize((float)param["time"]);
 
-        objects[attribute] = newBlastDoor;
+        objects["" + EnviroObject.BlastDoor + attribute] = newBlastDoor;
         return newBlastDoor;
     }
 
     public PowerGenerator GetPowerGenerator(int attribute, Dictionary<string, object> param)
     {
         GameBaseBehaviour powerGenerator;
-        bool found = objects.TryGetValue(attribute, out powerGenerator);
+        bool found = objects.TryGetValue("" + EnviroObject.PowerGenerator + attribute, out powerGenerator);
 
         if (found)
         {
@@ -142,7 +142,7 @@ class EnviroManager : Singleton<EnviroManager>
         newPowerGenerator.transform.parent = EnviroObjects.gameObjectTransform;
         
 
-        objects[attribute] = newPowerGenerator;
+        objects["" + EnviroObject.PowerGenerator + attribute] = newPowerGenerator;
         return newPowerGenerator;
     }
 
