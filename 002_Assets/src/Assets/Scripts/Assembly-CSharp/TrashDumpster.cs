@@ -78,7 +78,7 @@ public class TrashDumpster : Triggerable
 		{
 			if (rightAnglesRotation)
 			{
-				transform.rotation = Quaternion.Euler(UnityEngine.Random.Range(0, 3) * 90, UnityEngine.Random.Range(0, 3) * 90, UnityEngine.Random.Range(0, 3) * 90);
+				transform.rotation = Quaternion.Euler(UnityEngine.Random.Range(0, 4) * 90, UnityEngine.Random.Range(0, 4) * 90, UnityEngine.Random.Range(0, 4) * 90);
 			}
 			else
 			{
