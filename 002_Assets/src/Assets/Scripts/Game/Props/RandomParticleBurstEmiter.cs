@@ -77,7 +77,7 @@ public class RandomParticleBurstEmiter : GameBaseBehaviour
 		float num = (float)_random.NextDouble();
 		if (num * Multiplier > _invBurstChance)
 		{
-			float num2 = (num - _invBurstChance) / BurstChance;
+			float num2 = (num * Multiplier - _invBurstChance) / (Multiplier - _invBurstChance);
 			if (_light != null)
 			{
 				_light.intensity += (Multiplier * MaxIntensity - _light.intensity) * num2;
