@@ -36,7 +36,7 @@ public class DrillerShot3 : Driller
             {
                 for (int i = 0; i < 5; i++)
                 {
-                    if (_sources[i].isPlaying)
+                    if (_sources[i] == null || _sources[i].isPlaying)
                     {
                         continue;
                     }
@@ -53,7 +53,10 @@ public class DrillerShot3 : Driller
 
         for (int i = 0; i < 5; i++)
         {
-            Destroy(_sources[i]);
+            if (_sources[i] != null)
+            {
+                Destroy(_sources[i].gameObject);
+            }
         }
     }
 }
