@@ -301,6 +301,7 @@ public class RailCar : GameBaseBehaviour
                             if (_track.RailEndPoint != null && _track.RailEndPoint.Destroyer)
                             {
                                 Destroy();
+                                return;
                             }
                         }
                         else if (_track.NextTracks.Count == 1)
