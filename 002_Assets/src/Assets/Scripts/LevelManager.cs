@@ -732,7 +732,7 @@ void ParseBackLayer(TinyXmlReader reader)
       case 2:
         return Color.blue;
       case 3:
-        return Color.clear;
+        return new Color(1f, 0.5f, 0f);
       case 4:
         return Color.cyan;
       case 5:
