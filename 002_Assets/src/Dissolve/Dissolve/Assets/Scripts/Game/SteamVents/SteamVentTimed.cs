@@ -120,6 +120,7 @@ namespace Assets.Scripts.Game.SteamVent
 
 		public void Enable(bool burst = false)
 		{
+			this._time = 0f;
 			this.IsActive = true;
 			this.SetState(burst ? SteamVentState.InitialBurstBlowing : SteamVentState.Blowing);
 		}
