@@ -35,7 +35,8 @@ public class ParticlesProximitySensor : GameBaseBehaviour
             }
             else if (magnitude >= Distance && _prevMagnitudes[i] < Distance)
             {
-                Particles.SetActive(false);
+                _prevMagnitudes[i] = magnitude;
+                Particles.SetActive(_prevMagnitudes.Exists(m => m < Distance));
             }
 
             _prevMagnitudes[i] = magnitude;
