@@ -150,6 +150,23 @@ namespace Game.Tests
             Assert.Same(killer, Assert.Single(kills));
         }
 
+        [Fact]
+        public void TunnelFanAirflowSoundPlaysThroughWhileItsRotorSpins()
+        {
+            TunnelFan fan = null;
+            Level(new Vector3(-8f, 0f, 0f), () =>
+            {
+                fan = Thing<TunnelFan>("TunnelFan", new Vector3(5f, 0f, 0f));
+                for (int i = 0; i < 4; i++)
+                    Box(Child<TriggerHelper>(fan, "Detector" + i), Vector3.zero, Vector3.one, true);
+                Child<Transform>(fan, "TunnelFanRotor");
+                fan.AudioFlow = fan.gameObject.AddComponent<AudioSource>();
+                fan.AudioFlow.clip = AudioClip.Create("Airflow", 60000, 1, 1000, false);
+            });
+            Host.Run(2f);
+            Assert.InRange(fan.AudioFlow.time, 1.5f, 2.2f);
+        }
+
         // Level 1's handler, on Sellerio entering its trigger, unlocks stealth and starts the steam vents.
         [Fact]
         public void Level1HandlerRunsItsStepsWhenSellerioEntersTheTrigger()
@@ -215,6 +232,68 @@ namespace Game.Tests
             var stopped = crate.position.x;
             Host.Run(1f);
             Assert.Equal(stopped, crate.position.x);
+        }
+
+        // A pooled body deactivated inside the pusher leaves it without a trigger exit; put back elsewhere, it is not pushed.
+        [Fact]
+        public void PusherForgetsABodyDeactivatedInsideIt()
+        {
+            Rigidbody crate = null;
+            Level(new Vector3(-8f, 0f, 0f), () =>
+            {
+                var pusher = Thing<Pusher>("Pusher", new Vector3(5f, 0.5f, 0f));
+                Set(pusher, "applyForce", new Vector3(0f, 0f, 0.1f));
+                Box(pusher, Vector3.zero, new Vector3(2f, 1f, 2f), true);
+                crate = Thing<Rigidbody>("Crate", new Vector3(5f, 0.5f, 0f));
+                crate.useGravity = false;
+                crate.gameObject.AddComponent<Pushable>();
+                Box(crate, Vector3.zero, new Vector3(0.5f, 0.5f, 0.5f), false);
+            });
+            Assert.True(crate.velocity.z > 0f);
+            crate.gameObject.SetActive(false);
+            Host.Run(0.5f);
+            crate.transform.position = new Vector3(-3f, 0.5f, 0f);
+            crate.velocity = Vector3.zero;
+            crate.gameObject.SetActive(true);
+            Host.Run(0.5f);
+            Assert.Equal(0f, crate.velocity.z);
+        }
+
+        [Fact]
+        public void ThrowAwayBoxFliesOffWithin25DegreesOfItsAxis()
+        {
+            var box = Thing<ThrowAwayBox>("Box", Vector3.zero);
+            var body = box.gameObject.AddComponent<Rigidbody>();
+            body.useGravity = false;
+            for (int i = 0; i < 8; i++)
+            {
+                body.velocity = Vector3.zero;
+                box.DrillerCrashed(Vector3.zero);
+                Host.Run(0.05f);
+                Assert.InRange(Mathf.Atan2(body.velocity.z, body.velocity.x) * Mathf.Rad2Deg, -25f, 25f);
+            }
+        }
+
+        [Fact]
+        public void ConstantRotateOverTurnsAboutItsAxis()
+        {
+            var thing = Thing<BoxCollider>("Fan", new Vector3(2f, 1f, 0f));
+            var rotate = thing.gameObject.AddComponent<ConstantRotateOver>();
+            rotate.Axis = Vector3.right;
+            rotate.Speed = 90f;
+            Host.Run(1f);
+            Assert.InRange(thing.transform.right.x, 0.99f, 1f);
+            Assert.InRange(thing.transform.up.y, -0.05f, 0.05f);
+        }
+
+        [Fact]
+        public void TrashDumperCeilingBobsInPlace()
+        {
+            var ceiling = Thing<MeshRenderer>("Ceiling", new Vector3(3f, 2f, 1f)).gameObject.AddComponent<TrashDumperCeiling>();
+            Host.Run(1.5f);
+            Assert.Equal(3f, ceiling.transform.position.x);
+            Assert.Equal(1f, ceiling.transform.position.z);
+            Assert.InRange(ceiling.transform.position.y, 2.05f, 2.1f);
         }
 
         [Fact]
@@ -424,6 +503,10 @@ namespace Game.Tests
             Assert.True(door.IsOpen);
             Host.Run(3f);
             Assert.True(door.IsClosed);
+
+            var enviro = Object.FindObjectOfType(typeof(LevelManager).Assembly.GetType("EnviroManager"));
+            enviro.GetType().GetMethod("AddEnviroObject").Invoke(enviro, new object[] { EnviroObject.PowerGenerator, 3, 1, null });
+            Assert.Equal(new[] { "BlastDoor(0.0, 4.0, 0.0)", "PowerGenerator(2.0, 4.0, 0.0)" }, Children("EnviroObjects"));
         }
 
         // The logger writes what the game logs into its HTML file, closed when the logger goes.
@@ -502,6 +585,10 @@ namespace Game.Tests
             var door = Host.Prefab("BlastDoor");
             Child<Transform>(door, "Door");
             Set(enviro, "BlastDoor", door.AddComponent<BlastDoor>());
+            var generator = Host.Prefab("PowerGenerator");
+            Child<MeshRenderer>(generator, "PowerGenerator").material = new Material(Shader.Find("Mobile/Diffuse"));
+            Set(enviro, "PowerGenerator", generator.AddComponent<PowerGenerator>());
+            generator.GetComponent<PowerGenerator>().PowerGeneratorOnline = generator.AddComponent<AudioSource>();
             return levels;
         }
 

@@ -1,12 +1,12 @@
 using UnityEngine;
 
-public class ConstantRotateBounds : GameBaseBehaviour
+public class ConstantRotateOver : GameBaseBehaviour
 {
     public float Speed;
     public Vector3 Axis = Vector3.up;
 
     void Update()
     {
-        this.CachedTransform.RotateAround(this.collider.bounds.center, Vector3.up, Speed * Time.deltaTime);
+        this.CachedTransform.RotateAround(this.collider.bounds.center, Axis, Speed * Time.deltaTime);
     }
 }
