@@ -74,6 +74,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LookTriggerCutShortByAnotherCameraTargetGivesSellerioBackHisControl()
+        {
+            Start(1f);
+            GameObject.Find("LookTrigger").GetComponent<CharacterTrigger>().DisableSellerioDuringLook = true;
+            sellerio.transform.position = new Vector3(3f, 0f, 0f);
+            Host.Run(0.2f);
+            Assert.True(sellerio.BlockControlByTrigger);
+
+            GameManager.Instance.FocusCamera(sellerio.gameObject, 0.5f);
+            Host.Run(3f);
+            Assert.Null(camera.TempTarget);
+            Assert.False(sellerio.BlockControlByTrigger);
+        }
+
+        [Fact]
         public void SkipButtonAppearsAfterTheBlockTimeAndEndsTheCinematics()
         {
             Start(30f);

@@ -60,6 +60,11 @@ namespace Game.Tests
 
             Assert.False(trigger.DoTrigger());
             Assert.Equal(new[] { 5, 1, 2, 0, 0, 3, 0, 3 }, Array.ConvertAll(targets, t => t.TriggerState));
+
+            trigger.Targets = new Triggerable[0];
+            trigger.SetTarget(targets[3]);
+            Assert.True(trigger.DoTrigger());
+            Assert.Equal(5, targets[3].TriggerState);
         }
 
         [Fact]

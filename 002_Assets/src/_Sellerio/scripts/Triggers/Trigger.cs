@@ -106,6 +106,8 @@ public abstract class Trigger : GameBaseBehaviour
         if(waitingForCameraReturn)
         {
             waitingForCameraReturn = false;
+            if(DisableSellerioDuringLook)
+                Singleton<GameManager>.Instance.ActiveSellerio.BlockControlByTrigger = false;
             Singleton<GameManager>.Instance.UnpauseEnemies();
         }
 
@@ -339,7 +341,7 @@ public abstract class Trigger : GameBaseBehaviour
 
     public virtual void SetTarget(Triggerable target)
     {
-        if(Targets == null)
+        if(Targets == null || Targets.Length == 0)
             Targets = new Triggerable[1];
 
         if(Durations == null)
