@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.Crane;
 using Assets.Scripts.ProgressMeter;
@@ -104,9 +105,19 @@ namespace Game.Tests
             RegularLight lamp = null;
             HangingLight hanging = null;
             ManualTrigger lever = null;
+            var resources = Host.ResourcesPath;
+            Host.ResourcesPath = Path.Combine(Host.PersistentDataPath, "Resources");
+            string folder = Directory.CreateDirectory(Path.Combine(Host.ResourcesPath, "Scenes", "Lit")).FullName;
+            foreach (var file in new[] { "Day0.png", "Day1.png", "Dark0.png", "Probes.asset" })
+                File.WriteAllText(Path.Combine(folder, file), "");
+            File.WriteAllText(Path.Combine(folder, "Sets.xml"), "<?xml version=\"1.0\"?><LightmapSetInfos><LightmapSetInfo Name=\"default\"><LightProbes Path=\"Probes\"/>"
+                + "<Lightmaps><Lightmap Path=\"Day0\"/><Lightmap Path=\"Day1\"/></Lightmaps></LightmapSetInfo>"
+                + "<LightmapSetInfo Name=\"Dark\"><Lightmaps><Lightmap Path=\"Dark0\"/></Lightmaps></LightmapSetInfo></LightmapSetInfos>");
             Scene(() =>
             {
                 generator = Thing<PowerGenerator>("Generator", Vector3.zero);
+                (generator.LightmapManager = Thing<LightmapManager>("Lightmaps", Vector3.zero)).LightmapSetsFile = "Lit/Sets";
+                generator.LightmapSetName = "Dark";
                 Child<MeshRenderer>(generator, "PowerGenerator");
                 Child<Light>(generator, "Glow");
                 generator.PowerGeneratorOnline = generator.gameObject.AddComponent<AudioSource>();
@@ -118,14 +129,20 @@ namespace Game.Tests
                 (lever = Thing<ManualTrigger>("Lever", Vector3.zero)).Targets = new Triggerable[] { generator };
                 lever.DefaultTriggerCommand = Trigger.TriggerCommand.Switch;
             });
+            Host.ResourcesPath = resources;
             Host.Step();
             Light glow = generator.GetComponentInChildren<Light>(), light = lamp.GetComponentInChildren<Light>();
             foreach (bool on in new[] { true, false, true })
             {
                 Assert.Equal((on, on, on, on), (generator.PowerEnabled, lamp.IsPowered, hanging.IsPowered, hanging.transform.Find("Cylinder").gameObject.activeSelf));
                 Assert.Equal((on ? 0.8f : 0f, on ? 0.33f : 0f), (light.intensity, glow.intensity));
+                Assert.Equal(on ? new[] { "Day0", "Day1" } : new[] { "Dark0", "Day1" }, Array.ConvertAll(LightmapSettings.lightmaps, l => l.lightmapFar.name));
                 lever.DoTrigger();
             }
+            // Its sets file gone, the manager falls back on the scene's own lightmaps, here without light probes.
+            LightmapSettings.lightProbes = null;
+            generator.LightmapManager.Refresh();
+            Assert.Equal(new[] { "Dark0", "Day1" }, Array.ConvertAll(LightmapSettings.lightmaps, l => l.lightmapFar.name));
         }
 
         [Fact]

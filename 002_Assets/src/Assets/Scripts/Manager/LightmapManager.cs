@@ -314,7 +314,7 @@ public class LightmapManager : GameBaseBehaviour
 		LightmapData[] newLightmaps = new LightmapData[_lightmapSets["default"].lightmaps.Length];
 
 		// Count LightProbes
-		LightProbes newLightProbes = (LightProbes)Instantiate(_lightmapSets["default"].lightProbes);
+		LightProbes newLightProbes = _lightmapSets["default"].lightProbes == null ? null : (LightProbes)Instantiate(_lightmapSets["default"].lightProbes);
 		List<float[]> newLightProbesCoefficients = new List<float[]>();
 		List<Vector3[]> newLightProbesPositions = new List<Vector3[]>();
 		List<Bounds> newLightProbesBounds = new List<Bounds>();
@@ -325,8 +325,8 @@ public class LightmapManager : GameBaseBehaviour
 			for (int j = 0; j < newLightmaps.Length; j++)
 			{
 				// If there is already assigned lightmap, we cannot override
-				// Also we cannot override it with null
-				if (newLightmaps[j] != null || _lightmapSets[_activeSets[i]].lightmaps[j] == null)
+				// Also we cannot override it with null or with a lightmap the set does not have
+				if (newLightmaps[j] != null || j >= _lightmapSets[_activeSets[i]].lightmaps.Length || _lightmapSets[_activeSets[i]].lightmaps[j] == null)
 				{
 					continue;
 				}
@@ -337,7 +337,7 @@ public class LightmapManager : GameBaseBehaviour
 			}
 
 			// lightProbes
-			if (newLightProbes.coefficients.Length == _lightmapSets[_activeSets[i]].lightProbes.coefficients.Length)
+			if (newLightProbes != null && _lightmapSets[_activeSets[i]].lightProbes != null && newLightProbes.coefficients.Length == _lightmapSets[_activeSets[i]].lightProbes.coefficients.Length)
 			{
 				newLightProbesCoefficients.Add(_lightmapSets[_activeSets[i]].lightProbes.coefficients);
 				newLightProbesPositions.Add(_lightmapSets[_activeSets[i]].lightProbes.positions);
@@ -345,7 +345,7 @@ public class LightmapManager : GameBaseBehaviour
 			}
 		}
 
-		float[] minCoefficients = newLightProbes.coefficients;
+		float[] minCoefficients = newLightProbes == null ? null : newLightProbes.coefficients;
 		for (int i = 0; i < newLightProbesCoefficients.Count; i++)
 		{
 			Bounds bounds = newLightProbesBounds[i];
@@ -368,7 +368,10 @@ public class LightmapManager : GameBaseBehaviour
 
 		LightmapSettings.lightProbes = newLightProbes;
 
-		LightmapSettings.lightProbes.coefficients = minCoefficients;
+		if (newLightProbes != null)
+		{
+			LightmapSettings.lightProbes.coefficients = minCoefficients;
+		}
 		FireLightmapsChanged();
 	}
 
