@@ -372,6 +372,7 @@ namespace Game.Tests
                 capsule = Thing<CapsuleLift>("Capsule", new Vector3(3f, 0f, 0.3f));
                 capsule.Waypoints = new[] { Thing<Transform>("Upper", new Vector3(3f, 4f, 0.3f)), Thing<Transform>("Lower", capsule.transform.position) };
                 capsule.audioLiftDoor = capsule.gameObject.AddComponent<AudioSource>();
+                (capsule.audioLiftStop = capsule.gameObject.AddComponent<AudioSource>()).clip = AudioClip.Create("LiftStop", 44100 * 3, 1, 44100, false);
                 Child<Transform>(capsule, "Door");
                 Child<BoxCollider>(capsule, "Platform", new Vector3(0f, -0.25f, 0f)).size = new Vector3(1.6f, 0.5f, 1.6f);
                 var sensor = Child<TriggerHelper>(capsule, "Sensor", new Vector3(0f, 1f, 0f));
@@ -393,8 +394,11 @@ namespace Game.Tests
             Assert.True(sellerio.CurrentState is SellerioCapsuleLift && selector.gameObject.activeSelf);
             Assert.Equal(1, selector.CurrentFloorIndex);
 
+            float stopSoundAtArrival = -1f;
+            capsule.MoveFinished += delegate { stopSoundAtArrival = capsule.audioLiftStop.time; };
             TapOn(selector.transform.Find("ButtonUp"));
             Host.Run(3f);
+            Assert.InRange(stopSoundAtArrival, 0.5f, 0.7f);
             Assert.Equal(4f, capsule.transform.position.y, 2);
             Assert.Equal(4f, sellerio.transform.position.y, 1);
             Assert.Equal(0, capsule.CurrentWaypoint);

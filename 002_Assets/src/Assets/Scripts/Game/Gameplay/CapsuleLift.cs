@@ -112,7 +112,7 @@ public class CapsuleLift : GameAction, ITriggerableByProxy
     /// <returns>returns if the trigger was successful or not.</returns>
     public bool Trigger(int triggerState)
     {
-        if (!TriggerEnabled)
+        if (!TriggerEnabled || LiftMoving)
         {
             return false;
         }
@@ -395,7 +395,7 @@ public class CapsuleLift : GameAction, ITriggerableByProxy
 
         float percent = moveTime / timeToMove;
         // woosh sound needs to fade off shortly before end
-        if (timeToMove - moveTime < 0.8 && audioLiftStop != null)
+        if (timeToMove - moveTime < 0.8 && audioLiftStop != null && !audioLiftStop.isPlaying)
         {
             audioLiftStop.PlayDelayed(0f);
         }
