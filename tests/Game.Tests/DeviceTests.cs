@@ -69,6 +69,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BoundAndReadsItsOwnValueUntilBoundThenBoth()
+        {
+            var and = new BoundBoolVarAnd(false);
+            int changes = 0;
+            and.Changed += delegate { changes++; };
+            and.Value = true;
+            Assert.True(and.Value);
+            and.BoundTo = new ObservableVar<bool>(false);
+            Assert.False(and.Value);
+            Assert.Equal(2, changes);
+        }
+
+        [Fact]
         public void DoorControlsOpenAndClosePrisonAndVentDoors()
         {
             PrisonDoor prison = null;

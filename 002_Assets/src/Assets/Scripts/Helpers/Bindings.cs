@@ -132,7 +132,7 @@ public class BoundBoolVarAnd : BoundCombineVar<bool>
 
     protected override bool Combine(bool ownVal)
     {
-        return false;
+        return ownVal;
     }
 
     protected override bool Combine(bool boundVal, bool ownVal)
