@@ -234,6 +234,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ThreeMeterEqualizeResetsAllItsMetersWhenOneOverflows()
+        {
+            EqualizeMinigame game = null;
+            var meters = new ProgressMeter[3];
+            // The meters are made first, so they are awake when the game sets them in its own Awake.
+            Scene(() =>
+            {
+                for (int i = 0; i < 3; i++)
+                    Child<MeshRenderer>(meters[i] = Thing<ProgressMeter>("ProgressMeter" + (i + 1), Vector3.zero), "Empty");
+                game = Thing<EqualizeMinigame>("Equalize", Vector3.zero);
+                Array.ForEach(meters, m => m.transform.SetParent(game.transform));
+            });
+            Array.ForEach(meters, m => m.SetTargetValue(6));
+            for (int i = 0; i < 3; i++)
+                game.Trigger(0);
+            Assert.Equal(new[] { 2, 5, 3 }, Array.ConvertAll(meters, m => m.Value));
+        }
+
+        [Fact]
         public void PowerUpHackedFromItsButtonResetsOnOverloadAndFinishesWhenAllBreakersAreOn()
         {
             PowerUp powerUp = null;

@@ -31,25 +31,25 @@ namespace Assets.Scripts.ProgressMeter
                 case 0:
                     if (!_meter1.SetRelativeValue (2))
                         Reset ();
-                    if (!_meter2.SetRelativeValue (-2))
+                    else if (!_meter2.SetRelativeValue (-2))
                         Reset ();
-                    if (!_meter3.SetRelativeValue (-1))
+                    else if (!_meter3.SetRelativeValue (-1))
                         Reset ();
                     return true;
                 case 1:
                     if (!_meter1.SetRelativeValue (-1))
                         Reset ();
-                    if (!_meter2.SetRelativeValue (2))
+                    else if (!_meter2.SetRelativeValue (2))
                         Reset ();
-                    if (!_meter3.SetRelativeValue (1))
+                    else if (!_meter3.SetRelativeValue (1))
                         Reset ();
                     return true;
                 case 2:
                     if (!_meter1.SetRelativeValue (1))
                         Reset ();
-                    if (!_meter2.SetRelativeValue (-1))
+                    else if (!_meter2.SetRelativeValue (-1))
                         Reset ();
-                    if (!_meter3.SetRelativeValue (1))
+                    else if (!_meter3.SetRelativeValue (1))
                         Reset ();
                     return true;
                 case 3:
