@@ -82,7 +82,7 @@ public class Lever : ActionTrigger, IEnableable
 
         SwitchState = DefaultState;
         desiredState = DefaultState;
-        currentRotation = desiredState ? 155 : 210;
+        currentRotation = desiredState ? 180+leverAngle : 180-leverAngle;
     }
 
     private void Start() 

@@ -85,7 +85,7 @@ public class WallSwitch : ActionTrigger, IEnableable {
 
         SwitchState = DefaultState;
         desiredState = DefaultState;
-        currentRotation = desiredState ? -90 : 90;
+        currentRotation = desiredState ? 90 : -90;
     }
 
     protected override void OnDeserialized() {
