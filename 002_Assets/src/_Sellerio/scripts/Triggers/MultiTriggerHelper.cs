@@ -30,7 +30,7 @@ public class MultiTriggerHelper : Triggerable
         var retVal = true;
 
         for(var i = 0; i < Targets.Length; ++i)
-            if(!Targets[i].Trigger(triggerState, null))
+            if(!Targets[i].Trigger(triggerState, sender))
                 retVal = false;
 
         return retVal;
