@@ -257,7 +257,7 @@ public class MagneticCrane : Hackable {
         // state dependent gui
 
         for (int i = 0; i < validPositions.Length; i++) {
-            bool enable = state == CraneState.MovingX || i != position;
+            bool enable = state == CraneState.MovingX || (i != position && state != CraneState.Finishing);
             validPositions[i].SetActive(enable);
         }
 
