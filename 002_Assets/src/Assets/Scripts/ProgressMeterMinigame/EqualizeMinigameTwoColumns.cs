@@ -127,7 +127,8 @@ namespace Assets.Scripts.ProgressMeter
             if(useAudio && AudioResettingValues != null)
                 AudioResettingValues.Play();
 
-            EventManager.FireEvent(new PagerMessageEvent(this) { Message = "WARNING - PRESSURE TOO HIGH:\nResetting pressure system", TimeOut = 4f, MessageType = PagerMessageType.Other });
+            if(useAudio)
+                EventManager.FireEvent(new PagerMessageEvent(this) { Message = "WARNING - PRESSURE TOO HIGH:\nResetting pressure system", TimeOut = 4f, MessageType = PagerMessageType.Other });
         }
     }
 }
