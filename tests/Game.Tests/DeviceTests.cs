@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.Crane;
 using Assets.Scripts.ProgressMeter;
@@ -60,6 +61,24 @@ namespace Game.Tests
 
             Assert.False(trigger.DoTrigger());
             Assert.Equal(new[] { 5, 1, 2, 0, 0, 3, 0, 3 }, Array.ConvertAll(targets, t => t.TriggerState));
+
+            trigger.Targets = new Triggerable[0];
+            trigger.SetTarget(targets[3]);
+            Assert.True(trigger.DoTrigger());
+            Assert.Equal(5, targets[3].TriggerState);
+        }
+
+        [Fact]
+        public void BoundAndReadsItsOwnValueUntilBoundThenBoth()
+        {
+            var and = new BoundBoolVarAnd(false);
+            int changes = 0;
+            and.Changed += delegate { changes++; };
+            and.Value = true;
+            Assert.True(and.Value);
+            and.BoundTo = new ObservableVar<bool>(false);
+            Assert.False(and.Value);
+            Assert.Equal(2, changes);
         }
 
         [Fact]
@@ -99,9 +118,19 @@ namespace Game.Tests
             RegularLight lamp = null;
             HangingLight hanging = null;
             ManualTrigger lever = null;
+            var resources = Host.ResourcesPath;
+            Host.ResourcesPath = Path.Combine(Host.PersistentDataPath, "Resources");
+            string folder = Directory.CreateDirectory(Path.Combine(Host.ResourcesPath, "Scenes", "Lit")).FullName;
+            foreach (var file in new[] { "Day0.png", "Day1.png", "Dark0.png", "Probes.asset" })
+                File.WriteAllText(Path.Combine(folder, file), "");
+            File.WriteAllText(Path.Combine(folder, "Sets.xml"), "<?xml version=\"1.0\"?><LightmapSetInfos><LightmapSetInfo Name=\"default\"><LightProbes Path=\"Probes\"/>"
+                + "<Lightmaps><Lightmap Path=\"Day0\"/><Lightmap Path=\"Day1\"/></Lightmaps></LightmapSetInfo>"
+                + "<LightmapSetInfo Name=\"Dark\"><Lightmaps><Lightmap Path=\"Dark0\"/></Lightmaps></LightmapSetInfo></LightmapSetInfos>");
             Scene(() =>
             {
                 generator = Thing<PowerGenerator>("Generator", Vector3.zero);
+                (generator.LightmapManager = Thing<LightmapManager>("Lightmaps", Vector3.zero)).LightmapSetsFile = "Lit/Sets";
+                generator.LightmapSetName = "Dark";
                 Child<MeshRenderer>(generator, "PowerGenerator");
                 Child<Light>(generator, "Glow");
                 generator.PowerGeneratorOnline = generator.gameObject.AddComponent<AudioSource>();
@@ -113,14 +142,20 @@ namespace Game.Tests
                 (lever = Thing<ManualTrigger>("Lever", Vector3.zero)).Targets = new Triggerable[] { generator };
                 lever.DefaultTriggerCommand = Trigger.TriggerCommand.Switch;
             });
+            Host.ResourcesPath = resources;
             Host.Step();
             Light glow = generator.GetComponentInChildren<Light>(), light = lamp.GetComponentInChildren<Light>();
             foreach (bool on in new[] { true, false, true })
             {
                 Assert.Equal((on, on, on, on), (generator.PowerEnabled, lamp.IsPowered, hanging.IsPowered, hanging.transform.Find("Cylinder").gameObject.activeSelf));
                 Assert.Equal((on ? 0.8f : 0f, on ? 0.33f : 0f), (light.intensity, glow.intensity));
+                Assert.Equal(on ? new[] { "Day0", "Day1" } : new[] { "Dark0", "Day1" }, Array.ConvertAll(LightmapSettings.lightmaps, l => l.lightmapFar.name));
                 lever.DoTrigger();
             }
+            // Its sets file gone, the manager falls back on the scene's own lightmaps, here without light probes.
+            LightmapSettings.lightProbes = null;
+            generator.LightmapManager.Refresh();
+            Assert.Equal(new[] { "Dark0", "Day1" }, Array.ConvertAll(LightmapSettings.lightmaps, l => l.lightmapFar.name));
         }
 
         [Fact]
@@ -196,6 +231,25 @@ namespace Game.Tests
             Assert.Equal(new object[] { game }, finished);
             Assert.True(door.IsOpen);
             Assert.False(buttons[0].IsEnabled || buttons[1].IsEnabled || game.TriggerEnabled);
+        }
+
+        [Fact]
+        public void ThreeMeterEqualizeResetsAllItsMetersWhenOneOverflows()
+        {
+            EqualizeMinigame game = null;
+            var meters = new ProgressMeter[3];
+            // The meters are made first, so they are awake when the game sets them in its own Awake.
+            Scene(() =>
+            {
+                for (int i = 0; i < 3; i++)
+                    Child<MeshRenderer>(meters[i] = Thing<ProgressMeter>("ProgressMeter" + (i + 1), Vector3.zero), "Empty");
+                game = Thing<EqualizeMinigame>("Equalize", Vector3.zero);
+                Array.ForEach(meters, m => m.transform.SetParent(game.transform));
+            });
+            Array.ForEach(meters, m => m.SetTargetValue(6));
+            for (int i = 0; i < 3; i++)
+                game.Trigger(0);
+            Assert.Equal(new[] { 2, 5, 3 }, Array.ConvertAll(meters, m => m.Value));
         }
 
         [Fact]
@@ -350,6 +404,7 @@ namespace Game.Tests
                 capsule = Thing<CapsuleLift>("Capsule", new Vector3(3f, 0f, 0.3f));
                 capsule.Waypoints = new[] { Thing<Transform>("Upper", new Vector3(3f, 4f, 0.3f)), Thing<Transform>("Lower", capsule.transform.position) };
                 capsule.audioLiftDoor = capsule.gameObject.AddComponent<AudioSource>();
+                (capsule.audioLiftStop = capsule.gameObject.AddComponent<AudioSource>()).clip = AudioClip.Create("LiftStop", 44100 * 3, 1, 44100, false);
                 Child<Transform>(capsule, "Door");
                 Child<BoxCollider>(capsule, "Platform", new Vector3(0f, -0.25f, 0f)).size = new Vector3(1.6f, 0.5f, 1.6f);
                 var sensor = Child<TriggerHelper>(capsule, "Sensor", new Vector3(0f, 1f, 0f));
@@ -371,8 +426,11 @@ namespace Game.Tests
             Assert.True(sellerio.CurrentState is SellerioCapsuleLift && selector.gameObject.activeSelf);
             Assert.Equal(1, selector.CurrentFloorIndex);
 
+            float stopSoundAtArrival = -1f;
+            capsule.MoveFinished += delegate { stopSoundAtArrival = capsule.audioLiftStop.time; };
             TapOn(selector.transform.Find("ButtonUp"));
             Host.Run(3f);
+            Assert.InRange(stopSoundAtArrival, 0.5f, 0.7f);
             Assert.Equal(4f, capsule.transform.position.y, 2);
             Assert.Equal(4f, sellerio.transform.position.y, 1);
             Assert.Equal(0, capsule.CurrentWaypoint);
