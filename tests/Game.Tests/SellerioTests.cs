@@ -176,6 +176,14 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnObjectWithoutAnActionLeavingTheActionSensorIsIgnored()
+        {
+            Level(null);
+            sellerio.GetComponent<Sensors>().OnUndetected(sellerio.GetComponent<ActionSensor>(), new GameObject("Crate"));
+            Assert.Null(sellerio.CurrentAction);
+        }
+
+        [Fact]
         public void TappingAHidingSpotHidesSellerioAndATapElsewhereUnhidesHim()
         {
             HideAction hide = null;

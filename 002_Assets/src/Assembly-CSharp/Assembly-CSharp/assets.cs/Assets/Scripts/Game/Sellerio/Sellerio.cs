@@ -1083,7 +1083,7 @@ public class Sellerio : BaseMachine<SellerioState>, IAffectable, IScriptedMoveme
 	protected override void Undetected(Sensor sensor, GameObject other) {
 		if(sensor is ActionSensor) {
 			var action = other.GetComponent<GameAction>();
-			if(action == CurrentAction) {
+			if(action != null && action == CurrentAction) {
 				CurrentAction = null;
 				action.DismissGUI();
 			}
