@@ -103,6 +103,14 @@ namespace Game.Tests
             Swipe(sellerio.transform.position, new Vector2(0f, -100f));
             Assert.True(sellerio.StealthMode);
             Assert.Equal(sellerio.StealthSpeed, sellerio.CurrentSpeed);
+            var ceiling = Box(new GameObject("Ceiling"), new Vector3(0f, 1.3f, 0f), new Vector3(1f, 0.2f, 1f), false);
+            Host.Step();
+            Host.KeyDown(KeyCode.Space);
+            Host.Step();
+            Host.KeyUp(KeyCode.Space);
+            Assert.True(sellerio.StealthMode);
+            UnityEngine.Object.Destroy(ceiling.gameObject);
+            Host.Run(0.1f);
             Swipe(sellerio.transform.position, new Vector2(0f, 100f));
             Assert.False(sellerio.StealthMode);
             Swipe(sellerio.transform.position, new Vector2(0f, 100f));

@@ -1161,7 +1161,7 @@ public class Sellerio : BaseMachine<SellerioState>, IAffectable, IScriptedMoveme
 				if (DragMode == SellerioDragMode.Stealth) {
 					if (!StealthMode) {
 						CurrentState.DraggedUp(TKSwipeDirection.Up);
-					} else {
+					} else if (!lowCeilingChecker.Collides) {
 						StealthMode = false;
 					}
 				} else {
