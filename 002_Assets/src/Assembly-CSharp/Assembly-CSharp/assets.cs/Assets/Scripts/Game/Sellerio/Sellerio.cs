@@ -297,13 +297,13 @@ public class Sellerio : BaseMachine<SellerioState>, IAffectable, IScriptedMoveme
 				sliding = value;
 				if (sliding) {
 					if (AnimJumpFromRightFoot) {
-						Animator.SetBool(AnimVarSlideLeft, true);
+						AnimSlideLeft = true;
 					} else {
-						Animator.SetBool(AnimVarSlideRight, true);
+						AnimSlideRight = true;
 					}
 				} else {
-					Animator.SetBool(AnimVarSlideLeft, false);
-					Animator.SetBool(AnimVarSlideRight, false);
+					AnimSlideLeft = false;
+					AnimSlideRight = false;
 				}
 
 				mainCollider.height = sliding ? 0.8f : 1.1f;
