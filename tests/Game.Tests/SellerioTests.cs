@@ -184,6 +184,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AButtonUnpoweredInASavedGameStaysUnusableAfterLoading()
+        {
+            var lamps = new List<GameObject>();
+            Level(() =>
+            {
+                var button = Device<PushButton>(new Vector3(2f, 0f, 0.5f), lamps);
+                button.PoweredFromStart = false;
+                button.gameObject.AddComponent<StoreInformation>();
+                sellerio.gameObject.AddComponent<StoreInformation>();
+            });
+            GameManager.Instance.SaveGame();
+            GameManager.Instance.LoadSavedGame();
+            Host.Run(0.5f);
+            TapAt(UnityEngine.Object.FindObjectOfType<PushButton>().transform.Find("Button").position);
+            Host.Run(4.5f);
+            Assert.False(lamps[1].activeSelf);
+        }
+
+        [Fact]
         public void AnObjectWithoutAnActionLeavingTheActionSensorIsIgnored()
         {
             Level(null);

@@ -29,6 +29,7 @@ public class PushButton : ActionTrigger, IPowered, IEnableable
 
     public bool PoweredFromStart = true;
 
+    [SerializeThis]
     private bool _isPowered = true;
     public bool IsPowered
     {
