@@ -223,6 +223,9 @@ namespace Game.Tests
                 spot.gameObject.AddComponent<HidingSpot>();
                 Child<Transform>(spot.gameObject, "QuadMarker");
                 GuiButton<GUIButtonObject>(spot.gameObject);
+                var ledge = Child<ScriptedMovement>(hide.gameObject, "Ledge", new Vector3(-3f, 0f, 1f));
+                Set(ledge, "Waypoints", new[] { new Vector3(-3f, 0f, 0f), new Vector3(-3f, 0f, 1f) });
+                Child<Transform>(ledge.gameObject, "QuadMarker");
             });
             TapAt(hide.transform.Find("Spot/Button").position);
             Host.Run(4f);
@@ -235,6 +238,35 @@ namespace Game.Tests
             Assert.IsType<SellerioIdle>(sellerio.CurrentState);
             Assert.Equal(0f, sellerio.transform.position.x, 1);
             Assert.False(sellerio.StealthMode);
+
+            hide.IsEnabled = false;
+            Assert.False(hide.transform.Find("Spot/Button").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ALoadedGameShowsTheMarkerOfTheHidingSpotSellerioIsHeadingFor()
+        {
+            Level(() =>
+            {
+                var hide = new GameObject("Hide").AddComponent<HideAction>();
+                hide.gameObject.AddComponent<StoreInformation>();
+                sellerio.gameObject.AddComponent<StoreInformation>();
+                foreach (var x in new[] { 3f, 6f })
+                {
+                    var spot = Child<ScriptedMovement>(hide.gameObject, "Spot" + x, new Vector3(x, 0f, 1f));
+                    Set(spot, "Waypoints", new[] { new Vector3(x, 0f, 0f), new Vector3(x, 0f, 1f) });
+                    Child<Transform>(spot.gameObject, "QuadMarker");
+                    GuiButton<GUIButtonObject>(spot.gameObject);
+                }
+            });
+            TapAt(GameObject.Find("Hide").transform.Find("Spot6/Button").position);
+            Host.Run(0.5f);
+            GameManager.Instance.SaveGame();
+            GameManager.Instance.LoadSavedGame();
+            Host.Run(0.2f);
+            var markers = GameObject.Find("Hide").transform;
+            Assert.False(markers.Find("Spot3/QuadMarker").gameObject.activeSelf);
+            Assert.True(markers.Find("Spot6/QuadMarker").gameObject.activeSelf);
         }
 
         [Fact]

@@ -10,6 +10,7 @@ public class HideAction : GameAction, IEnableable
 
     protected GameObject[] spotMarkers;
     protected HidingSpot[] hidingSpots;
+    [SerializeThis]
     protected int shownMarker;
 
     private GameObject _movementMarker;
@@ -31,7 +32,8 @@ public class HideAction : GameAction, IEnableable
             ActionEnabled = value;
             for (int i = 0; i < _guiButtonObjects.Length; i++)
             {
-                _guiButtonObjects[i].gameObject.SetActive(ActionEnabled);
+                if (_guiButtonObjects[i] != null)
+                    _guiButtonObjects[i].gameObject.SetActive(ActionEnabled);
             }
         }
     }
@@ -101,9 +103,10 @@ public class HideAction : GameAction, IEnableable
     protected override void OnDeserialized()
     {
         IsEnabled = ActionEnabled;
+        int marker = shownMarker;
         HideMarker();
-        if (shownMarker >= 0)
-            DisplayMarker(shownMarker);
+        if (marker >= 0)
+            DisplayMarker(marker);
     }
 
     public override void HideMarker()
