@@ -53,6 +53,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MoveKeysWalkABodyAtItsMoveSpeed()
+        {
+            SellerioMoveKeys keys = null;
+            Level(() =>
+            {
+                keys = new GameObject("Keys").AddComponent<SellerioMoveKeys>();
+                keys.transform.position = new Vector3(0f, 0f, 2f);
+                keys.gameObject.AddComponent<Rigidbody>().useGravity = false;
+                Box(keys, new Vector3(0f, 0.5f, 0f), Vector3.one, false);
+            });
+            Host.SetAxis("Horizontal", 1f);
+            Host.Run(1f);
+            Assert.InRange(keys.transform.position.x, 4.5f, 5.1f);
+        }
+
+        [Fact]
         public void PinchOnlyZoomsTheCamera()
         {
             Level(null);

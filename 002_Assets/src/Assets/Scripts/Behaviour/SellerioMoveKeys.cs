@@ -48,7 +48,7 @@ public class SellerioMoveKeys : GameBaseBehaviour
 
         if (groundColliders.Count > 0)
         {
-            Vector3 velocity = moveDirection * axisHorizontal;
+            Vector3 velocity = moveDirection * axisHorizontal * moveSpeed;
             if (jumpNow)
             {
                 velocity.y = jumpSpeed;
