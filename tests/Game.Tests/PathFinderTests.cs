@@ -43,6 +43,23 @@ namespace Game.Tests
             Assert.Equal(new Vector3(4f, 0f, 0f), Last(pit));
         }
 
+        [Fact]
+        public void ACharacterWalksAFoundPathBackToItsStart()
+        {
+            var finder = Finder(-4f, 16f);
+            finder.Initialize();
+            var walker = new GameObject("Walker");
+            walker.transform.position = new Vector3(10f, 0f, 0f);
+            walker.AddComponent<CharacterRotation>();
+            walker.AddComponent<Rigidbody>().useGravity = false;
+            Box(walker, new Vector3(0f, 0.5f, 0f), new Vector3(0.5f, 1f, 0.5f), false);
+            var movement = walker.AddComponent<CharacterMovement>();
+            movement.MoveSpeed = 2f;
+            movement.MoveToPathBack(Walk(finder, 10f, 0f).Path);
+            Host.Run(6f);
+            Assert.Equal(0f, walker.transform.position.x, 1);
+        }
+
         static NewPathFinder Finder(float floorFrom, float floorTo)
         {
             new GameObject("GameConfig").AddComponent<GameConfig>();

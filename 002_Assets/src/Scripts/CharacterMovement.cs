@@ -280,7 +280,7 @@ public class CharacterMovement : GameBaseBehaviour
 		lastMoveDirection = target.x > CachedTransform.position.x ? 1 : -1;
 
 		if (rotate)
-			characterRotation.RotateTo(direction);
+			characterRotation.RotateTo(direction, rotationType);
 
 		if(target.x > CachedTransform.position.x && blockedRight != 0 ||
 			target.x < CachedTransform.position.x && blockedLeft != 0)
@@ -337,7 +337,7 @@ public class CharacterMovement : GameBaseBehaviour
 		if (!pathBackwards && next >= path.Count)
 			return false;
 
-		if (pathBackwards && next <= 0)
+		if (pathBackwards && next < 0)
 			return false;
 
 		return true;
@@ -373,7 +373,7 @@ public class CharacterMovement : GameBaseBehaviour
 			return false;
 		}
 
-		if (pathBackwards && currentPathStep <= 0)
+		if (pathBackwards && currentPathStep < 0)
 		{
 			if (stopOnLast)
 				Stop();
