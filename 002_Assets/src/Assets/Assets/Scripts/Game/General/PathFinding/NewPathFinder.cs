@@ -194,7 +194,7 @@ public class NewPathFinder : Singleton<NewPathFinder>
 		return NewPathFinderHelper.PosToColumn(pos, this.minBoundsX, this.tileSize, this.maxColumn, clamp);
 	}
 
-	private void CopyGaps(List<PathBounds>[] src, List<PathBounds>[] dst)
+	private void CopyGaps(List<PathBounds>[] src, out List<PathBounds>[] dst)
 	{
 		dst = new List<PathBounds>[src.Length];
 		for (int i = 0; i < src.Length; i++)
