@@ -53,6 +53,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MoveKeysWalkABodyAtItsMoveSpeed()
+        {
+            SellerioMoveKeys keys = null;
+            Level(() =>
+            {
+                keys = new GameObject("Keys").AddComponent<SellerioMoveKeys>();
+                keys.transform.position = new Vector3(0f, 0f, 2f);
+                keys.gameObject.AddComponent<Rigidbody>().useGravity = false;
+                Box(keys, new Vector3(0f, 0.5f, 0f), Vector3.one, false);
+            });
+            Host.SetAxis("Horizontal", 1f);
+            Host.Run(1f);
+            Assert.InRange(keys.transform.position.x, 4.5f, 5.1f);
+        }
+
+        [Fact]
         public void PinchOnlyZoomsTheCamera()
         {
             Level(null);
@@ -103,6 +119,14 @@ namespace Game.Tests
             Swipe(sellerio.transform.position, new Vector2(0f, -100f));
             Assert.True(sellerio.StealthMode);
             Assert.Equal(sellerio.StealthSpeed, sellerio.CurrentSpeed);
+            var ceiling = Box(new GameObject("Ceiling"), new Vector3(0f, 1.3f, 0f), new Vector3(1f, 0.2f, 1f), false);
+            Host.Step();
+            Host.KeyDown(KeyCode.Space);
+            Host.Step();
+            Host.KeyUp(KeyCode.Space);
+            Assert.True(sellerio.StealthMode);
+            UnityEngine.Object.Destroy(ceiling.gameObject);
+            Host.Run(0.1f);
             Swipe(sellerio.transform.position, new Vector2(0f, 100f));
             Assert.False(sellerio.StealthMode);
             Swipe(sellerio.transform.position, new Vector2(0f, 100f));
@@ -176,6 +200,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AButtonUnpoweredInASavedGameStaysUnusableAfterLoading()
+        {
+            var lamps = new List<GameObject>();
+            Level(() =>
+            {
+                var button = Device<PushButton>(new Vector3(2f, 0f, 0.5f), lamps);
+                button.PoweredFromStart = false;
+                button.gameObject.AddComponent<StoreInformation>();
+                sellerio.gameObject.AddComponent<StoreInformation>();
+            });
+            GameManager.Instance.SaveGame();
+            GameManager.Instance.LoadSavedGame();
+            Host.Run(0.5f);
+            TapAt(UnityEngine.Object.FindObjectOfType<PushButton>().transform.Find("Button").position);
+            Host.Run(4.5f);
+            Assert.False(lamps[1].activeSelf);
+        }
+
+        [Fact]
+        public void AnObjectWithoutAnActionLeavingTheActionSensorIsIgnored()
+        {
+            Level(null);
+            sellerio.GetComponent<Sensors>().OnUndetected(sellerio.GetComponent<ActionSensor>(), new GameObject("Crate"));
+            Assert.Null(sellerio.CurrentAction);
+        }
+
+        [Fact]
         public void TappingAHidingSpotHidesSellerioAndATapElsewhereUnhidesHim()
         {
             HideAction hide = null;
@@ -188,6 +239,9 @@ namespace Game.Tests
                 spot.gameObject.AddComponent<HidingSpot>();
                 Child<Transform>(spot.gameObject, "QuadMarker");
                 GuiButton<GUIButtonObject>(spot.gameObject);
+                var ledge = Child<ScriptedMovement>(hide.gameObject, "Ledge", new Vector3(-3f, 0f, 1f));
+                Set(ledge, "Waypoints", new[] { new Vector3(-3f, 0f, 0f), new Vector3(-3f, 0f, 1f) });
+                Child<Transform>(ledge.gameObject, "QuadMarker");
             });
             TapAt(hide.transform.Find("Spot/Button").position);
             Host.Run(4f);
@@ -200,6 +254,35 @@ namespace Game.Tests
             Assert.IsType<SellerioIdle>(sellerio.CurrentState);
             Assert.Equal(0f, sellerio.transform.position.x, 1);
             Assert.False(sellerio.StealthMode);
+
+            hide.IsEnabled = false;
+            Assert.False(hide.transform.Find("Spot/Button").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ALoadedGameShowsTheMarkerOfTheHidingSpotSellerioIsHeadingFor()
+        {
+            Level(() =>
+            {
+                var hide = new GameObject("Hide").AddComponent<HideAction>();
+                hide.gameObject.AddComponent<StoreInformation>();
+                sellerio.gameObject.AddComponent<StoreInformation>();
+                foreach (var x in new[] { 3f, 6f })
+                {
+                    var spot = Child<ScriptedMovement>(hide.gameObject, "Spot" + x, new Vector3(x, 0f, 1f));
+                    Set(spot, "Waypoints", new[] { new Vector3(x, 0f, 0f), new Vector3(x, 0f, 1f) });
+                    Child<Transform>(spot.gameObject, "QuadMarker");
+                    GuiButton<GUIButtonObject>(spot.gameObject);
+                }
+            });
+            TapAt(GameObject.Find("Hide").transform.Find("Spot6/Button").position);
+            Host.Run(0.5f);
+            GameManager.Instance.SaveGame();
+            GameManager.Instance.LoadSavedGame();
+            Host.Run(0.2f);
+            var markers = GameObject.Find("Hide").transform;
+            Assert.False(markers.Find("Spot3/QuadMarker").gameObject.activeSelf);
+            Assert.True(markers.Find("Spot6/QuadMarker").gameObject.activeSelf);
         }
 
         [Fact]

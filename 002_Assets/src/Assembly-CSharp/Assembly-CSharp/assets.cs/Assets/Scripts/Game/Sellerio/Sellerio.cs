@@ -297,13 +297,13 @@ public class Sellerio : BaseMachine<SellerioState>, IAffectable, IScriptedMoveme
 				sliding = value;
 				if (sliding) {
 					if (AnimJumpFromRightFoot) {
-						Animator.SetBool(AnimVarSlideLeft, true);
+						AnimSlideLeft = true;
 					} else {
-						Animator.SetBool(AnimVarSlideRight, true);
+						AnimSlideRight = true;
 					}
 				} else {
-					Animator.SetBool(AnimVarSlideLeft, false);
-					Animator.SetBool(AnimVarSlideRight, false);
+					AnimSlideLeft = false;
+					AnimSlideRight = false;
 				}
 
 				mainCollider.height = sliding ? 0.8f : 1.1f;
@@ -1083,7 +1083,7 @@ public class Sellerio : BaseMachine<SellerioState>, IAffectable, IScriptedMoveme
 	protected override void Undetected(Sensor sensor, GameObject other) {
 		if(sensor is ActionSensor) {
 			var action = other.GetComponent<GameAction>();
-			if(action == CurrentAction) {
+			if(action != null && action == CurrentAction) {
 				CurrentAction = null;
 				action.DismissGUI();
 			}
@@ -1161,7 +1161,7 @@ public class Sellerio : BaseMachine<SellerioState>, IAffectable, IScriptedMoveme
 				if (DragMode == SellerioDragMode.Stealth) {
 					if (!StealthMode) {
 						CurrentState.DraggedUp(TKSwipeDirection.Up);
-					} else {
+					} else if (!lowCeilingChecker.Collides) {
 						StealthMode = false;
 					}
 				} else {
