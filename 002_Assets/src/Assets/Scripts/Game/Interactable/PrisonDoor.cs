@@ -122,7 +122,7 @@ public class PrisonDoor : Triggerable, IDoor
 					pathFinderObject.IsActive = false;
 				}
 				state = PrisonDoorState.Open;
-				door.localRotation = Quaternion.Euler(new Vector3(0f, 0f, 110f * ((!InvertRotation) ? 1f : (-1f))));
+				door.localRotation = Quaternion.Euler(new Vector3(0f, 0f, OpenRotation * ((!InvertRotation) ? 1f : (-1f))));
 				openState = 1f;
 			}
 			base.TriggerState = (DefaultOpen ? 1 : 0);
@@ -143,14 +143,14 @@ public class PrisonDoor : Triggerable, IDoor
 		}
 		if (state == PrisonDoorState.Opening || state == PrisonDoorState.Closing)
 		{
-			float num = Time.deltaTime / OpenTime;
+			float step = Time.deltaTime / OpenTime;
 			if (state == PrisonDoorState.Opening)
 			{
-				openState += num;
+				openState += step;
 			}
 			else
 			{
-				openState -= num;
+				openState -= step;
 			}
 			openState = Mathf.Clamp01(openState);
 			UpdateOpening();
@@ -176,7 +176,7 @@ public class PrisonDoor : Triggerable, IDoor
 
 	protected virtual void UpdateOpening()
 	{
-		door.localRotation = Quaternion.Euler(new Vector3(0f, 0f, Mathf.SmoothStep(0f, 110f * ((!InvertRotation) ? 1f : (-1f)), openState)));
+		door.localRotation = Quaternion.Euler(new Vector3(0f, 0f, Mathf.SmoothStep(0f, OpenRotation * ((!InvertRotation) ? 1f : (-1f)), openState)));
 	}
 
 	protected void StartTransition()
@@ -202,19 +202,19 @@ public class PrisonDoor : Triggerable, IDoor
 
 	protected override bool DoTrigger(int triggerState, GameObject sender)
 	{
-		bool flag = false;
+		bool changesState = false;
 		if (triggerState == 0)
 		{
 			if (state == PrisonDoorState.Opening || state == PrisonDoorState.Open)
 			{
-				flag = true;
+				changesState = true;
 			}
 		}
 		else if (state == PrisonDoorState.Closing || state == PrisonDoorState.Closed)
 		{
-			flag = true;
+			changesState = true;
 		}
-		if (flag && (state == defaultState || (state == opositeState && type == PrisonDoorType.TwoState)))
+		if (changesState && (state == defaultState || (state == opositeState && type == PrisonDoorType.TwoState)))
 		{
 			TriggerEnabled = false;
 			StartTransition();
