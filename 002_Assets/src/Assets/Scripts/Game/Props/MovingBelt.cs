@@ -56,7 +56,7 @@ public class MovingBelt : Triggerable
 			animatedUvs.InfiniteAnimation = running;
 			if (isSlow)
 			{
-				animatedUvs.uvAnimationRate *= 0.5f;
+				animatedUvs.uvAnimationRate *= SlowDownRate;
 			}
 		}
 	}
@@ -113,10 +113,10 @@ public class MovingBelt : Triggerable
 			if (time >= slowAfter)
 			{
 				isSlow = true;
-				direction *= 0.5f;
+				direction *= SlowDownRate;
 				if (animatedUvs != null)
 				{
-					animatedUvs.uvAnimationRate *= 0.5f;
+					animatedUvs.uvAnimationRate *= SlowDownRate;
 				}
 				OnBeltChanged();
 			}

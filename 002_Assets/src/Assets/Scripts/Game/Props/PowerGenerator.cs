@@ -132,7 +132,7 @@ public class PowerGenerator : Triggerable
 		_powerGenerator.renderer.material = ((PowerEnabled && !_temporaryDown) ? _emissiveMaterial : _diffuseMaterial);
 		for (int i = 0; i < _lights.Length; i++)
 		{
-			_lights[i].intensity = ((PowerEnabled && !_temporaryDown) ? 0.33f : 0f);
+			_lights[i].intensity = ((PowerEnabled && !_temporaryDown) ? _lightIntensity : 0f);
 		}
 		foreach (IPowered poweredObject in _poweredObjects)
 		{
