@@ -74,27 +74,27 @@ public class RandomParticleBurstEmiter : GameBaseBehaviour
 		{
 			return;
 		}
-		float num = (float)_random.NextDouble();
-		if (num * Multiplier > _invBurstChance)
+		float roll = (float)_random.NextDouble();
+		if (roll * Multiplier > _invBurstChance)
 		{
-			float num2 = (num * Multiplier - _invBurstChance) / (Multiplier - _invBurstChance);
+			float strength = (roll * Multiplier - _invBurstChance) / (Multiplier - _invBurstChance);
 			if (_light != null)
 			{
-				_light.intensity += (Multiplier * MaxIntensity - _light.intensity) * num2;
+				_light.intensity += (Multiplier * MaxIntensity - _light.intensity) * strength;
 			}
 			if (_particleSystems != null && _particleSystems.Length > 0)
 			{
-				int[] array = new int[_particleSystems.Length];
-				int num3 = (int)(Multiplier * (float)MaxBurstSize * num2);
-				while (num3 > 0)
+				int[] burstSizes = new int[_particleSystems.Length];
+				int remaining = (int)(Multiplier * MaxBurstSize * strength);
+				while (remaining > 0)
 				{
-					int num4 = _random.Next(num3 + 1);
-					array[_random.Next(_particleSystems.Length)] += num4;
-					num3 -= num4;
+					int count = _random.Next(remaining + 1);
+					burstSizes[_random.Next(_particleSystems.Length)] += count;
+					remaining -= count;
 				}
 				for (int i = 0; i < _particleSystems.Length; i++)
 				{
-					_particleSystems[i].particleSystem.Emit(array[i]);
+					_particleSystems[i].particleSystem.Emit(burstSizes[i]);
 				}
 			}
 		}
