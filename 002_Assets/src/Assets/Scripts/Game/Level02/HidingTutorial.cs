@@ -24,8 +24,7 @@ public class HidingTutorial : Triggerable
 		else if (triggerState == 1)
 		{
 			waitingForAction = false;
-			LocalizedTextMeshGamepad componentInChildren = tutorialBoard.GetComponentInChildren<LocalizedTextMeshGamepad>();
-			componentInChildren.ForceTextChange("L02_Covers_Out", "L02_Covers_Out_Gamepad");
+			tutorialBoard.GetComponentInChildren<LocalizedTextMeshGamepad>().ForceTextChange("L02_Covers_Out", "L02_Covers_Out_Gamepad");
 			Singleton<GameManager>.Instance.ActiveSellerio.Controllable = Sellerio.ControlFlags.All;
 		}
 		return true;

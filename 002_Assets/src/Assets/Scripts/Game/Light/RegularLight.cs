@@ -51,8 +51,7 @@ public class RegularLight : ControllableLight
 	protected Transform FindLightPart(Transform parent, string[] names)
 	{
 		Transform result = null;
-		string[] array = names;
-		foreach (string childName in array)
+		foreach (string childName in names)
 		{
 			result = FindChildRecursive(parent, childName);
 			if (result) break;
