@@ -72,8 +72,7 @@ public class LaserGrid : GameBaseBehaviour, IPowered
 		set
 		{
 			_powered = value;
-			LaserState laserState2 = (_lowerState = ((!_powered) ? LaserState.Off : LaserState.On));
-			LaserState upperState = (_upperState = laserState2);
+			_upperState = (_lowerState = ((!_powered) ? LaserState.Off : LaserState.On));
 			UpperRaysOnOff(_upperState);
 			LowerRaysOnOff(_lowerState);
 		}
@@ -117,10 +116,10 @@ public class LaserGrid : GameBaseBehaviour, IPowered
 		Transform parent = other.transform.parent;
 		if (!(parent == null))
 		{
-			Sellerio component = parent.GetComponent<Sellerio>();
-			if (!(component == null))
+			Sellerio sellerio = parent.GetComponent<Sellerio>();
+			if (sellerio != null)
 			{
-				EventManager.FireEvent(new IntruderFoundAlarmEvent(this, component.CachedTransform.position));
+				EventManager.FireEvent(new IntruderFoundAlarmEvent(this, sellerio.CachedTransform.position));
 				EventManager.FireEvent(new Assets.Scripts.Events.EventSendAnalyticsEvent(this, global::Assets.Scripts.Managers.ServicesManager.AnalyticsEvent.Sellerio_DetectedBy_LaserGrid, new System.Collections.Generic.Dictionary<string, object> { 
 				{
 					"Level",
