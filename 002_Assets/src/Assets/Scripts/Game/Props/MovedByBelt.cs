@@ -88,11 +88,11 @@ public class MovedByBelt : GameBaseBehaviour
 		{
 			return;
 		}
-		MovingBelt component = collision.collider.GetComponent<MovingBelt>();
-		if (component != null && !affectingBelts.Contains(component))
+		MovingBelt belt = collision.collider.GetComponent<MovingBelt>();
+		if (belt != null && !affectingBelts.Contains(belt))
 		{
-			affectingBelts.Add(component);
-			component.AddObject(this);
+			affectingBelts.Add(belt);
+			belt.AddObject(this);
 			UpdateMove();
 		}
 	}
@@ -101,11 +101,11 @@ public class MovedByBelt : GameBaseBehaviour
 	{
 		if (!(collision.collider == null))
 		{
-			MovingBelt component = collision.collider.GetComponent<MovingBelt>();
-			if (component != null)
+			MovingBelt belt = collision.collider.GetComponent<MovingBelt>();
+			if (belt != null)
 			{
-				affectingBelts.Remove(component);
-				component.RemoveObject(this);
+				affectingBelts.Remove(belt);
+				belt.RemoveObject(this);
 				UpdateMove();
 			}
 		}

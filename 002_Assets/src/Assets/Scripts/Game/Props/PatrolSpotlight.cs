@@ -50,10 +50,10 @@ public class PatrolSpotlight : GameBaseBehaviour, IPowered
 			_powered = value;
 			LightConeTrigger.gameObject.SetActive(_powered);
 			HidingSpotsTrigger.gameObject.SetActive(_powered);
-			HangingLight component = Spotlight.GetComponent<HangingLight>();
-			if (component != null)
+			HangingLight hangingLight = Spotlight.GetComponent<HangingLight>();
+			if (hangingLight != null)
 			{
-				component.IsPowered = _powered;
+				hangingLight.IsPowered = _powered;
 			}
 		}
 	}
@@ -105,8 +105,8 @@ public class PatrolSpotlight : GameBaseBehaviour, IPowered
 
 	private void LightEntered(TriggerHelper sender, Collider other)
 	{
-		Sellerio component = other.transform.parent.GetComponent<Sellerio>();
-		if (!(component == null))
+		Sellerio sellerio = other.transform.parent.GetComponent<Sellerio>();
+		if (sellerio != null)
 		{
 			currSellerioInLight = true;
 			resolve = true;
@@ -115,8 +115,8 @@ public class PatrolSpotlight : GameBaseBehaviour, IPowered
 
 	private void LightExited(TriggerHelper sender, Collider other)
 	{
-		Sellerio component = other.transform.parent.GetComponent<Sellerio>();
-		if (!(component == null))
+		Sellerio sellerio = other.transform.parent.GetComponent<Sellerio>();
+		if (sellerio != null)
 		{
 			currSellerioInLight = false;
 			resolve = true;
@@ -125,22 +125,22 @@ public class PatrolSpotlight : GameBaseBehaviour, IPowered
 
 	private void ShadowEntered(TriggerHelper sender, Collider other)
 	{
-		Sellerio component = other.transform.parent.GetComponent<Sellerio>();
-		if (!(component == null))
+		Sellerio sellerio = other.transform.parent.GetComponent<Sellerio>();
+		if (sellerio != null)
 		{
 			currSellerioInShadow = Mathf.Max(0, currSellerioInShadow + 1);
-			component.IsHiddenInShadow = currSellerioInShadow > 0;
+			sellerio.IsHiddenInShadow = currSellerioInShadow > 0;
 			resolve = true;
 		}
 	}
 
 	private void ShadowExited(TriggerHelper sender, Collider other)
 	{
-		Sellerio component = other.transform.parent.GetComponent<Sellerio>();
-		if (!(component == null))
+		Sellerio sellerio = other.transform.parent.GetComponent<Sellerio>();
+		if (sellerio != null)
 		{
 			currSellerioInShadow = Mathf.Max(0, currSellerioInShadow - 1);
-			component.IsHiddenInShadow = currSellerioInShadow > 0;
+			sellerio.IsHiddenInShadow = currSellerioInShadow > 0;
 			resolve = true;
 		}
 	}
