@@ -86,16 +86,16 @@ public class PowerGenerator : Triggerable
 		_diffuseMaterial = new Material(Shader.Find("Mobile/Diffuse"));
 		_diffuseMaterial.mainTexture = _emissiveMaterial.mainTexture;
 		_poweredObjects = new List<IPowered>();
-		foreach (GameObject poweredObjectCollections in PoweredObjectCollectionsList)
+		foreach (GameObject poweredObjectCollection in PoweredObjectCollectionsList)
 		{
-			for (int i = 0; i < poweredObjectCollections.transform.childCount; i++)
+			for (int i = 0; i < poweredObjectCollection.transform.childCount; i++)
 			{
-				_poweredObjects.Add(poweredObjectCollections.transform.GetChild(i).gameObject.GetInterfaceComponent<IPowered>());
+				_poweredObjects.Add(poweredObjectCollection.transform.GetChild(i).gameObject.GetInterfaceComponent<IPowered>());
 			}
 		}
-		foreach (GameObject poweredObjects in PoweredObjectsList)
+		foreach (GameObject poweredObject in PoweredObjectsList)
 		{
-			_poweredObjects.Add(poweredObjects.GetInterfaceComponent<IPowered>());
+			_poweredObjects.Add(poweredObject.GetInterfaceComponent<IPowered>());
 		}
 	}
 
@@ -138,7 +138,7 @@ public class PowerGenerator : Triggerable
 		{
 			poweredObject.IsPowered = PowerEnabled && !_temporaryDown;
 		}
-		if (!(LightmapManager != null))
+		if (LightmapManager == null)
 		{
 			return;
 		}
