@@ -32,7 +32,7 @@ public class HidingTutorial : Triggerable
 
 	private void Update()
 	{
-		if (!LevelSerializer.IsDeserializing && waitingForAction && !(Singleton<GameManager>.Instance.GetCapturedInput() != null) && Singleton<GameManager>.Instance.Controls.Action())
+		if (!LevelSerializer.IsDeserializing && waitingForAction && Singleton<GameManager>.Instance.GetCapturedInput() == null && Singleton<GameManager>.Instance.Controls.Action())
 		{
 			waitingForAction = false;
 			hidingSpotButton.Clicked();

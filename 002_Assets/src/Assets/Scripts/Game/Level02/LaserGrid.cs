@@ -114,7 +114,7 @@ public class LaserGrid : GameBaseBehaviour, IPowered
 	private void detectorTriggerEnter(TriggerHelper sender, Collider other)
 	{
 		Transform parent = other.transform.parent;
-		if (!(parent == null))
+		if (parent != null)
 		{
 			Sellerio sellerio = parent.GetComponent<Sellerio>();
 			if (sellerio != null)

@@ -82,7 +82,7 @@ namespace Assets.Scripts.Game.Props
 
 		private void Update()
 		{
-			if (!LevelSerializer.IsDeserializing && !(_lightSources == null) && IsEnabled)
+			if (!LevelSerializer.IsDeserializing && _lightSources != null && IsEnabled)
 			{
 				_lightSources.rotation *= Quaternion.AngleAxis(Time.deltaTime * RotationSpeed, new Vector3(0f, 1f, 0f));
 			}

@@ -99,7 +99,7 @@ public class MovedByBelt : GameBaseBehaviour
 
 	private void OnCollisionExit(Collision collision)
 	{
-		if (!(collision.collider == null))
+		if (collision.collider != null)
 		{
 			MovingBelt belt = collision.collider.GetComponent<MovingBelt>();
 			if (belt != null)
