@@ -1194,10 +1194,10 @@ public class Sellerio : BaseMachine<SellerioState>, IAffectable, IScriptedMoveme
 				RaycastHit hit;
 				if (Physics.Raycast(CachedTransform.position + new Vector3(0, 0.5f,0), Vector3.back, out hit, 
 					Mathf.Infinity, 256)) {
-					GUIButtonObject event1 = hit.rigidbody.GetComponent<GUIButtonObject>();
-					if (event1 != null) {
+					GUIButtonObject frontButton = hit.rigidbody.GetComponent<GUIButtonObject>();
+					if (frontButton != null) {
 						if (currentButton == null || hit.distance < minDistance) {
-							currentButton = event1;
+							currentButton = frontButton;
 						}
 					}
 				}
