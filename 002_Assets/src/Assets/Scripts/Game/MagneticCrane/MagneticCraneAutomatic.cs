@@ -14,8 +14,8 @@ namespace Assets.Scripts.Game.MagneticCrane
 		// Use this for initialization
 		void Start () 
 		{	
-			var lst = this.FindChildrenRecursive("RailZ");
-			foreach (Transform t in lst) 
+			var rails = this.FindChildrenRecursive("RailZ");
+			foreach (Transform t in rails) 
 			{
 				if (t.position.z < this._minZ)
 					_minZ = t.position.z;
