@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using Assets.Scripts.Game;
 
-#region Revealing;TransferDoor.cs
 /// <summary>
 /// Gameplay switch/elevator door class for all floor transfers.
 /// </summary>
@@ -87,7 +86,3 @@ public class TransferDoor : GameAction
 	}
     }
 }
-
-
-
-#endregion
