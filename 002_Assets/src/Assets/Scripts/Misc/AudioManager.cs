@@ -67,8 +67,8 @@ public class AudioManager : GameBaseBehaviour {
         else
             Unmute();
 
-        Settings2.Log_ClipScheduling = true;
-        Settings2.Log_ClipScheduling_Detail = false;
+        AudioQueueLogSettings.Log_ClipScheduling = true;
+        AudioQueueLogSettings.Log_ClipScheduling_Detail = false;
 
         rand = new System.Random();
         //filter songs
@@ -76,7 +76,7 @@ public class AudioManager : GameBaseBehaviour {
 
         playQueue = new PlayQueue(songs_Filtered.Count);
 
-        if (Settings2.Log_ClipScheduling) {
+        if (AudioQueueLogSettings.Log_ClipScheduling) {
             if (Debug.isDebugBuild)
                 Debug.Log("AudioManager:  - Logging " + songs_Filtered.Count + " Audio sources,  - Loop: " + loop + "  - Shuffle: " + shuffle + "\n");
             Log_Songs();
@@ -125,7 +125,7 @@ public class AudioManager : GameBaseBehaviour {
                 schedule.Add(i);
         }
 
-        if (Settings2.Log_ClipScheduling) {
+        if (AudioQueueLogSettings.Log_ClipScheduling) {
             if (Debug.isDebugBuild)
                 Debug.Log("\n\n");
             if (Debug.isDebugBuild)
@@ -137,7 +137,7 @@ public class AudioManager : GameBaseBehaviour {
             
             playQueue.AddSong(song);
 
-            if (Settings2.Log_ClipScheduling_Detail) {
+            if (AudioQueueLogSettings.Log_ClipScheduling_Detail) {
                 if (Debug.isDebugBuild) {
                     Debug.Log("    - " + song.audioSource.clip.name + ", added to the Play Queue.\n");
                 }
@@ -149,7 +149,7 @@ public class AudioManager : GameBaseBehaviour {
         int resetPoint = playQueue.progressResetPoints[playQueue.progressResetPoints.Count - 1];
 
         //Debug
-        if (Settings2.Log_ClipScheduling_Detail) {
+        if (AudioQueueLogSettings.Log_ClipScheduling_Detail) {
             string order = string.Empty;
             for (int i = 0; i < schedule.Count; i++)
                 order += i + "-" + schedule[i] + "   ";

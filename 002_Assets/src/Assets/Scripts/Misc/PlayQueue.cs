@@ -137,7 +137,7 @@ public class PlayQueue {
             }
 
             if (timeDifference <= 0) {
-                if (Settings2.Log_FadeIn_FadeOut) {
+                if (AudioQueueLogSettings.Log_FadeIn_FadeOut) {
                     Debug.Log("Song " + song.audioSource.clip.name + " ended.\n");
                 }
 
@@ -146,7 +146,7 @@ public class PlayQueue {
 
                 if (ShouldResetProgressAt(currentSong + 1)) {
                     ResetProgress_All();
-                    if (Settings2.Log_FadeIn_FadeOut) {
+                    if (AudioQueueLogSettings.Log_FadeIn_FadeOut) {
                         Debug.Log("Resetting porgress of all songs to 0%.\n");
                     }
                 }
@@ -157,7 +157,7 @@ public class PlayQueue {
                         PlayNext();
                     else {
                         currentSong++; //jsme v krossfadu
-                        if (Settings2.Log_FadeIn_FadeOut) {
+                        if (AudioQueueLogSettings.Log_FadeIn_FadeOut) {
                             Debug.Log("******************\n");
                         }
                     }
@@ -188,7 +188,7 @@ public class PlayQueue {
                         song2.audioSource.volume = 0;
                         song2.audioSource.Play();
 
-                        if (Settings2.Log_FadeIn_FadeOut) {
+                        if (AudioQueueLogSettings.Log_FadeIn_FadeOut) {
                             Debug.Log("    - crossfading into the next song: " + song2.audioSource.clip.name + "  - volume: " + song2.volume + ".\n");
                         }
                     }
@@ -210,7 +210,7 @@ public class PlayQueue {
 
         song.audioSource.volume = song.volume * (1 - (currCrossfade / song.crossfade));
 
-        if (Settings2.Log_FadeIn_FadeOut) {
+        if (AudioQueueLogSettings.Log_FadeIn_FadeOut) {
             Debug.Log("FadeOut: " + song.audioSource.clip.name + "  - volume: " + song.audioSource.volume + "\n");
         }
     }
@@ -221,7 +221,7 @@ public class PlayQueue {
         song.audioSource.volume = song.volume * (timeElapsed / time);
         song.progress = timeElapsed / song.audioSource.clip.length;
 
-        if (Settings2.Log_FadeIn_FadeOut) {
+        if (AudioQueueLogSettings.Log_FadeIn_FadeOut) {
             Debug.Log("FadeIn: " + song.audioSource.clip.name + ": " + song.audioSource.volume + "\n");
         }
     }
@@ -252,7 +252,7 @@ public class PlayQueue {
             removedItems++;
             safetyCounter++;
             currentSong--;
-            if (Settings2.Log_CleaningQueue) {
+            if (AudioQueueLogSettings.Log_CleaningQueue) {
                 Debug.Log("   - Removing song, current song: " + currentSong + "  max: " + maxQueueSize + ".\n");
             }
         }
@@ -261,7 +261,7 @@ public class PlayQueue {
         for (int i = 0; i < progressResetPoints.Count; i++)
             progressResetPoints[i] -= removedItems;
 
-        if (Settings2.Log_CleaningQueue) {
+        if (AudioQueueLogSettings.Log_CleaningQueue) {
 
             Debug.Log("Play Queue cleaned, " + removedItems + " items removed, " + songs.Count + " remaining.\n");
         }

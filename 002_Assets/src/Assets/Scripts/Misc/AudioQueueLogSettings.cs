@@ -1,4 +1,4 @@
-public class Settings2 {
+public class AudioQueueLogSettings {
     public static bool Log_ClipScheduling;
     public static bool Log_ClipScheduling_Detail;
     public static bool Log_FadeIn_FadeOut;
