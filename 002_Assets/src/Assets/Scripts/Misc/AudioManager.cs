@@ -164,18 +164,18 @@ public class AudioManager : GameBaseBehaviour {
     private List<int> shuffleList(int count) {
         System.Random rand = new System.Random();
         List<int> tempList = new List<int>();
-        List<int> list2 = new List<int>();
+        List<int> shuffled = new List<int>();
 
         for (int i = 0; i < count; i++)
             tempList.Add(i);
 
         for (int i = 0; i < count; i++) {
             int pos = rand.Next(tempList.Count);
-            list2.Add(tempList[pos]);
+            shuffled.Add(tempList[pos]);
             tempList.RemoveAt(pos);
         }
 
-        return list2;
+        return shuffled;
     }
 
     private List<AudioSource> getAudioSources() {

@@ -172,29 +172,29 @@ public class PlayQueue {
 
         //next init, in crossfade
         if (!lastSongPlaying) {
-            Song song2 = songs[currentSong + 1];
+            Song nextSong = songs[currentSong + 1];
 
-            if (song2.audioSource.clip != null) {
+            if (nextSong.audioSource.clip != null) {
 
-                if (!song2.audioSource.isPlaying) {
+                if (!nextSong.audioSource.isPlaying) {
                     double time = AudioSettings.dspTime;
                     float timeElapsed = (float)(time - song.timeStart);
 
                     double timeDifference = song.audioSource.clip.length - timeElapsed;
 
                     //inicializujeme další jen v tom případě,že se jej vyplatí začít hrát.
-                    if (song2.audioSource.clip.length >= timeDifference + 0.2f) {
-                        song2.timeStart = AudioSettings.dspTime;
-                        song2.audioSource.volume = 0;
-                        song2.audioSource.Play();
+                    if (nextSong.audioSource.clip.length >= timeDifference + 0.2f) {
+                        nextSong.timeStart = AudioSettings.dspTime;
+                        nextSong.audioSource.volume = 0;
+                        nextSong.audioSource.Play();
 
                         if (AudioQueueLogSettings.Log_FadeIn_FadeOut) {
-                            Debug.Log("    - crossfading into the next song: " + song2.audioSource.clip.name + "  - volume: " + song2.volume + ".\n");
+                            Debug.Log("    - crossfading into the next song: " + nextSong.audioSource.clip.name + "  - volume: " + nextSong.volume + ".\n");
                         }
                     }
                 }
                 else {
-                    FadeIn(song2, song.crossfade);
+                    FadeIn(nextSong, song.crossfade);
                 }
             }
         }
