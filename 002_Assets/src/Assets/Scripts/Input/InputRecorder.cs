@@ -20,7 +20,7 @@ public class InputRecorder : MonoBehaviour
 		time_start_replay = Time.time;
 		if (!string.IsNullOrEmpty(ReplayFile))
 		{
-			actions = Xml_Manager.loadXML2(ReplayFile);
+			actions = Xml_Manager.load_XML(ReplayFile);
 			float scale = Xml_Manager.resolution.x > 0 ? Screen.width / Xml_Manager.resolution.x : 1f;
 			if (actions != null)
 			{

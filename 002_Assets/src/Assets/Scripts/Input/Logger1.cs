@@ -13,7 +13,7 @@ public static class Logger1
 	public static void SaveLines()
 	{
 		if (lines.Count > 0)
-			Xml_Manager.Save_as_Text2(lines);
+			Xml_Manager.Save_as_Text(lines);
 		lines.Clear();
 	}
 }

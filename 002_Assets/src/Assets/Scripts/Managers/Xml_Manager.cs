@@ -18,11 +18,11 @@ public class Xml_Manager {
 		
 		// Create the XmlDocument.
 		XmlDocument doc = new XmlDocument();
-		XmlNode node_Root = (XmlNode)doc.CreateElement("Record");
+		XmlNode node_Root = doc.CreateElement("Record");
 
 		write_Settings(doc, node_Root);
 
-		XmlNode node_Actions = (XmlNode)doc.CreateElement("Actions");
+		XmlNode node_Actions = doc.CreateElement("Actions");
 		// Append the Root element.
 		doc.AppendChild(node_Root);
 		// Append the Actions element to the Root element.
@@ -129,7 +129,7 @@ public class Xml_Manager {
 		parent.AppendChild(node_Settings);
 	}
 
-	public static void Save_as_Text2(List<string>lines)
+	public static void Save_as_Text(List<string>lines)
 	{
 		Debug.Log ("Writing actions into a text file.\n");
 
@@ -144,7 +144,7 @@ public class Xml_Manager {
 
 
 	// Loads the XML data into the GameActions list.
-	public static List<UserAction> loadXML2(string filePath)
+	public static List<UserAction> load_XML(string filePath)
 	{
 		List<UserAction>actions = new List<UserAction>();
 
@@ -259,28 +259,28 @@ public class Xml_Manager {
 	private static TouchWrapper read_Touch(XElement node_touch)
 	{
 		// <Touch>
-		string s1 = node_touch.Attribute("fingerId").Value;
-		string s2 = node_touch.Attribute("phase").Value;
-		string s3 = node_touch.Attribute("tapCount").Value;
-		string s4 = node_touch.Attribute("deltaTime").Value;
+		string fingerIdText = node_touch.Attribute("fingerId").Value;
+		string phaseText = node_touch.Attribute("phase").Value;
+		string tapCountText = node_touch.Attribute("tapCount").Value;
+		string deltaTimeText = node_touch.Attribute("deltaTime").Value;
 
-		int i1 = System.Convert.ToInt16(s1);
-		int i2 = System.Convert.ToInt16(s3);
-		float f1 = (float)System.Convert.ToDecimal (s4);
-		TouchPhase p1 = read_TouchPhase(s2);
+		int fingerId = System.Convert.ToInt16(fingerIdText);
+		int tapCount = System.Convert.ToInt16(tapCountText);
+		float deltaTime = (float)System.Convert.ToDecimal (deltaTimeText);
+		TouchPhase phase = read_TouchPhase(phaseText);
 
-		Vector2 v1 = read_Vector2("position", node_touch);
-		Vector2 v2 = read_Vector2("deltaPosition", node_touch);
+		Vector2 position = read_Vector2("position", node_touch);
+		Vector2 deltaPosition = read_Vector2("deltaPosition", node_touch);
 
         
         return new TouchWrapper()
         {
-            fingerId = i1,
-            tapCount = i2,
-            deltaTime = f1,
-            phase = p1,
-            deltaPosition = v2,
-            position = v1,
+            fingerId = fingerId,
+            tapCount = tapCount,
+            deltaTime = deltaTime,
+            phase = phase,
+            deltaPosition = deltaPosition,
+            position = position,
         };
     }
 
