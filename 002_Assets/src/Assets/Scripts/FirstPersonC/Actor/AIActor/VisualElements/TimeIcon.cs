@@ -151,8 +151,8 @@ public class ActorTimeIcon : GameBaseBehaviour
                     _progress    = 0;
                     _state = TimeIconState.Hidden;
                 }
-                float scale = Mathf.SmoothStep(1, 0, Mathf.Min(1, Mathf.Max(0, (float) (_popCurrTime / _popDuration))));
-                _iconQuad.localScale = new Vector3(scale, scale, scale);
+                float hidingScale = Mathf.SmoothStep(1, 0, Mathf.Min(1, Mathf.Max(0, (float) (_popCurrTime / _popDuration))));
+                _iconQuad.localScale = new Vector3(hidingScale, hidingScale, hidingScale);
                 break;
             case TimeIconState.Showing:
                 _popCurrTime += Time.deltaTime;
@@ -160,8 +160,8 @@ public class ActorTimeIcon : GameBaseBehaviour
                 {
                     _state = TimeIconState.Shown;
                 }
-                float scale2 = Mathf.SmoothStep(0, 1, Mathf.Min(1, Mathf.Max(0, (float)(_popCurrTime / _popDuration))));
-                _iconQuad.localScale = new Vector3(scale2, scale2, scale2);
+                float showingScale = Mathf.SmoothStep(0, 1, Mathf.Min(1, Mathf.Max(0, (float)(_popCurrTime / _popDuration))));
+                _iconQuad.localScale = new Vector3(showingScale, showingScale, showingScale);
                 break;
             case TimeIconState.Shown:
                 if (_progress == 1)
