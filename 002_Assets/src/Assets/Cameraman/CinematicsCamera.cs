@@ -36,7 +36,7 @@ public class CinematicsCamera : GameBaseBehaviour {
     private void UpdateCinematics(UpdateType updateType) {
         Stripes.StripesPresent = Cinematics;
         _inputBlockTime = Cinematics && _canBeSkipped ? InputBlockTime : 0;
-        Singleton<GameManager>.Instance.ActiveSellerio.BlockControlByCinematics = Cinematics ? true : false;
+        Singleton<GameManager>.Instance.ActiveSellerio.BlockControlByCinematics = Cinematics;
         SkipButton.SetActive(Cinematics && _canBeSkipped && _inputBlockTime <= 0);
         Singleton<GameManager>.Instance.CinematicsDisplayed = Cinematics;
     }

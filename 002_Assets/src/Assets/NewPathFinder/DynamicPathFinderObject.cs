@@ -38,8 +38,7 @@ public class DynamicPathFinderObject : PathFinderObject
 	{
 		get
 		{
-			bool result = this.CachedTransform.position != this.lastPosition;
-			return result;
+			return this.CachedTransform.position != this.lastPosition;
 		}
 	}
 

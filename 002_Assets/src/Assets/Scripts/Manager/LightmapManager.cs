@@ -199,8 +199,7 @@ public class LightmapManager : GameBaseBehaviour
 
 			if (reader.Name.Equals("Lightmaps") && reader.IsOpeningTag)
 			{
-				List<Texture2D> tmp = ParseLightmaps(reader);
-				lightmaps.AddRange(tmp);
+				lightmaps.AddRange(ParseLightmaps(reader));
 			}
 		}
 
