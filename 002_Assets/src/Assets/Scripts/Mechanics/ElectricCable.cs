@@ -142,23 +142,23 @@ public class ElectricCable : KillSellerioWithDelay, IPowered, ITriggerableByProx
 			return;
 		}
 
-		var bodyBody = other.transform.parent;
+		var parent = other.transform.parent;
 
-		if (bodyBody == null)
+		if (parent == null)
 		{
 			return;
 		}
 		
-		var bodyAssembly = bodyBody.GetComponent<Sellerio>();
+		var sellerio = parent.GetComponent<Sellerio>();
 
-		if (bodyAssembly == null)
+		if (sellerio == null)
 		{
 			return;
 		}
 
-		if (!(bodyAssembly.CurrentState is SellerioKilled))
+		if (!(sellerio.CurrentState is SellerioKilled))
         {
-            bodyAssembly.Capture(true);
+            sellerio.Capture(true);
 
             KillSellerio();
         }

@@ -7,10 +7,10 @@ public class KillSellerioOnHit : GameBaseBehaviour
         var hitBody = collision.rigidbody;
         if (hitBody != null)
         {
-            var assembly = hitBody.GetComponent<Sellerio>();
-            if (assembly != null && !(assembly.CurrentState is SellerioKilledByDriller))
+            var sellerio = hitBody.GetComponent<Sellerio>();
+            if (sellerio != null && !(sellerio.CurrentState is SellerioKilledByDriller))
             {
-                assembly.ChangeState(assembly.GetState<SellerioKilledByDriller>());
+                sellerio.ChangeState(sellerio.GetState<SellerioKilledByDriller>());
             }
         }
     }
