@@ -41,20 +41,19 @@ public class CinematicsStripes : GameBaseBehaviour {
         _bottomStripe.position = _camera.ViewportToWorldPoint(new Vector3(0.5f, 1f + offset, 1f));
 
 
-        Vector3 point1 = new Vector3(0, 0, 1);
-        Vector3 point2 = new Vector3(1, 0, 1);
-        Vector3 point3 = new Vector3(0, 1, 1);
+        Vector3 bottomLeft = new Vector3(0, 0, 1);
+        Vector3 bottomRight = new Vector3(1, 0, 1);
+        Vector3 topLeft = new Vector3(0, 1, 1);
 
-        point1 = _camera.ViewportToWorldPoint(point1);
-        point2 = _camera.ViewportToWorldPoint(point2);
-        point3 = _camera.ViewportToWorldPoint(point3);
+        bottomLeft = _camera.ViewportToWorldPoint(bottomLeft);
+        bottomRight = _camera.ViewportToWorldPoint(bottomRight);
+        topLeft = _camera.ViewportToWorldPoint(topLeft);
 
-        Vector3 width = point2 - point1;
-        Vector3 height = point3 - point1;
+        Vector3 width = bottomRight - bottomLeft;
+        Vector3 height = topLeft - bottomLeft;
 
-        Transform topStripe = _topStripe;
         Vector3 localScale = new Vector3(width.magnitude * 2, height.magnitude * _currHeight * _maxStripeHeight, 1) * (Singleton<GameManager>.Instance.AllowGUI ? 1 : 0);
         _bottomStripe.localScale = localScale;
-        topStripe.localScale = localScale;
+        _topStripe.localScale = localScale;
     }
 }

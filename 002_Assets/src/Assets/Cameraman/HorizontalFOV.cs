@@ -27,23 +27,23 @@ public class HorizontalFOV : GameBaseBehaviour {
         _oldHeight = Screen.height;
 
         // Case d
-        float cd = _originalHeight / 2f * Mathf.Sin(Mathf.Deg2Rad * (90 - _originalFov / 2)) / Mathf.Sin(Mathf.Deg2Rad * _originalFov / 2);
+        float distance = _originalHeight / 2f * Mathf.Sin(Mathf.Deg2Rad * (90 - _originalFov / 2)) / Mathf.Sin(Mathf.Deg2Rad * _originalFov / 2);
 
         // Horizontal FoV // New case b
-        float ncb = Mathf.Rad2Deg * Mathf.Atan(_originalWidth / 2 / cd) * 2;
+        float horizontalFov = Mathf.Rad2Deg * Mathf.Atan(_originalWidth / 2 / distance) * 2;
 
         // Case d
-        float ncd = _oldWidth * 0.5f * Mathf.Sin(Mathf.Deg2Rad * (90f - ncb * 0.5f)) / Mathf.Sin(Mathf.Deg2Rad * ncb * 0.5f);
+        float newDistance = _oldWidth * 0.5f * Mathf.Sin(Mathf.Deg2Rad * (90f - horizontalFov * 0.5f)) / Mathf.Sin(Mathf.Deg2Rad * horizontalFov * 0.5f);
 
         // Vertical FoV // New case b
-        float nncb = Mathf.Rad2Deg * Mathf.Atan(_oldHeight / (2f * ncd)) * 2f;
+        float verticalFov = Mathf.Rad2Deg * Mathf.Atan(_oldHeight / (2f * newDistance)) * 2f;
 
-        Debug.Log("cd: " + cd.ToString());
-        Debug.Log("ncd: " + ncd.ToString());
-        Debug.Log("hfov: " + ncb.ToString());
-        Debug.Log("vfov: " + nncb.ToString());
+        Debug.Log("cd: " + distance.ToString());
+        Debug.Log("ncd: " + newDistance.ToString());
+        Debug.Log("hfov: " + horizontalFov.ToString());
+        Debug.Log("vfov: " + verticalFov.ToString());
 
-        _camera.fieldOfView = nncb;
+        _camera.fieldOfView = verticalFov;
     }
 
     private void Update() {
