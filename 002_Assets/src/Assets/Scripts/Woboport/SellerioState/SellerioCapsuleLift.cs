@@ -87,7 +87,7 @@ public class SellerioCapsuleLift : SellerioActionWithMove, ISellerioActionState
 	{
 		if (liftState == SellerioCapsuleLiftState.FloorSelection) {
 			liftState = SellerioCapsuleLiftState.Move;
-			GameManager.Instance.ActiveCamera.SetTempTarget((GameObject)null, 0);
+			GameManager.Instance.ActiveCamera.SetTempTarget(null, 0);
 		}
 	}
 
@@ -101,7 +101,7 @@ public class SellerioCapsuleLift : SellerioActionWithMove, ISellerioActionState
 
 	protected void liftExitLift(object sender, System.EventArgs e)
 	{
-		GameManager.Instance.ActiveCamera.SetTempTarget((GameObject)null, 0);
+		GameManager.Instance.ActiveCamera.SetTempTarget(null, 0);
 
 		UnregisterEvents();
 		Machine.AnimMoving = true;
@@ -116,7 +116,7 @@ public class SellerioCapsuleLift : SellerioActionWithMove, ISellerioActionState
 	public void NewActionData(SellerioActionData data)
 	{
 		if (liftState == SellerioCapsuleLiftState.FloorSelection) {
-			GameManager.Instance.ActiveCamera.SetTempTarget((GameObject)null, 0);
+			GameManager.Instance.ActiveCamera.SetTempTarget(null, 0);
 			lift.HideFloorButtons();
 			
 			liftState = SellerioCapsuleLiftState.Finished;
