@@ -39,7 +39,7 @@ public class SuperTerminal : GameBaseBehaviour
 
 	public void ProcessOrder()
 	{
-		var gestures = this._orderQueue.Dequeue();
-		gestures.GiveOrders();
+		var ordersUpdater = this._orderQueue.Dequeue();
+		ordersUpdater.GiveOrders();
 	}
 }
