@@ -225,13 +225,13 @@ public class Xml_Manager {
 
 		if(node_vector2 != null)
 		{
-			string x1 = node_vector2.Attribute("X").Value;
-			string y1 = node_vector2.Attribute("Y").Value;
+			string xText = node_vector2.Attribute("X").Value;
+			string yText = node_vector2.Attribute("Y").Value;
 
-			float x0 = (float)System.Convert.ToDouble (x1);
-			float y0 = (float)System.Convert.ToDouble (y1);
+			float x = (float)System.Convert.ToDouble (xText);
+			float y = (float)System.Convert.ToDouble (yText);
 
-			return new Vector2(x0, y0);
+			return new Vector2(x, y);
 		}
 		else return Vector2.zero;
 	}
@@ -242,15 +242,15 @@ public class Xml_Manager {
 		
 		if(node_Vector3 != null)
 		{
-			string x1 = node_Vector3.Attribute("X").Value;
-			string y1 = node_Vector3.Attribute("Y").Value;
-			string z1 = node_Vector3.Attribute("Z").Value;
+			string xText = node_Vector3.Attribute("X").Value;
+			string yText = node_Vector3.Attribute("Y").Value;
+			string zText = node_Vector3.Attribute("Z").Value;
 
-			float x0 = (float)System.Convert.ToDouble (x1);
-			float y0 = (float)System.Convert.ToDouble (y1);
-			float z0 = (float)System.Convert.ToDouble (z1);
+			float x = (float)System.Convert.ToDouble (xText);
+			float y = (float)System.Convert.ToDouble (yText);
+			float z = (float)System.Convert.ToDouble (zText);
 
-			return new Vector3(x0,y0,z0);
+			return new Vector3(x,y,z);
 		}
 		else return Vector3.zero;
 	}
