@@ -146,9 +146,9 @@ class EnviroManager : Singleton<EnviroManager>
         return newPowerGenerator;
     }
 
-    private void SetPosition(GameBaseBehaviour gameObj, int cellIndex)
+    private void SetPosition(GameBaseBehaviour enviroObject, int cellIndex)
     {
-        gameObj.transform.position = new Vector3((cellIndex % _gridWidth) - (_gridWidth / 2), (_gridHeight - (cellIndex / _gridWidth)), 0) * _tileSize;
+        enviroObject.transform.position = new Vector3((cellIndex % _gridWidth) - (_gridWidth / 2), (_gridHeight - (cellIndex / _gridWidth)), 0) * _tileSize;
     }
 
     private void SetupObject(int cellIndex, int attribute, GameObject gameObj)
