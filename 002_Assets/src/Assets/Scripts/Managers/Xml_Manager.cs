@@ -18,11 +18,11 @@ public class Xml_Manager {
 		
 		// Create the XmlDocument.
 		XmlDocument doc = new XmlDocument();
-		XmlNode node_Root = (XmlNode)doc.CreateElement("Record");
+		XmlNode node_Root = doc.CreateElement("Record");
 
 		write_Settings(doc, node_Root);
 
-		XmlNode node_Actions = (XmlNode)doc.CreateElement("Actions");
+		XmlNode node_Actions = doc.CreateElement("Actions");
 		// Append the Root element.
 		doc.AppendChild(node_Root);
 		// Append the Actions element to the Root element.
@@ -129,7 +129,7 @@ public class Xml_Manager {
 		parent.AppendChild(node_Settings);
 	}
 
-	public static void Save_as_Text2(List<string>lines)
+	public static void Save_as_Text(List<string>lines)
 	{
 		Debug.Log ("Writing actions into a text file.\n");
 
@@ -144,7 +144,7 @@ public class Xml_Manager {
 
 
 	// Loads the XML data into the GameActions list.
-	public static List<UserAction> loadXML2(string filePath)
+	public static List<UserAction> load_XML(string filePath)
 	{
 		List<UserAction>actions = new List<UserAction>();
 
@@ -225,13 +225,13 @@ public class Xml_Manager {
 
 		if(node_vector2 != null)
 		{
-			string x1 = node_vector2.Attribute("X").Value;
-			string y1 = node_vector2.Attribute("Y").Value;
+			string xText = node_vector2.Attribute("X").Value;
+			string yText = node_vector2.Attribute("Y").Value;
 
-			float x0 = (float)System.Convert.ToDouble (x1);
-			float y0 = (float)System.Convert.ToDouble (y1);
+			float x = (float)System.Convert.ToDouble (xText);
+			float y = (float)System.Convert.ToDouble (yText);
 
-			return new Vector2(x0, y0);
+			return new Vector2(x, y);
 		}
 		else return Vector2.zero;
 	}
@@ -242,15 +242,15 @@ public class Xml_Manager {
 		
 		if(node_Vector3 != null)
 		{
-			string x1 = node_Vector3.Attribute("X").Value;
-			string y1 = node_Vector3.Attribute("Y").Value;
-			string z1 = node_Vector3.Attribute("Z").Value;
+			string xText = node_Vector3.Attribute("X").Value;
+			string yText = node_Vector3.Attribute("Y").Value;
+			string zText = node_Vector3.Attribute("Z").Value;
 
-			float x0 = (float)System.Convert.ToDouble (x1);
-			float y0 = (float)System.Convert.ToDouble (y1);
-			float z0 = (float)System.Convert.ToDouble (z1);
+			float x = (float)System.Convert.ToDouble (xText);
+			float y = (float)System.Convert.ToDouble (yText);
+			float z = (float)System.Convert.ToDouble (zText);
 
-			return new Vector3(x0,y0,z0);
+			return new Vector3(x,y,z);
 		}
 		else return Vector3.zero;
 	}
@@ -259,28 +259,28 @@ public class Xml_Manager {
 	private static TouchWrapper read_Touch(XElement node_touch)
 	{
 		// <Touch>
-		string s1 = node_touch.Attribute("fingerId").Value;
-		string s2 = node_touch.Attribute("phase").Value;
-		string s3 = node_touch.Attribute("tapCount").Value;
-		string s4 = node_touch.Attribute("deltaTime").Value;
+		string fingerIdText = node_touch.Attribute("fingerId").Value;
+		string phaseText = node_touch.Attribute("phase").Value;
+		string tapCountText = node_touch.Attribute("tapCount").Value;
+		string deltaTimeText = node_touch.Attribute("deltaTime").Value;
 
-		int i1 = System.Convert.ToInt16(s1);
-		int i2 = System.Convert.ToInt16(s3);
-		float f1 = (float)System.Convert.ToDecimal (s4);
-		TouchPhase p1 = read_TouchPhase(s2);
+		int fingerId = System.Convert.ToInt16(fingerIdText);
+		int tapCount = System.Convert.ToInt16(tapCountText);
+		float deltaTime = (float)System.Convert.ToDecimal (deltaTimeText);
+		TouchPhase phase = read_TouchPhase(phaseText);
 
-		Vector2 v1 = read_Vector2("position", node_touch);
-		Vector2 v2 = read_Vector2("deltaPosition", node_touch);
+		Vector2 position = read_Vector2("position", node_touch);
+		Vector2 deltaPosition = read_Vector2("deltaPosition", node_touch);
 
         
         return new TouchWrapper()
         {
-            fingerId = i1,
-            tapCount = i2,
-            deltaTime = f1,
-            phase = p1,
-            deltaPosition = v2,
-            position = v1,
+            fingerId = fingerId,
+            tapCount = tapCount,
+            deltaTime = deltaTime,
+            phase = phase,
+            deltaPosition = deltaPosition,
+            position = position,
         };
     }
 
