@@ -78,7 +78,7 @@ public class NewPathFinder : Singleton<NewPathFinder>
 			{
 				if (this.objectsInColumns[column][i].IsActive)
 				{
-					if (Mathf.Abs(this.objectsInColumns[column][i].CachedTransform.position.z) < 0.5f)
+					if (Mathf.Abs(this.objectsInColumns[column][i].CachedTransform.position.z) < FrontLayerTolerance)
 					{
 						array[num2++] = this.GetDynamicObjectColumnBounds(this.objectsInColumns[column][i], column);
 					}
@@ -352,7 +352,7 @@ public class NewPathFinder : Singleton<NewPathFinder>
 			{
 				Vector3 normalized = (pathStepVector.Destination - pathStepVector.Source).normalized;
 				Vector3 normalized2 = (pathStepVector2.Destination - pathStepVector2.Source).normalized;
-				if (Vector3.Dot(normalized, normalized2) < 0.996f)
+				if (Vector3.Dot(normalized, normalized2) < Cos5Degrees)
 				{
 					i++;
 				}
@@ -377,7 +377,7 @@ public class NewPathFinder : Singleton<NewPathFinder>
 			if (num != null)
 			{
 				PathBounds pathBounds2 = this.currentGaps[x].Column[num.Value];
-				if (Mathf.Abs(pathBounds2.RightBottom - pathBounds.LeftBottom) < 0.001f)
+				if (Mathf.Abs(pathBounds2.RightBottom - pathBounds.LeftBottom) < GapTolerance)
 				{
 					list.Add(new NewPathStep(PathStepType.Walk, new Point(x, num.Value)));
 				}
@@ -389,7 +389,7 @@ public class NewPathFinder : Singleton<NewPathFinder>
 			int? num2 = this.FindGap(this.currentGaps[x2].Column, pathBounds.RightBottom);
 			if (num2 != null)
 			{
-				if (Mathf.Abs(this.currentGaps[x2].Column[num2.Value].LeftBottom - pathBounds.RightBottom) < 0.001f)
+				if (Mathf.Abs(this.currentGaps[x2].Column[num2.Value].LeftBottom - pathBounds.RightBottom) < GapTolerance)
 				{
 					list.Add(new NewPathStep(PathStepType.Walk, new Point(x2, num2.Value)));
 				}
@@ -408,7 +408,7 @@ public class NewPathFinder : Singleton<NewPathFinder>
 		int? num2 = this.FindGap(this.currentGaps[num].Column, pos.y);
 		float columnLeftX = this.GetColumnLeftX(num);
 		float columnRightX = this.GetColumnRightX(num);
-		if (num > 0 && pos.x <= columnLeftX + 0.1f)
+		if (num > 0 && pos.x <= columnLeftX + TargetColumnTolerance)
 		{
 			int? num3 = this.FindGap(this.currentGaps[num - 1].Column, pos.y);
 			if (num2 == null && num3 == null)
@@ -431,7 +431,7 @@ public class NewPathFinder : Singleton<NewPathFinder>
 				}
 			}
 		}
-		else if (num < this.maxColumn && pos.x >= columnRightX - 0.1f)
+		else if (num < this.maxColumn && pos.x >= columnRightX - TargetColumnTolerance)
 		{
 			int? num6 = this.FindGap(this.currentGaps[num + 1].Column, pos.y);
 			if (num2 == null && num6 == null)
