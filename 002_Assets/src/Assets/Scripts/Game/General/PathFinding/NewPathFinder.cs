@@ -35,22 +35,22 @@ public class NewPathFinder : Singleton<NewPathFinder>
 		this.minBoundsX = staticPathfinderData.MinBoundsX;
 		this.maxColumn = staticPathfinderData.MaxColumn;
 		this.currentGaps = new PathColumn[this.maxColumn + 1];
-		DynamicPathFinderObject[] array = (DynamicPathFinderObject[])UnityEngine.Object.FindObjectsOfType(typeof(DynamicPathFinderObject));
-		this.dynamicObjects = new List<DynamicPathFinderObject>(array.Length * 2);
-		for (int i = 0; i < array.Length; i++)
+		DynamicPathFinderObject[] foundObjects = (DynamicPathFinderObject[])UnityEngine.Object.FindObjectsOfType(typeof(DynamicPathFinderObject));
+		this.dynamicObjects = new List<DynamicPathFinderObject>(foundObjects.Length * 2);
+		for (int i = 0; i < foundObjects.Length; i++)
 		{
-			this.dynamicObjects.Add(array[i]);
+			this.dynamicObjects.Add(foundObjects[i]);
 		}
-		array = null;
+		foundObjects = null;
 		this.objectsInColumns = new List<DynamicPathFinderObject>[this.maxColumn + 1];
 		for (int j = 0; j < this.dynamicObjects.Count; j++)
 		{
 			DynamicPathFinderObject dynamicPathFinderObject = this.dynamicObjects[j];
-			float num = dynamicPathFinderObject.CachedTransform.position.x - (dynamicPathFinderObject.Width - 0.2f) / 2f;
-			float num2 = dynamicPathFinderObject.CachedTransform.position.x + (dynamicPathFinderObject.Width - 0.2f) / 2f;
-			int num3 = this.PosToColumn(num, true);
-			int num4 = this.PosToColumn(num2, true);
-			for (int k = num3; k <= num4; k++)
+			float leftX = dynamicPathFinderObject.CachedTransform.position.x - (dynamicPathFinderObject.Width - 0.2f) / 2f;
+			float rightX = dynamicPathFinderObject.CachedTransform.position.x + (dynamicPathFinderObject.Width - 0.2f) / 2f;
+			int firstColumn = this.PosToColumn(leftX, true);
+			int lastColumn = this.PosToColumn(rightX, true);
+			for (int k = firstColumn; k <= lastColumn; k++)
 			{
 				if (this.objectsInColumns[k] == null)
 				{
@@ -68,19 +68,19 @@ public class NewPathFinder : Singleton<NewPathFinder>
 
 	private void UpdateColumn(int column)
 	{
-		int num = (this.objectsInColumns[column] != null) ? this.objectsInColumns[column].Count : 0;
-		PathBounds[] array = null;
-		int num2 = 0;
-		if (num > 0)
+		int objectCount = (this.objectsInColumns[column] != null) ? this.objectsInColumns[column].Count : 0;
+		PathBounds[] solids = null;
+		int solidCount = 0;
+		if (objectCount > 0)
 		{
-			array = new PathBounds[num];
-			for (int i = 0; i < num; i++)
+			solids = new PathBounds[objectCount];
+			for (int i = 0; i < objectCount; i++)
 			{
 				if (this.objectsInColumns[column][i].IsActive)
 				{
 					if (Mathf.Abs(this.objectsInColumns[column][i].CachedTransform.position.z) < FrontLayerTolerance)
 					{
-						array[num2++] = this.GetDynamicObjectColumnBounds(this.objectsInColumns[column][i], column);
+						solids[solidCount++] = this.GetDynamicObjectColumnBounds(this.objectsInColumns[column][i], column);
 					}
 				}
 			}
@@ -89,33 +89,33 @@ public class NewPathFinder : Singleton<NewPathFinder>
 		{
 			this.currentGaps[column] = new PathColumn();
 		}
-		List<PathBounds> column2 = this.currentGaps[column].Column;
+		List<PathBounds> gaps = this.currentGaps[column].Column;
 		for (int j = 0; j < this.staticGaps[column].Column.Count; j++)
 		{
-			this.AddOrReplace(column2, j, this.staticGaps[column].Column[j]);
+			this.AddOrReplace(gaps, j, this.staticGaps[column].Column[j]);
 		}
 		int count = this.staticGaps[column].Column.Count;
-		while (column2.Count > count)
+		while (gaps.Count > count)
 		{
-			column2.RemoveAt(count);
+			gaps.RemoveAt(count);
 		}
-		if (num2 == 0)
+		if (solidCount == 0)
 		{
 			return;
 		}
-		for (int k = 0; k < num2; k++)
+		for (int k = 0; k < solidCount; k++)
 		{
-			NewPathFinderHelper.SplitGaps(column2, array[k]);
+			NewPathFinderHelper.SplitGaps(gaps, solids[k]);
 		}
 	}
 
 	private void AddColumnsToUpdate(float xPosition, DynamicPathFinderObject obj, HashSet<int> columns, bool addToColumns)
 	{
-		float num = xPosition - (obj.Width - 0.2f) / 2f;
-		float num2 = xPosition + (obj.Width - 0.2f) / 2f;
-		int num3 = this.PosToColumn(num, true);
-		int num4 = this.PosToColumn(num2, true);
-		for (int i = num3; i <= num4; i++)
+		float leftX = xPosition - (obj.Width - 0.2f) / 2f;
+		float rightX = xPosition + (obj.Width - 0.2f) / 2f;
+		int firstColumn = this.PosToColumn(leftX, true);
+		int lastColumn = this.PosToColumn(rightX, true);
+		for (int i = firstColumn; i <= lastColumn; i++)
 		{
 			columns.Add(i);
 			if (addToColumns)
@@ -185,8 +185,8 @@ public class NewPathFinder : Singleton<NewPathFinder>
 
 	private PathBounds GetDynamicObjectColumnBounds(DynamicPathFinderObject obj, int column)
 	{
-		float num = Mathf.Round(obj.CachedTransform.position.y * 10f) / 10f;
-		return new PathBounds(num + obj.LeftBottomOffset, num + obj.LeftTopOffset, num + obj.RightBottomOffset, num + obj.RightTopOffset);
+		float y = Mathf.Round(obj.CachedTransform.position.y * 10f) / 10f;
+		return new PathBounds(y + obj.LeftBottomOffset, y + obj.LeftTopOffset, y + obj.RightBottomOffset, y + obj.RightTopOffset);
 	}
 
 	private int PosToColumn(float pos, bool clamp = true)
