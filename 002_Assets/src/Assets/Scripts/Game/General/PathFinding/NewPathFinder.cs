@@ -215,27 +215,27 @@ public class NewPathFinder : Singleton<NewPathFinder>
 		{
 			return new PathResult(false, new List<PathStepVector>());
 		}
-		Point value = columnAndGap.Value;
-		Point? columnAndGap2 = this.GetColumnAndGap(target);
-		if (columnAndGap2 == null)
+		Point fromGap = columnAndGap.Value;
+		Point? targetColumnAndGap = this.GetColumnAndGap(target);
+		if (targetColumnAndGap == null)
 		{
 			return new PathResult(false, new List<PathStepVector>());
 		}
-		Point value2 = columnAndGap2.Value;
-		PathBounds pathBounds = this.currentGaps[value2.X].Column[value2.Y];
-		if (target.x < this.GetColumnLeftX(value2.X))
+		Point targetGap = targetColumnAndGap.Value;
+		PathBounds pathBounds = this.currentGaps[targetGap.X].Column[targetGap.Y];
+		if (target.x < this.GetColumnLeftX(targetGap.X))
 		{
-			target.x = this.GetColumnLeftX(value2.X);
+			target.x = this.GetColumnLeftX(targetGap.X);
 		}
-		else if (target.x > this.GetColumnRightX(value2.X))
+		else if (target.x > this.GetColumnRightX(targetGap.X))
 		{
-			target.x = this.GetColumnRightX(value2.X);
+			target.x = this.GetColumnRightX(targetGap.X);
 		}
 		if ((allowedSteps & PathStepType.Fly) == PathStepType.None)
 		{
-			float num = Mathf.Abs(target.y - pathBounds.LeftBottom);
-			float num2 = Mathf.Abs(target.y - pathBounds.RightBottom);
-			if (num > this.tileSize || num2 > this.tileSize)
+			float leftDistance = Mathf.Abs(target.y - pathBounds.LeftBottom);
+			float rightDistance = Mathf.Abs(target.y - pathBounds.RightBottom);
+			if (leftDistance > this.tileSize || rightDistance > this.tileSize)
 			{
 				return new PathResult(false, new List<PathStepVector>());
 			}
@@ -245,28 +245,28 @@ public class NewPathFinder : Singleton<NewPathFinder>
 		this.closedTiles.Clear();
 		NewPathFinder.NodeData nodeData = default(NewPathFinder.NodeData);
 		nodeData.Cost = 0f;
-		nodeData.ToParent = new NewPathStep(PathStepType.None, value);
-		nodeData.Heuristic = this.CalculateHeuristic(value, value2);
-		this.openTiles.Enqueue(value, 0f);
-		this.exploredTiles.Add(value, nodeData);
-		Point point = value;
-		float num3 = nodeData.Heuristic;
+		nodeData.ToParent = new NewPathStep(PathStepType.None, fromGap);
+		nodeData.Heuristic = this.CalculateHeuristic(fromGap, targetGap);
+		this.openTiles.Enqueue(fromGap, 0f);
+		this.exploredTiles.Add(fromGap, nodeData);
+		Point closestGap = fromGap;
+		float closestHeuristic = nodeData.Heuristic;
 		for (;;)
 		{
 			if (this.openTiles.Count == 0)
 			{
 				break;
 			}
-			Point point3 = this.openTiles.Dequeue().Value;
-			this.closedTiles.Add(point3);
-			if (point3 == value2)
+			Point current = this.openTiles.Dequeue().Value;
+			this.closedTiles.Add(current);
+			if (current == targetGap)
 			{
-				point = point3;
-				num3 = 0f;
+				closestGap = current;
+				closestHeuristic = 0f;
 				break;
 			}
-			float cost = this.exploredTiles[point3].Cost;
-			List<NewPathStep> list = this.GenerateSteps(point3);
+			float cost = this.exploredTiles[current].Cost;
+			List<NewPathStep> list = this.GenerateSteps(current);
 			for (int i = 0; i < list.Count; i++)
 			{
 				NewPathStep newPathStep = list[i];
@@ -278,63 +278,63 @@ public class NewPathFinder : Singleton<NewPathFinder>
 				{
 					continue;
 				}
-				float num4 = this.CalculateCostDelta(point3, newPathStep.Destination);
-				float num5 = cost + num4;
-				NewPathFinder.NodeData nodeData2;
-				float num6;
-				if (this.exploredTiles.TryGetValue(newPathStep.Destination, out nodeData2))
+				float costDelta = this.CalculateCostDelta(current, newPathStep.Destination);
+				float newCost = cost + costDelta;
+				NewPathFinder.NodeData destinationData;
+				float heuristic;
+				if (this.exploredTiles.TryGetValue(newPathStep.Destination, out destinationData))
 				{
-					if (num5 >= nodeData2.Cost)
+					if (newCost >= destinationData.Cost)
 					{
 						continue;
 					}
-					num6 = this.CalculateHeuristic(newPathStep.Destination, value2);
+					heuristic = this.CalculateHeuristic(newPathStep.Destination, targetGap);
 					this.openTiles.Remove(newPathStep.Destination);
-					nodeData2 = new NewPathFinder.NodeData(num5, num6, new NewPathStep(newPathStep.StepType, point3));
-					this.exploredTiles[newPathStep.Destination] = nodeData2;
+					destinationData = new NewPathFinder.NodeData(newCost, heuristic, new NewPathStep(newPathStep.StepType, current));
+					this.exploredTiles[newPathStep.Destination] = destinationData;
 				}
 				else
 				{
-					num6 = this.CalculateHeuristic(newPathStep.Destination, value2);
-					nodeData2 = new NewPathFinder.NodeData(num5, num6, new NewPathStep(newPathStep.StepType, point3));
-					this.exploredTiles[newPathStep.Destination] = nodeData2;
-					if (num6 < num3)
+					heuristic = this.CalculateHeuristic(newPathStep.Destination, targetGap);
+					destinationData = new NewPathFinder.NodeData(newCost, heuristic, new NewPathStep(newPathStep.StepType, current));
+					this.exploredTiles[newPathStep.Destination] = destinationData;
+					if (heuristic < closestHeuristic)
 					{
-						num3 = num6;
-						point = newPathStep.Destination;
+						closestHeuristic = heuristic;
+						closestGap = newPathStep.Destination;
 					}
 				}
-				this.openTiles.Enqueue(newPathStep.Destination, num5 + num6);
+				this.openTiles.Enqueue(newPathStep.Destination, newCost + heuristic);
 			}
 		}
-		Point point4 = point;
-		List<PathStepVector> list2 = new List<PathStepVector>();
-		if (point == value2 && point == value)
+		Point tile = closestGap;
+		List<PathStepVector> path = new List<PathStepVector>();
+		if (closestGap == targetGap && closestGap == fromGap)
 		{
-			list2.Add(new PathStepVector(PathStepType.Walk, from, this.GapToPosX(point, target.x)));
+			path.Add(new PathStepVector(PathStepType.Walk, from, this.GapToPosX(closestGap, target.x)));
 		}
 		else
 		{
-			while (point4 != value)
+			while (tile != fromGap)
 			{
-				NewPathFinder.NodeData nodeData3 = this.exploredTiles[point4];
-				Vector3 direction;
-				if (nodeData3.ToParent.Destination == value)
+				NewPathFinder.NodeData tileData = this.exploredTiles[tile];
+				Vector3 source;
+				if (tileData.ToParent.Destination == fromGap)
 				{
-					direction = from;
+					source = from;
 				}
 				else
 				{
-					direction = this.GapToPos(nodeData3.ToParent.Destination);
+					source = this.GapToPos(tileData.ToParent.Destination);
 				}
-				Vector3 direction2 = (point4 != point) ? this.GapToPos(point4) : this.GapToPosX(point4, target.x);
-				list2.Add(new PathStepVector(nodeData3.ToParent.StepType, direction, direction2));
-				point4 = nodeData3.ToParent.Destination;
+				Vector3 destination = (tile != closestGap) ? this.GapToPos(tile) : this.GapToPosX(tile, target.x);
+				path.Add(new PathStepVector(tileData.ToParent.StepType, source, destination));
+				tile = tileData.ToParent.Destination;
 			}
-			list2.Reverse();
+			path.Reverse();
 		}
-		this.CombineSteps(list2);
-		return new PathResult(point == value2, list2);
+		this.CombineSteps(path);
+		return new PathResult(closestGap == targetGap, path);
 	}
 
 	private void CombineSteps(List<PathStepVector> path)
