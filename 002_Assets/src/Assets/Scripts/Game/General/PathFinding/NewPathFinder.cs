@@ -372,26 +372,26 @@ public class NewPathFinder : Singleton<NewPathFinder>
 		PathBounds pathBounds = this.currentGaps[current.X].Column[current.Y];
 		if (current.X > 0)
 		{
-			int x = current.X - 1;
-			int? num = this.FindGap(this.currentGaps[x].Column, pathBounds.LeftBottom);
-			if (num != null)
+			int leftColumn = current.X - 1;
+			int? leftGap = this.FindGap(this.currentGaps[leftColumn].Column, pathBounds.LeftBottom);
+			if (leftGap != null)
 			{
-				PathBounds pathBounds2 = this.currentGaps[x].Column[num.Value];
-				if (Mathf.Abs(pathBounds2.RightBottom - pathBounds.LeftBottom) < GapTolerance)
+				PathBounds leftBounds = this.currentGaps[leftColumn].Column[leftGap.Value];
+				if (Mathf.Abs(leftBounds.RightBottom - pathBounds.LeftBottom) < GapTolerance)
 				{
-					list.Add(new NewPathStep(PathStepType.Walk, new Point(x, num.Value)));
+					list.Add(new NewPathStep(PathStepType.Walk, new Point(leftColumn, leftGap.Value)));
 				}
 			}
 		}
 		if (current.X < this.maxColumn)
 		{
-			int x2 = current.X + 1;
-			int? num2 = this.FindGap(this.currentGaps[x2].Column, pathBounds.RightBottom);
-			if (num2 != null)
+			int rightColumn = current.X + 1;
+			int? rightGap = this.FindGap(this.currentGaps[rightColumn].Column, pathBounds.RightBottom);
+			if (rightGap != null)
 			{
-				if (Mathf.Abs(this.currentGaps[x2].Column[num2.Value].LeftBottom - pathBounds.RightBottom) < GapTolerance)
+				if (Mathf.Abs(this.currentGaps[rightColumn].Column[rightGap.Value].LeftBottom - pathBounds.RightBottom) < GapTolerance)
 				{
-					list.Add(new NewPathStep(PathStepType.Walk, new Point(x2, num2.Value)));
+					list.Add(new NewPathStep(PathStepType.Walk, new Point(rightColumn, rightGap.Value)));
 				}
 			}
 		}
@@ -400,65 +400,65 @@ public class NewPathFinder : Singleton<NewPathFinder>
 
 	private Point? GetColumnAndGap(Vector3 pos)
 	{
-		int num = this.PosToColumn(pos.x, false);
-		if (num < 0 || num > this.maxColumn)
+		int column = this.PosToColumn(pos.x, false);
+		if (column < 0 || column > this.maxColumn)
 		{
 			return null;
 		}
-		int? num2 = this.FindGap(this.currentGaps[num].Column, pos.y);
-		float columnLeftX = this.GetColumnLeftX(num);
-		float columnRightX = this.GetColumnRightX(num);
-		if (num > 0 && pos.x <= columnLeftX + TargetColumnTolerance)
+		int? gap = this.FindGap(this.currentGaps[column].Column, pos.y);
+		float columnLeftX = this.GetColumnLeftX(column);
+		float columnRightX = this.GetColumnRightX(column);
+		if (column > 0 && pos.x <= columnLeftX + TargetColumnTolerance)
 		{
-			int? num3 = this.FindGap(this.currentGaps[num - 1].Column, pos.y);
-			if (num2 == null && num3 == null)
+			int? leftGap = this.FindGap(this.currentGaps[column - 1].Column, pos.y);
+			if (gap == null && leftGap == null)
 			{
 				return null;
 			}
-			if (num2 == null && num3 != null)
+			if (gap == null && leftGap != null)
 			{
-				num2 = num3;
-				num--;
+				gap = leftGap;
+				column--;
 			}
-			else if (num2 != null && num3 != null)
+			else if (gap != null && leftGap != null)
 			{
-				float num4 = Mathf.Abs(pos.y - this.currentGaps[num].Column[num2.Value].LeftBottom);
-				float num5 = Mathf.Abs(pos.y - this.currentGaps[num - 1].Column[num3.Value].RightBottom);
-				if (num5 < num4)
+				float gapDistance = Mathf.Abs(pos.y - this.currentGaps[column].Column[gap.Value].LeftBottom);
+				float leftDistance = Mathf.Abs(pos.y - this.currentGaps[column - 1].Column[leftGap.Value].RightBottom);
+				if (leftDistance < gapDistance)
 				{
-					num2 = num3;
-					num--;
+					gap = leftGap;
+					column--;
 				}
 			}
 		}
-		else if (num < this.maxColumn && pos.x >= columnRightX - TargetColumnTolerance)
+		else if (column < this.maxColumn && pos.x >= columnRightX - TargetColumnTolerance)
 		{
-			int? num6 = this.FindGap(this.currentGaps[num + 1].Column, pos.y);
-			if (num2 == null && num6 == null)
+			int? rightGap = this.FindGap(this.currentGaps[column + 1].Column, pos.y);
+			if (gap == null && rightGap == null)
 			{
 				return null;
 			}
-			if (num2 == null && num6 != null)
+			if (gap == null && rightGap != null)
 			{
-				num2 = num6;
-				num++;
+				gap = rightGap;
+				column++;
 			}
-			else if (num2 != null && num6 != null)
+			else if (gap != null && rightGap != null)
 			{
-				float num7 = Mathf.Abs(pos.y - this.currentGaps[num].Column[num2.Value].RightBottom);
-				float num8 = Mathf.Abs(pos.y - this.currentGaps[num + 1].Column[num6.Value].LeftBottom);
-				if (num8 < num7)
+				float gapDistance = Mathf.Abs(pos.y - this.currentGaps[column].Column[gap.Value].RightBottom);
+				float rightDistance = Mathf.Abs(pos.y - this.currentGaps[column + 1].Column[rightGap.Value].LeftBottom);
+				if (rightDistance < gapDistance)
 				{
-					num2 = num6;
-					num++;
+					gap = rightGap;
+					column++;
 				}
 			}
 		}
-		else if (num2 == null)
+		else if (gap == null)
 		{
 			return null;
 		}
-		Point point = new Point(num, num2.Value);
+		Point point = new Point(column, gap.Value);
 		return new Point?(point);
 	}
 
@@ -493,15 +493,15 @@ public class NewPathFinder : Singleton<NewPathFinder>
 
 	private float CalculateHeuristic(Point from, Point target)
 	{
-		Vector3 vector = this.GapToPos(from);
-		Vector3 vector2 = this.GapToPos(target);
-		float num = Math.Abs(vector2.x - vector.x);
-		float num2 = Math.Abs(vector2.y - vector.y);
-		if (num < num2)
+		Vector3 fromPos = this.GapToPos(from);
+		Vector3 targetPos = this.GapToPos(target);
+		float distanceX = Math.Abs(targetPos.x - fromPos.x);
+		float distanceY = Math.Abs(targetPos.y - fromPos.y);
+		if (distanceX < distanceY)
 		{
-			return num * 1.414f + (num2 - num) * 1f;
+			return distanceX * 1.414f + (distanceY - distanceX) * 1f;
 		}
-		return num2 * 1.414f + (num - num2) * 1f;
+		return distanceY * 1.414f + (distanceX - distanceY) * 1f;
 	}
 
 	private Vector3 GapToPos(Point gap)
