@@ -56,10 +56,10 @@ public class MusicManager : Singleton<MusicManager>, ITriggerableByProxy
 		}
 		set
 		{
-			float num = (!this.isMuted) ? this.NormalizeVolume(value) : 0f;
-			if (this.musicVolume != num)
+			float volume = (!this.isMuted) ? this.NormalizeVolume(value) : 0f;
+			if (this.musicVolume != volume)
 			{
-				this.musicVolume = num;
+				this.musicVolume = volume;
 				for (int i = 0; i < this.playlists.Count; i++)
 				{
 					this.playlists[i].UpdateVolume();
@@ -76,10 +76,10 @@ public class MusicManager : Singleton<MusicManager>, ITriggerableByProxy
 		}
 		set
 		{
-			float num = (!this.isMuted) ? this.NormalizeVolume(value) : 0f;
-			if (this.sfxVolume != num)
+			float volume = (!this.isMuted) ? this.NormalizeVolume(value) : 0f;
+			if (this.sfxVolume != volume)
 			{
-				this.sfxVolume = num;
+				this.sfxVolume = volume;
 				AudioListener.volume = this.sfxVolume;
 			}
 		}
@@ -90,8 +90,8 @@ public class MusicManager : Singleton<MusicManager>, ITriggerableByProxy
 		float result = 0f;
 		if (linear > 0f)
 		{
-			float num = this.minDecibels * (Mathf.Clamp01(linear) - 1f);
-			result = Mathf.Pow(10f, num / 20f);
+			float decibels = this.minDecibels * (Mathf.Clamp01(linear) - 1f);
+			result = Mathf.Pow(10f, decibels / 20f);
 		}
 		return result;
 	}

@@ -81,8 +81,8 @@ public class MusicSong
 			this.lastSongTime = this.source.time;
 			if (!this.loop && this.repeats >= this.repeatCount)
 			{
-				float num = this.source.clip.length - this.playlist.Manager.CrossfadeTime;
-				if (this.source.time >= num)
+				float crossfadeStart = this.source.clip.length - this.playlist.Manager.CrossfadeTime;
+				if (this.source.time >= crossfadeStart)
 				{
 					this.playlist.PlayNextSong();
 				}
