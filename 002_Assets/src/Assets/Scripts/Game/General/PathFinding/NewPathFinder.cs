@@ -342,24 +342,24 @@ public class NewPathFinder : Singleton<NewPathFinder>
 		int i = 1;
 		while (i < path.Count)
 		{
-			PathStepVector pathStepVector = path[i - 1];
-			PathStepVector pathStepVector2 = path[i];
-			if (pathStepVector2.StepType != pathStepVector.StepType)
+			PathStepVector previous = path[i - 1];
+			PathStepVector next = path[i];
+			if (next.StepType != previous.StepType)
 			{
 				i++;
 			}
 			else
 			{
-				Vector3 normalized = (pathStepVector.Destination - pathStepVector.Source).normalized;
-				Vector3 normalized2 = (pathStepVector2.Destination - pathStepVector2.Source).normalized;
-				if (Vector3.Dot(normalized, normalized2) < Cos5Degrees)
+				Vector3 previousDirection = (previous.Destination - previous.Source).normalized;
+				Vector3 nextDirection = (next.Destination - next.Source).normalized;
+				if (Vector3.Dot(previousDirection, nextDirection) < Cos5Degrees)
 				{
 					i++;
 				}
 				else
 				{
-					pathStepVector.Destination = pathStepVector2.Destination;
-					path[i - 1] = pathStepVector;
+					previous.Destination = next.Destination;
+					path[i - 1] = previous;
 					path.RemoveAt(i);
 				}
 			}
