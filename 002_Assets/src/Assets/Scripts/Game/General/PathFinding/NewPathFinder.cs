@@ -458,8 +458,7 @@ public class NewPathFinder : Singleton<NewPathFinder>
 		{
 			return null;
 		}
-		Point point = new Point(column, gap.Value);
-		return new Point?(point);
+		return new Point(column, gap.Value);
 	}
 
 	private float GetColumnLeftX(int column)
@@ -487,8 +486,7 @@ public class NewPathFinder : Singleton<NewPathFinder>
 
 	private float CalculateCostDelta(Point parent, Point tile)
 	{
-		float num = Vector3.Distance(this.GapToPos(parent), this.GapToPos(tile));
-		return num;
+		return Vector3.Distance(this.GapToPos(parent), this.GapToPos(tile));
 	}
 
 	private float CalculateHeuristic(Point from, Point target)
