@@ -150,22 +150,22 @@ public class NewPathFinder : Singleton<NewPathFinder>
 
 	private void UpdateDynamicObjects()
 	{
-		HashSet<int> hashSet = new HashSet<int>();
+		HashSet<int> columnsToUpdate = new HashSet<int>();
 		for (int i = 0; i < this.dynamicObjects.Count; i++)
 		{
 			DynamicPathFinderObject dynamicPathFinderObject = this.dynamicObjects[i];
 			if (dynamicPathFinderObject.ActiveChanged || dynamicPathFinderObject.Moved)
 			{
-				this.AddColumnsToUpdate(dynamicPathFinderObject.LastPosition.x, dynamicPathFinderObject, hashSet, false);
-				this.AddColumnsToUpdate(dynamicPathFinderObject.CachedTransform.position.x, dynamicPathFinderObject, hashSet, true);
+				this.AddColumnsToUpdate(dynamicPathFinderObject.LastPosition.x, dynamicPathFinderObject, columnsToUpdate, false);
+				this.AddColumnsToUpdate(dynamicPathFinderObject.CachedTransform.position.x, dynamicPathFinderObject, columnsToUpdate, true);
 				dynamicPathFinderObject.ClearFlags();
 			}
 		}
-		if (hashSet.Count == 0)
+		if (columnsToUpdate.Count == 0)
 		{
 			return;
 		}
-		foreach (int column in hashSet)
+		foreach (int column in columnsToUpdate)
 		{
 			this.UpdateColumn(column);
 		}
