@@ -9,12 +9,12 @@ public class DynamicPathFinderObjectEnabler : GameBaseBehaviour
 		{
 			return;
 		}
-		DynamicPathFinderObject component = attachedRigidbody.GetComponent<DynamicPathFinderObject>();
-		if (component == null)
+		DynamicPathFinderObject pathFinderObject = attachedRigidbody.GetComponent<DynamicPathFinderObject>();
+		if (pathFinderObject == null)
 		{
 			return;
 		}
-		component.IsActive = this.state;
+		pathFinderObject.IsActive = this.state;
 	}
 
 	[SerializeField]
