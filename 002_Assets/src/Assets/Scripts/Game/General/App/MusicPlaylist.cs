@@ -56,9 +56,9 @@ public class MusicPlaylist
 		{
 			count--;
 			int index = UnityEngine.Random.Range(0, count + 1);
-			MusicSong value = this.songs[index];
+			MusicSong song = this.songs[index];
 			this.songs[index] = this.songs[count];
-			this.songs[count] = value;
+			this.songs[count] = song;
 		}
 	}
 
