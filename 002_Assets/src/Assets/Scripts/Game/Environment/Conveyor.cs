@@ -35,10 +35,10 @@ public class Conveyor : GameBaseBehaviour
 		{
 			time -= interval;
 		}
-		GameObject gameObject = (GameObject)Object.Instantiate(objects[curIdx]);
-		gameObject.transform.position = CachedTransform.position + new Vector3(0f, 0.5f, 0f);
-		gameObject.transform.localEulerAngles += new Vector3(0f, Random.Range(-1f, 1f) * randomRotation, 0f);
-		gameObject.transform.parent = DynamicObjects.gameObjectTransform;
+		GameObject spawned = (GameObject)Object.Instantiate(objects[curIdx]);
+		spawned.transform.position = CachedTransform.position + new Vector3(0f, 0.5f, 0f);
+		spawned.transform.localEulerAngles += new Vector3(0f, Random.Range(-1f, 1f) * randomRotation, 0f);
+		spawned.transform.parent = DynamicObjects.gameObjectTransform;
 		curIdx++;
 		curIdx %= objects.Length;
 	}
