@@ -2,14 +2,14 @@ using UnityEngine;
 
 public class EnemyDoor : BlastDoor
 {
-    protected Transform door2;
+    protected Transform leftDoor;
 
     protected override void Awake()
     {
         base.Awake();
 
         door = FindChildRecursive(CachedTransform, "RightDoor");
-        door2 = FindChildRecursive(CachedTransform, "LeftDoor");
+        leftDoor = FindChildRecursive(CachedTransform, "LeftDoor");
     }
 
     protected override void UpdateOpening()
@@ -19,7 +19,7 @@ public class EnemyDoor : BlastDoor
         door.localRotation = Quaternion.Euler(0f, ry, 0f);
         door.localScale = new Vector3(1f, 1f, 1f);
 
-        door2.localRotation = Quaternion.Euler(0f, ly, 0f);
-        door2.localScale = new Vector3(1f, 1f, 1f);
+        leftDoor.localRotation = Quaternion.Euler(0f, ly, 0f);
+        leftDoor.localScale = new Vector3(1f, 1f, 1f);
     }
 }
