@@ -183,9 +183,8 @@ public class ShootingConveyor : Assets.Scripts.Game.Crane.Hackable
 	{
 		get
 		{
-			float m = this.RestartTime * CrateMoveSpeed;
-			var p = this.CachedTransform.position - m * this.CachedTransform.forward;
-			return p;
+			float distance = this.RestartTime * CrateMoveSpeed;
+			return this.CachedTransform.position - distance * this.CachedTransform.forward;
 		}
 	}
 
