@@ -167,8 +167,8 @@ public class Ep1L03Driller : Triggerable
                 break;
             case DrillerState.BridgeOverload:
                 time += Time.deltaTime;
-                float tmpx = Mathf.Lerp(-90.0f, -90.0f + bridgeOverloadAngle, time / bridgeOverloadTime);
-                fallingBridge.localEulerAngles = fallingBridge.localEulerAngles.SetX(tmpx);
+                float overloadAngle = Mathf.Lerp(-90.0f, -90.0f + bridgeOverloadAngle, time / bridgeOverloadTime);
+                fallingBridge.localEulerAngles = fallingBridge.localEulerAngles.SetX(overloadAngle);
                 if (time < bridgeOverloadTime)
                     return;
                 time = 0.0f;
@@ -186,8 +186,8 @@ public class Ep1L03Driller : Triggerable
                 break;
             case DrillerState.BridgeFalling:
                 time += Time.deltaTime;
-                float tmpy = Mathf.Lerp(-90.0f + bridgeOverloadAngle, 0.0f, time / bridgeFallTime);
-                fallingBridge.localEulerAngles = fallingBridge.localEulerAngles.SetX(tmpy);
+                float fallAngle = Mathf.Lerp(-90.0f + bridgeOverloadAngle, 0.0f, time / bridgeFallTime);
+                fallingBridge.localEulerAngles = fallingBridge.localEulerAngles.SetX(fallAngle);
                 if (time < bridgeFallTime)
                     return;
                 fallingBridge.localEulerAngles = fallingBridge.localEulerAngles.SetX(0.0f);
