@@ -35,22 +35,22 @@ public class NewPathFinder : Singleton<NewPathFinder>
 		this.minBoundsX = staticPathfinderData.MinBoundsX;
 		this.maxColumn = staticPathfinderData.MaxColumn;
 		this.currentGaps = new PathColumn[this.maxColumn + 1];
-		DynamicPathFinderObject[] array = (DynamicPathFinderObject[])UnityEngine.Object.FindObjectsOfType(typeof(DynamicPathFinderObject));
-		this.dynamicObjects = new List<DynamicPathFinderObject>(array.Length * 2);
-		for (int i = 0; i < array.Length; i++)
+		DynamicPathFinderObject[] foundObjects = (DynamicPathFinderObject[])UnityEngine.Object.FindObjectsOfType(typeof(DynamicPathFinderObject));
+		this.dynamicObjects = new List<DynamicPathFinderObject>(foundObjects.Length * 2);
+		for (int i = 0; i < foundObjects.Length; i++)
 		{
-			this.dynamicObjects.Add(array[i]);
+			this.dynamicObjects.Add(foundObjects[i]);
 		}
-		array = null;
+		foundObjects = null;
 		this.objectsInColumns = new List<DynamicPathFinderObject>[this.maxColumn + 1];
 		for (int j = 0; j < this.dynamicObjects.Count; j++)
 		{
 			DynamicPathFinderObject dynamicPathFinderObject = this.dynamicObjects[j];
-			float num = dynamicPathFinderObject.CachedTransform.position.x - (dynamicPathFinderObject.Width - 0.2f) / 2f;
-			float num2 = dynamicPathFinderObject.CachedTransform.position.x + (dynamicPathFinderObject.Width - 0.2f) / 2f;
-			int num3 = this.PosToColumn(num, true);
-			int num4 = this.PosToColumn(num2, true);
-			for (int k = num3; k <= num4; k++)
+			float leftX = dynamicPathFinderObject.CachedTransform.position.x - (dynamicPathFinderObject.Width - 0.2f) / 2f;
+			float rightX = dynamicPathFinderObject.CachedTransform.position.x + (dynamicPathFinderObject.Width - 0.2f) / 2f;
+			int firstColumn = this.PosToColumn(leftX, true);
+			int lastColumn = this.PosToColumn(rightX, true);
+			for (int k = firstColumn; k <= lastColumn; k++)
 			{
 				if (this.objectsInColumns[k] == null)
 				{
@@ -68,19 +68,19 @@ public class NewPathFinder : Singleton<NewPathFinder>
 
 	private void UpdateColumn(int column)
 	{
-		int num = (this.objectsInColumns[column] != null) ? this.objectsInColumns[column].Count : 0;
-		PathBounds[] array = null;
-		int num2 = 0;
-		if (num > 0)
+		int objectCount = (this.objectsInColumns[column] != null) ? this.objectsInColumns[column].Count : 0;
+		PathBounds[] solids = null;
+		int solidCount = 0;
+		if (objectCount > 0)
 		{
-			array = new PathBounds[num];
-			for (int i = 0; i < num; i++)
+			solids = new PathBounds[objectCount];
+			for (int i = 0; i < objectCount; i++)
 			{
 				if (this.objectsInColumns[column][i].IsActive)
 				{
-					if (Mathf.Abs(this.objectsInColumns[column][i].CachedTransform.position.z) < 0.5f)
+					if (Mathf.Abs(this.objectsInColumns[column][i].CachedTransform.position.z) < FrontLayerTolerance)
 					{
-						array[num2++] = this.GetDynamicObjectColumnBounds(this.objectsInColumns[column][i], column);
+						solids[solidCount++] = this.GetDynamicObjectColumnBounds(this.objectsInColumns[column][i], column);
 					}
 				}
 			}
@@ -89,33 +89,33 @@ public class NewPathFinder : Singleton<NewPathFinder>
 		{
 			this.currentGaps[column] = new PathColumn();
 		}
-		List<PathBounds> column2 = this.currentGaps[column].Column;
+		List<PathBounds> gaps = this.currentGaps[column].Column;
 		for (int j = 0; j < this.staticGaps[column].Column.Count; j++)
 		{
-			this.AddOrReplace(column2, j, this.staticGaps[column].Column[j]);
+			this.AddOrReplace(gaps, j, this.staticGaps[column].Column[j]);
 		}
 		int count = this.staticGaps[column].Column.Count;
-		while (column2.Count > count)
+		while (gaps.Count > count)
 		{
-			column2.RemoveAt(count);
+			gaps.RemoveAt(count);
 		}
-		if (num2 == 0)
+		if (solidCount == 0)
 		{
 			return;
 		}
-		for (int k = 0; k < num2; k++)
+		for (int k = 0; k < solidCount; k++)
 		{
-			NewPathFinderHelper.SplitGaps(column2, array[k]);
+			NewPathFinderHelper.SplitGaps(gaps, solids[k]);
 		}
 	}
 
 	private void AddColumnsToUpdate(float xPosition, DynamicPathFinderObject obj, HashSet<int> columns, bool addToColumns)
 	{
-		float num = xPosition - (obj.Width - 0.2f) / 2f;
-		float num2 = xPosition + (obj.Width - 0.2f) / 2f;
-		int num3 = this.PosToColumn(num, true);
-		int num4 = this.PosToColumn(num2, true);
-		for (int i = num3; i <= num4; i++)
+		float leftX = xPosition - (obj.Width - 0.2f) / 2f;
+		float rightX = xPosition + (obj.Width - 0.2f) / 2f;
+		int firstColumn = this.PosToColumn(leftX, true);
+		int lastColumn = this.PosToColumn(rightX, true);
+		for (int i = firstColumn; i <= lastColumn; i++)
 		{
 			columns.Add(i);
 			if (addToColumns)
@@ -150,22 +150,22 @@ public class NewPathFinder : Singleton<NewPathFinder>
 
 	private void UpdateDynamicObjects()
 	{
-		HashSet<int> hashSet = new HashSet<int>();
+		HashSet<int> columnsToUpdate = new HashSet<int>();
 		for (int i = 0; i < this.dynamicObjects.Count; i++)
 		{
 			DynamicPathFinderObject dynamicPathFinderObject = this.dynamicObjects[i];
 			if (dynamicPathFinderObject.ActiveChanged || dynamicPathFinderObject.Moved)
 			{
-				this.AddColumnsToUpdate(dynamicPathFinderObject.LastPosition.x, dynamicPathFinderObject, hashSet, false);
-				this.AddColumnsToUpdate(dynamicPathFinderObject.CachedTransform.position.x, dynamicPathFinderObject, hashSet, true);
+				this.AddColumnsToUpdate(dynamicPathFinderObject.LastPosition.x, dynamicPathFinderObject, columnsToUpdate, false);
+				this.AddColumnsToUpdate(dynamicPathFinderObject.CachedTransform.position.x, dynamicPathFinderObject, columnsToUpdate, true);
 				dynamicPathFinderObject.ClearFlags();
 			}
 		}
-		if (hashSet.Count == 0)
+		if (columnsToUpdate.Count == 0)
 		{
 			return;
 		}
-		foreach (int column in hashSet)
+		foreach (int column in columnsToUpdate)
 		{
 			this.UpdateColumn(column);
 		}
@@ -185,8 +185,8 @@ public class NewPathFinder : Singleton<NewPathFinder>
 
 	private PathBounds GetDynamicObjectColumnBounds(DynamicPathFinderObject obj, int column)
 	{
-		float num = Mathf.Round(obj.CachedTransform.position.y * 10f) / 10f;
-		return new PathBounds(num + obj.LeftBottomOffset, num + obj.LeftTopOffset, num + obj.RightBottomOffset, num + obj.RightTopOffset);
+		float y = Mathf.Round(obj.CachedTransform.position.y * 10f) / 10f;
+		return new PathBounds(y + obj.LeftBottomOffset, y + obj.LeftTopOffset, y + obj.RightBottomOffset, y + obj.RightTopOffset);
 	}
 
 	private int PosToColumn(float pos, bool clamp = true)
@@ -215,27 +215,27 @@ public class NewPathFinder : Singleton<NewPathFinder>
 		{
 			return new PathResult(false, new List<PathStepVector>());
 		}
-		Point value = columnAndGap.Value;
-		Point? columnAndGap2 = this.GetColumnAndGap(target);
-		if (columnAndGap2 == null)
+		Point fromGap = columnAndGap.Value;
+		Point? targetColumnAndGap = this.GetColumnAndGap(target);
+		if (targetColumnAndGap == null)
 		{
 			return new PathResult(false, new List<PathStepVector>());
 		}
-		Point value2 = columnAndGap2.Value;
-		PathBounds pathBounds = this.currentGaps[value2.X].Column[value2.Y];
-		if (target.x < this.GetColumnLeftX(value2.X))
+		Point targetGap = targetColumnAndGap.Value;
+		PathBounds pathBounds = this.currentGaps[targetGap.X].Column[targetGap.Y];
+		if (target.x < this.GetColumnLeftX(targetGap.X))
 		{
-			target.x = this.GetColumnLeftX(value2.X);
+			target.x = this.GetColumnLeftX(targetGap.X);
 		}
-		else if (target.x > this.GetColumnRightX(value2.X))
+		else if (target.x > this.GetColumnRightX(targetGap.X))
 		{
-			target.x = this.GetColumnRightX(value2.X);
+			target.x = this.GetColumnRightX(targetGap.X);
 		}
 		if ((allowedSteps & PathStepType.Fly) == PathStepType.None)
 		{
-			float num = Mathf.Abs(target.y - pathBounds.LeftBottom);
-			float num2 = Mathf.Abs(target.y - pathBounds.RightBottom);
-			if (num > this.tileSize || num2 > this.tileSize)
+			float leftDistance = Mathf.Abs(target.y - pathBounds.LeftBottom);
+			float rightDistance = Mathf.Abs(target.y - pathBounds.RightBottom);
+			if (leftDistance > this.tileSize || rightDistance > this.tileSize)
 			{
 				return new PathResult(false, new List<PathStepVector>());
 			}
@@ -245,28 +245,28 @@ public class NewPathFinder : Singleton<NewPathFinder>
 		this.closedTiles.Clear();
 		NewPathFinder.NodeData nodeData = default(NewPathFinder.NodeData);
 		nodeData.Cost = 0f;
-		nodeData.ToParent = new NewPathStep(PathStepType.None, value);
-		nodeData.Heuristic = this.CalculateHeuristic(value, value2);
-		this.openTiles.Enqueue(value, 0f);
-		this.exploredTiles.Add(value, nodeData);
-		Point point = value;
-		float num3 = nodeData.Heuristic;
+		nodeData.ToParent = new NewPathStep(PathStepType.None, fromGap);
+		nodeData.Heuristic = this.CalculateHeuristic(fromGap, targetGap);
+		this.openTiles.Enqueue(fromGap, 0f);
+		this.exploredTiles.Add(fromGap, nodeData);
+		Point closestGap = fromGap;
+		float closestHeuristic = nodeData.Heuristic;
 		for (;;)
 		{
 			if (this.openTiles.Count == 0)
 			{
 				break;
 			}
-			Point point3 = this.openTiles.Dequeue().Value;
-			this.closedTiles.Add(point3);
-			if (point3 == value2)
+			Point current = this.openTiles.Dequeue().Value;
+			this.closedTiles.Add(current);
+			if (current == targetGap)
 			{
-				point = point3;
-				num3 = 0f;
+				closestGap = current;
+				closestHeuristic = 0f;
 				break;
 			}
-			float cost = this.exploredTiles[point3].Cost;
-			List<NewPathStep> list = this.GenerateSteps(point3);
+			float cost = this.exploredTiles[current].Cost;
+			List<NewPathStep> list = this.GenerateSteps(current);
 			for (int i = 0; i < list.Count; i++)
 			{
 				NewPathStep newPathStep = list[i];
@@ -278,63 +278,63 @@ public class NewPathFinder : Singleton<NewPathFinder>
 				{
 					continue;
 				}
-				float num4 = this.CalculateCostDelta(point3, newPathStep.Destination);
-				float num5 = cost + num4;
-				NewPathFinder.NodeData nodeData2;
-				float num6;
-				if (this.exploredTiles.TryGetValue(newPathStep.Destination, out nodeData2))
+				float costDelta = this.CalculateCostDelta(current, newPathStep.Destination);
+				float newCost = cost + costDelta;
+				NewPathFinder.NodeData destinationData;
+				float heuristic;
+				if (this.exploredTiles.TryGetValue(newPathStep.Destination, out destinationData))
 				{
-					if (num5 >= nodeData2.Cost)
+					if (newCost >= destinationData.Cost)
 					{
 						continue;
 					}
-					num6 = this.CalculateHeuristic(newPathStep.Destination, value2);
+					heuristic = this.CalculateHeuristic(newPathStep.Destination, targetGap);
 					this.openTiles.Remove(newPathStep.Destination);
-					nodeData2 = new NewPathFinder.NodeData(num5, num6, new NewPathStep(newPathStep.StepType, point3));
-					this.exploredTiles[newPathStep.Destination] = nodeData2;
+					destinationData = new NewPathFinder.NodeData(newCost, heuristic, new NewPathStep(newPathStep.StepType, current));
+					this.exploredTiles[newPathStep.Destination] = destinationData;
 				}
 				else
 				{
-					num6 = this.CalculateHeuristic(newPathStep.Destination, value2);
-					nodeData2 = new NewPathFinder.NodeData(num5, num6, new NewPathStep(newPathStep.StepType, point3));
-					this.exploredTiles[newPathStep.Destination] = nodeData2;
-					if (num6 < num3)
+					heuristic = this.CalculateHeuristic(newPathStep.Destination, targetGap);
+					destinationData = new NewPathFinder.NodeData(newCost, heuristic, new NewPathStep(newPathStep.StepType, current));
+					this.exploredTiles[newPathStep.Destination] = destinationData;
+					if (heuristic < closestHeuristic)
 					{
-						num3 = num6;
-						point = newPathStep.Destination;
+						closestHeuristic = heuristic;
+						closestGap = newPathStep.Destination;
 					}
 				}
-				this.openTiles.Enqueue(newPathStep.Destination, num5 + num6);
+				this.openTiles.Enqueue(newPathStep.Destination, newCost + heuristic);
 			}
 		}
-		Point point4 = point;
-		List<PathStepVector> list2 = new List<PathStepVector>();
-		if (point == value2 && point == value)
+		Point tile = closestGap;
+		List<PathStepVector> path = new List<PathStepVector>();
+		if (closestGap == targetGap && closestGap == fromGap)
 		{
-			list2.Add(new PathStepVector(PathStepType.Walk, from, this.GapToPosX(point, target.x)));
+			path.Add(new PathStepVector(PathStepType.Walk, from, this.GapToPosX(closestGap, target.x)));
 		}
 		else
 		{
-			while (point4 != value)
+			while (tile != fromGap)
 			{
-				NewPathFinder.NodeData nodeData3 = this.exploredTiles[point4];
-				Vector3 direction;
-				if (nodeData3.ToParent.Destination == value)
+				NewPathFinder.NodeData tileData = this.exploredTiles[tile];
+				Vector3 source;
+				if (tileData.ToParent.Destination == fromGap)
 				{
-					direction = from;
+					source = from;
 				}
 				else
 				{
-					direction = this.GapToPos(nodeData3.ToParent.Destination);
+					source = this.GapToPos(tileData.ToParent.Destination);
 				}
-				Vector3 direction2 = (point4 != point) ? this.GapToPos(point4) : this.GapToPosX(point4, target.x);
-				list2.Add(new PathStepVector(nodeData3.ToParent.StepType, direction, direction2));
-				point4 = nodeData3.ToParent.Destination;
+				Vector3 destination = (tile != closestGap) ? this.GapToPos(tile) : this.GapToPosX(tile, target.x);
+				path.Add(new PathStepVector(tileData.ToParent.StepType, source, destination));
+				tile = tileData.ToParent.Destination;
 			}
-			list2.Reverse();
+			path.Reverse();
 		}
-		this.CombineSteps(list2);
-		return new PathResult(point == value2, list2);
+		this.CombineSteps(path);
+		return new PathResult(closestGap == targetGap, path);
 	}
 
 	private void CombineSteps(List<PathStepVector> path)
@@ -342,24 +342,24 @@ public class NewPathFinder : Singleton<NewPathFinder>
 		int i = 1;
 		while (i < path.Count)
 		{
-			PathStepVector pathStepVector = path[i - 1];
-			PathStepVector pathStepVector2 = path[i];
-			if (pathStepVector2.StepType != pathStepVector.StepType)
+			PathStepVector previous = path[i - 1];
+			PathStepVector next = path[i];
+			if (next.StepType != previous.StepType)
 			{
 				i++;
 			}
 			else
 			{
-				Vector3 normalized = (pathStepVector.Destination - pathStepVector.Source).normalized;
-				Vector3 normalized2 = (pathStepVector2.Destination - pathStepVector2.Source).normalized;
-				if (Vector3.Dot(normalized, normalized2) < 0.996f)
+				Vector3 previousDirection = (previous.Destination - previous.Source).normalized;
+				Vector3 nextDirection = (next.Destination - next.Source).normalized;
+				if (Vector3.Dot(previousDirection, nextDirection) < Cos5Degrees)
 				{
 					i++;
 				}
 				else
 				{
-					pathStepVector.Destination = pathStepVector2.Destination;
-					path[i - 1] = pathStepVector;
+					previous.Destination = next.Destination;
+					path[i - 1] = previous;
 					path.RemoveAt(i);
 				}
 			}
@@ -372,26 +372,26 @@ public class NewPathFinder : Singleton<NewPathFinder>
 		PathBounds pathBounds = this.currentGaps[current.X].Column[current.Y];
 		if (current.X > 0)
 		{
-			int x = current.X - 1;
-			int? num = this.FindGap(this.currentGaps[x].Column, pathBounds.LeftBottom);
-			if (num != null)
+			int leftColumn = current.X - 1;
+			int? leftGap = this.FindGap(this.currentGaps[leftColumn].Column, pathBounds.LeftBottom);
+			if (leftGap != null)
 			{
-				PathBounds pathBounds2 = this.currentGaps[x].Column[num.Value];
-				if (Mathf.Abs(pathBounds2.RightBottom - pathBounds.LeftBottom) < 0.001f)
+				PathBounds leftBounds = this.currentGaps[leftColumn].Column[leftGap.Value];
+				if (Mathf.Abs(leftBounds.RightBottom - pathBounds.LeftBottom) < GapTolerance)
 				{
-					list.Add(new NewPathStep(PathStepType.Walk, new Point(x, num.Value)));
+					list.Add(new NewPathStep(PathStepType.Walk, new Point(leftColumn, leftGap.Value)));
 				}
 			}
 		}
 		if (current.X < this.maxColumn)
 		{
-			int x2 = current.X + 1;
-			int? num2 = this.FindGap(this.currentGaps[x2].Column, pathBounds.RightBottom);
-			if (num2 != null)
+			int rightColumn = current.X + 1;
+			int? rightGap = this.FindGap(this.currentGaps[rightColumn].Column, pathBounds.RightBottom);
+			if (rightGap != null)
 			{
-				if (Mathf.Abs(this.currentGaps[x2].Column[num2.Value].LeftBottom - pathBounds.RightBottom) < 0.001f)
+				if (Mathf.Abs(this.currentGaps[rightColumn].Column[rightGap.Value].LeftBottom - pathBounds.RightBottom) < GapTolerance)
 				{
-					list.Add(new NewPathStep(PathStepType.Walk, new Point(x2, num2.Value)));
+					list.Add(new NewPathStep(PathStepType.Walk, new Point(rightColumn, rightGap.Value)));
 				}
 			}
 		}
@@ -400,66 +400,65 @@ public class NewPathFinder : Singleton<NewPathFinder>
 
 	private Point? GetColumnAndGap(Vector3 pos)
 	{
-		int num = this.PosToColumn(pos.x, false);
-		if (num < 0 || num > this.maxColumn)
+		int column = this.PosToColumn(pos.x, false);
+		if (column < 0 || column > this.maxColumn)
 		{
 			return null;
 		}
-		int? num2 = this.FindGap(this.currentGaps[num].Column, pos.y);
-		float columnLeftX = this.GetColumnLeftX(num);
-		float columnRightX = this.GetColumnRightX(num);
-		if (num > 0 && pos.x <= columnLeftX + 0.1f)
+		int? gap = this.FindGap(this.currentGaps[column].Column, pos.y);
+		float columnLeftX = this.GetColumnLeftX(column);
+		float columnRightX = this.GetColumnRightX(column);
+		if (column > 0 && pos.x <= columnLeftX + TargetColumnTolerance)
 		{
-			int? num3 = this.FindGap(this.currentGaps[num - 1].Column, pos.y);
-			if (num2 == null && num3 == null)
+			int? leftGap = this.FindGap(this.currentGaps[column - 1].Column, pos.y);
+			if (gap == null && leftGap == null)
 			{
 				return null;
 			}
-			if (num2 == null && num3 != null)
+			if (gap == null && leftGap != null)
 			{
-				num2 = num3;
-				num--;
+				gap = leftGap;
+				column--;
 			}
-			else if (num2 != null && num3 != null)
+			else if (gap != null && leftGap != null)
 			{
-				float num4 = Mathf.Abs(pos.y - this.currentGaps[num].Column[num2.Value].LeftBottom);
-				float num5 = Mathf.Abs(pos.y - this.currentGaps[num - 1].Column[num3.Value].RightBottom);
-				if (num5 < num4)
+				float gapDistance = Mathf.Abs(pos.y - this.currentGaps[column].Column[gap.Value].LeftBottom);
+				float leftDistance = Mathf.Abs(pos.y - this.currentGaps[column - 1].Column[leftGap.Value].RightBottom);
+				if (leftDistance < gapDistance)
 				{
-					num2 = num3;
-					num--;
+					gap = leftGap;
+					column--;
 				}
 			}
 		}
-		else if (num < this.maxColumn && pos.x >= columnRightX - 0.1f)
+		else if (column < this.maxColumn && pos.x >= columnRightX - TargetColumnTolerance)
 		{
-			int? num6 = this.FindGap(this.currentGaps[num + 1].Column, pos.y);
-			if (num2 == null && num6 == null)
+			int? rightGap = this.FindGap(this.currentGaps[column + 1].Column, pos.y);
+			if (gap == null && rightGap == null)
 			{
 				return null;
 			}
-			if (num2 == null && num6 != null)
+			if (gap == null && rightGap != null)
 			{
-				num2 = num6;
-				num++;
+				gap = rightGap;
+				column++;
 			}
-			else if (num2 != null && num6 != null)
+			else if (gap != null && rightGap != null)
 			{
-				float num7 = Mathf.Abs(pos.y - this.currentGaps[num].Column[num2.Value].RightBottom);
-				float num8 = Mathf.Abs(pos.y - this.currentGaps[num + 1].Column[num6.Value].LeftBottom);
-				if (num8 < num7)
+				float gapDistance = Mathf.Abs(pos.y - this.currentGaps[column].Column[gap.Value].RightBottom);
+				float rightDistance = Mathf.Abs(pos.y - this.currentGaps[column + 1].Column[rightGap.Value].LeftBottom);
+				if (rightDistance < gapDistance)
 				{
-					num2 = num6;
-					num++;
+					gap = rightGap;
+					column++;
 				}
 			}
 		}
-		else if (num2 == null)
+		else if (gap == null)
 		{
 			return null;
 		}
-		Point point = new Point(num, num2.Value);
-		return new Point?(point);
+		return new Point(column, gap.Value);
 	}
 
 	private float GetColumnLeftX(int column)
@@ -487,21 +486,20 @@ public class NewPathFinder : Singleton<NewPathFinder>
 
 	private float CalculateCostDelta(Point parent, Point tile)
 	{
-		float num = Vector3.Distance(this.GapToPos(parent), this.GapToPos(tile));
-		return num;
+		return Vector3.Distance(this.GapToPos(parent), this.GapToPos(tile));
 	}
 
 	private float CalculateHeuristic(Point from, Point target)
 	{
-		Vector3 vector = this.GapToPos(from);
-		Vector3 vector2 = this.GapToPos(target);
-		float num = Math.Abs(vector2.x - vector.x);
-		float num2 = Math.Abs(vector2.y - vector.y);
-		if (num < num2)
+		Vector3 fromPos = this.GapToPos(from);
+		Vector3 targetPos = this.GapToPos(target);
+		float distanceX = Math.Abs(targetPos.x - fromPos.x);
+		float distanceY = Math.Abs(targetPos.y - fromPos.y);
+		if (distanceX < distanceY)
 		{
-			return num * 1.414f + (num2 - num) * 1f;
+			return distanceX * 1.414f + (distanceY - distanceX) * 1f;
 		}
-		return num2 * 1.414f + (num - num2) * 1f;
+		return distanceY * 1.414f + (distanceX - distanceY) * 1f;
 	}
 
 	private Vector3 GapToPos(Point gap)
