@@ -45,7 +45,7 @@ public class Gestures : Singleton<Gestures>
 
 	protected override void InitSingleton()
 	{
-		Logger1.AddLine ("List of actions cought by Gestures.cs.\n");
+		InputLog.AddLine ("List of actions cought by Gestures.cs.\n");
 		
 		pool = new Pool<TouchState>();
 		touchStates = new Dictionary<int, TouchState>();
@@ -390,8 +390,8 @@ public class Gestures : Singleton<Gestures>
 				clicked = true;
 
 				double time = Time.time - InputRecorder.time_start_replay;
-				Logger1.AddLine("  - MOUSE_LEFT click - time: " + String.Format("{0:0.000}", time));
-				Logger1.AddLine("     - X: " + mouseTouch.Value.position.x / Screen.width 
+				InputLog.AddLine("  - MOUSE_LEFT click - time: " + String.Format("{0:0.000}", time));
+				InputLog.AddLine("     - X: " + mouseTouch.Value.position.x / Screen.width 
 				                + "     - Y: " + mouseTouch.Value.position.y / Screen.width
 				                + "   mouse: " + InputBroker.mousePosition);
 				UpdateTouchState(mouseTouch.Value);
@@ -437,6 +437,6 @@ public class Gestures : Singleton<Gestures>
 	
 	void OnDestroy()
 	{
-		Logger1.SaveLines();
+		InputLog.SaveLines();
 	}
 }

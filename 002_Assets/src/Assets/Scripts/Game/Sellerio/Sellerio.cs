@@ -827,7 +827,7 @@ public class Sellerio : BaseMachine<SellerioState>, IAffectable, IScriptedMoveme
 	}
 
 	public void Clicked(Vector3 pos) {
-		Logger1.AddLine("        - Sellerio:  X: "+transform.position.x+"  Y: "+transform.position.y);
+		InputLog.AddLine("        - Sellerio:  X: "+transform.position.x+"  Y: "+transform.position.y);
         if(!IsControllable(ControlFlags.Movement)) {
 			return;
 		}

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-public static class Logger1
+public static class InputLog
 {
 	private static readonly List<string> lines = new List<string>();
 
