@@ -265,26 +265,22 @@ namespace Assets.Scripts.GUI
                 if (InputManager.ActiveDevice.Direction.Right.IsPressedThreshold() && _menuMainSelectedItem%3 == 0)
                 {
                     _specularityState.text = "ON";
-                    var manager = GameManager.Instance;
-                    bool value = GameState.UseSpecularShaders = manager.UseSpecularShaders = true;
+                    GameState.UseSpecularShaders = GameManager.Instance.UseSpecularShaders = true;
                 }
                 else if (InputManager.ActiveDevice.Direction.Left.IsPressedThreshold() && _menuMainSelectedItem%3 == 0)
                 {
                     _specularityState.text = "OFF";
-                    var manager = GameManager.Instance;
-                    bool value = GameState.UseSpecularShaders = manager.UseSpecularShaders = false;
+                    GameState.UseSpecularShaders = GameManager.Instance.UseSpecularShaders = false;
                 }
                 if (InputManager.ActiveDevice.Direction.Right.IsPressedThreshold() && _menuMainSelectedItem%3 == 1)
                 {
                     _postprocessState.text = "ON";
-                    var manager = GameManager.Instance;
-                    bool value = GameState.UsePostprocessEffects = manager.UsePostprocess = true;
+                    GameState.UsePostprocessEffects = GameManager.Instance.UsePostprocess = true;
                 }
                 else if (InputManager.ActiveDevice.Direction.Left.IsPressedThreshold() && _menuMainSelectedItem%3 == 1)
                 {
                     _postprocessState.text = "OFF";
-                    var manager = GameManager.Instance;
-                    bool value = GameState.UsePostprocessEffects = manager.UsePostprocess = false;
+                    GameState.UsePostprocessEffects = GameManager.Instance.UsePostprocess = false;
                 }
             }
 
@@ -666,17 +662,14 @@ namespace Assets.Scripts.GUI
 
         private void ClickedSpecularitySwitch(object arg1, EventArgs arg2)
         {
-            var manager = GameManager.Instance;
-            manager.UseSpecularShaders = GameState.UseSpecularShaders = !GameState.UseSpecularShaders;
+            GameManager.Instance.UseSpecularShaders = GameState.UseSpecularShaders = !GameState.UseSpecularShaders;
 
             _specularityState.text = (GameState.UseSpecularShaders ? "ON" : "OFF");
         }
 
         private void ClickedPostprocessSwitch(object arg1, EventArgs arg2)
         {
-            var manager = GameManager.Instance;
-
-            manager.UsePostprocess = GameState.UsePostprocessEffects = !GameState.UsePostprocessEffects;
+            GameManager.Instance.UsePostprocess = GameState.UsePostprocessEffects = !GameState.UsePostprocessEffects;
             _postprocessState.text = (GameState.UsePostprocessEffects ? "ON" : "OFF");
         }
 
