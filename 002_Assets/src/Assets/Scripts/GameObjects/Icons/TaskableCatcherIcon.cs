@@ -64,8 +64,8 @@ public class TaskableCatcherIcon : ActorIcon
 				restartCharging = false;
 			}
 
-			int v = (int)((2.0f * (time % 2.0f)));
-			Type = (IconType)(IconType.Charge000 + v);
+			int chargeFrame = (int)((2.0f * (time % 2.0f)));
+			Type = IconType.Charge000 + chargeFrame;
 		}
 		else
 		{
