@@ -12,8 +12,7 @@ public class DrillerShot3 : Driller
         {
             for (int i = 0; i < 5; i++)
             {
-                AudioSource source = (AudioSource)Instantiate(RailHitAudio);
-                _sources[i] = source;
+                _sources[i] = (AudioSource)Instantiate(RailHitAudio);
             }
         }
     }

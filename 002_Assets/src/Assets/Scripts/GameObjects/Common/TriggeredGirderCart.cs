@@ -39,8 +39,7 @@ public class TriggeredGirderCart : Triggerable
         wheels = new Transform[4];
         for (int i = 0; i < 4; ++i)
         {
-            string name = "Wheel" + i;
-            wheels[i] = FindChildRecursive(name);
+            wheels[i] = FindChildRecursive("Wheel" + i);
         }
 
         Vector3 start = CachedTransform.position;
