@@ -231,8 +231,8 @@ public class Driller : GameBaseBehaviour
     {
         this.target = target;
 
-        Vector2 v = Vector3Extensions.Vec2XZ(target) - Vector3Extensions.Vec2XZ(CachedTransform.position);
-        float angle = Mathf.Atan2(-v.y, v.x) * Mathf.Rad2Deg;
+        Vector2 direction = Vector3Extensions.Vec2XZ(target) - Vector3Extensions.Vec2XZ(CachedTransform.position);
+        float angle = Mathf.Atan2(-direction.y, direction.x) * Mathf.Rad2Deg;
         state = DrillerState.Rotating;
         rotation.RotateTo(angle, RotationType.ShortestPath);
 
