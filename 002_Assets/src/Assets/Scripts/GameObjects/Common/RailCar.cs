@@ -215,9 +215,9 @@ public class RailCar : GameBaseBehaviour
         if (!_waiting)
         {
             //  Wait if some of the other cars are in this way
-            foreach (var t in _cars)
+            foreach (var entry in _cars)
             {
-                RailCar otherCar = t.Value;
+                RailCar otherCar = entry.Value;
                 if (otherCar == this)
                 {
                     continue;
@@ -342,7 +342,7 @@ public class RailCar : GameBaseBehaviour
         List<Vector3> vicinity = new List<Vector3>();
 
         //  Predict the positions this car is going to pass in the near future
-        List<Vector3> newVicinity = new List<Vector3>(_waypoints);
+        List<Vector3> newWaypoints = new List<Vector3>(_waypoints);
 
         int newWaypointIndex = _waypointIndex;
         float newPosition = _position;
@@ -355,12 +355,12 @@ public class RailCar : GameBaseBehaviour
             Single howMuch = Mathf.Clamp(_speed, Speed * 0.25f, Speed) * 2 / 10f;
             while (howMuch > 0)
             {
-                Vector3 wholeDir = newVicinity[newWaypointIndex + 1] - newVicinity[newWaypointIndex];
+                Vector3 wholeDir = newWaypoints[newWaypointIndex + 1] - newWaypoints[newWaypointIndex];
 
                 if (newPosition + howMuch < wholeDir.magnitude)
                 {
                     newPosition += howMuch;
-                    vicinity.Add(newVicinity[newWaypointIndex] + (wholeDir * (newPosition / wholeDir.magnitude)));
+                    vicinity.Add(newWaypoints[newWaypointIndex] + (wholeDir * (newPosition / wholeDir.magnitude)));
 
                     howMuch = 0f;
                 }
@@ -369,7 +369,7 @@ public class RailCar : GameBaseBehaviour
                     howMuch -= wholeDir.magnitude - newPosition;
                     newPosition = 0;
                     newWaypointIndex++;
-                    if (newWaypointIndex == newVicinity.Count - 1)
+                    if (newWaypointIndex == newWaypoints.Count - 1)
                     {
                         newWaypointIndex = 0;
                         newVertexIndex++;
@@ -387,7 +387,7 @@ public class RailCar : GameBaseBehaviour
                                 newTrack = newTrack.NextTracks[0];
                                 newTrackName = newTrack.Name;
                                 newVertexIndex = 0;
-                                newVicinity = newTrack.Lines[newVertexIndex].Waypoints(
+                                newWaypoints = newTrack.Lines[newVertexIndex].Waypoints(
                                     newTrack.Vertices[newVertexIndex], newTrack.Vertices[newVertexIndex + 1]);
                                 newWaypointIndex = 0;
                             }
@@ -403,14 +403,14 @@ public class RailCar : GameBaseBehaviour
                                     }
                                 }
                                 newVertexIndex = 0;
-                                newVicinity = newTrack.Lines[newVertexIndex].Waypoints(newTrack.Vertices[newVertexIndex],
+                                newWaypoints = newTrack.Lines[newVertexIndex].Waypoints(newTrack.Vertices[newVertexIndex],
                                     newTrack.Vertices[newVertexIndex + 1]);
                                 newWaypointIndex = 0;
                             }
                         }
                         else
                         {
-                            newVicinity = newTrack.Lines[newVertexIndex].Waypoints(newTrack.Vertices[newVertexIndex],
+                            newWaypoints = newTrack.Lines[newVertexIndex].Waypoints(newTrack.Vertices[newVertexIndex],
                                 newTrack.Vertices[newVertexIndex + 1]);
                         }
                     }
