@@ -59,14 +59,14 @@ public class MiniMonorailController : Triggerable
         _random = new System.Random();
         _generators = new List<RailEndPoint>();
         _destroyers = new List<RailEndPoint>();
-        RailEndPoint[] eps = FindObjectsOfType<RailEndPoint>();
+        RailEndPoint[] endPoints = FindObjectsOfType<RailEndPoint>();
         if (Generators == null || Generators.Count == 0)
         {
-            for (int i = 0; i < eps.Length; i++)
+            for (int i = 0; i < endPoints.Length; i++)
             {
-                if (eps[i].Generator)
+                if (endPoints[i].Generator)
                 {
-                    _generators.Add(eps[i]);
+                    _generators.Add(endPoints[i]);
                 }
             }
         }
@@ -74,11 +74,11 @@ public class MiniMonorailController : Triggerable
         {
             _generators.AddRange(Generators);
         }
-        for (int i = 0; i < eps.Length; i++)
+        for (int i = 0; i < endPoints.Length; i++)
         {
-            if (eps[i].Destroyer)
+            if (endPoints[i].Destroyer)
             {
-                _destroyers.Add(eps[i]);
+                _destroyers.Add(endPoints[i]);
             }
         }
 
