@@ -37,7 +37,7 @@ public class FlickeringLights : GameBaseBehaviour
 
         _lights = gameObject.GetComponentsInChildren<ControllableLight>();
 	    
-        foreach (var sprite in _lights)
+        foreach (var light in _lights)
 	    {
 		    _enabled.Add(true);
 		    _time.Add(0.0f);
