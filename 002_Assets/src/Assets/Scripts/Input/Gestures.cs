@@ -62,8 +62,8 @@ public class Gestures : Singleton<Gestures>
 		float dpi = Screen.dpi;
 		if(dpi >= 25f && dpi <= 1000f)
 		{
-			float convert_factor = dpi / 25.4f;
-			DoubleTapTolerancePx = DoubleTapToleranceMm * convert_factor;
+			float pixelsPerMm = dpi / 25.4f;
+			DoubleTapTolerancePx = DoubleTapToleranceMm * pixelsPerMm;
 		}
 		else
 		{
@@ -71,13 +71,13 @@ public class Gestures : Singleton<Gestures>
 		}
 		MinDragMovementPx = DoubleTapTolerancePx * 0.2f;
 
-		jsr = new TKJumpSwipeRecognizer(minDistance:30, timeToSwipe:1, debug:debugSwipes);
-		jsr.gestureRecognizedEvent += JumpSwipeRecognized;
-		TouchKit.addGestureRecognizer(jsr);
+		jumpSwipeRecognizer = new TKJumpSwipeRecognizer(minDistance:30, timeToSwipe:1, debug:debugSwipes);
+		jumpSwipeRecognizer.gestureRecognizedEvent += JumpSwipeRecognized;
+		TouchKit.addGestureRecognizer(jumpSwipeRecognizer);
 
 	}
 
-	void JumpSwipeRecognized(TKJumpSwipeRecognizer obj)
+	void JumpSwipeRecognized(TKJumpSwipeRecognizer recognizer)
 	{
 		// Some over-weird behavior is happening when user is trying to zoom using two fingers - JumpSwipeRecognizer is raising this event even if he's not meant to
 		// To fix that I added additional condition to not handle swiping when player is trying to zoom in
@@ -87,8 +87,8 @@ public class Gestures : Singleton<Gestures>
 
 		touchKitGestures.Add (new Gesture () { 
 			Type = GestureType.Swipe,
-			Position = obj.SwipeStartPoint,
-			SwipeDirection = obj.completedSwipeDirection,
+			Position = recognizer.SwipeStartPoint,
+			SwipeDirection = recognizer.completedSwipeDirection,
 		});
 
 		if (debugSwipes && pauseOnSwipe)
@@ -248,8 +248,7 @@ public class Gestures : Singleton<Gestures>
 			touchStates[touch.fingerId] = state;
 		}
 
-		List<Gesture> gs = state.Update(touch);
-		gestures.AddRange(gs);
+		gestures.AddRange(state.Update(touch));
 
 		if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
 		{
@@ -337,7 +336,7 @@ public class Gestures : Singleton<Gestures>
 		}
 	}
 
-	TKJumpSwipeRecognizer jsr;
+	TKJumpSwipeRecognizer jumpSwipeRecognizer;
 
 	bool gamePaused;
 	float pauseTime;
@@ -349,13 +348,13 @@ public class Gestures : Singleton<Gestures>
 
 		if(Event.current.type == EventType.Repaint)
 		{
-			for (int i = 0; i < jsr.Points.Count - 1; i++)
+			for (int i = 0; i < jumpSwipeRecognizer.Points.Count - 1; i++)
 			{
-				var p1 = jsr.Points[i];
-				var p2 = jsr.Points[i + 1];
+				var p1 = jumpSwipeRecognizer.Points[i];
+				var p2 = jumpSwipeRecognizer.Points[i + 1];
 				p1.y = Screen.height - p1.y;
 				p2.y = Screen.height - p2.y;
-				Drawing.DrawLine(p1, p2, jsr.PointsColor, 4);
+				Drawing.DrawLine(p1, p2, jumpSwipeRecognizer.PointsColor, 4);
 			}
 		}
 	}
