@@ -53,9 +53,9 @@ public class MainMenuV2Options : MonoBehaviour
 
     public void UpdateOptionsDisplay()
     {
-        var value = GameState.UnlockGfxOptions;
-        SpecularParent.SetActive(value);
-        PostprocessParent.SetActive(value);
+        var gfxOptionsUnlocked = GameState.UnlockGfxOptions;
+        SpecularParent.SetActive(gfxOptionsUnlocked);
+        PostprocessParent.SetActive(gfxOptionsUnlocked);
 
         ButtonSpecularText.text = GameState.UseSpecularShaders ? Language.Get("MAINMENU_ON") : Language.Get("MAINMENU_OFF");
         ButtonPostprocessText.text = GameState.UsePostprocessEffects ? Language.Get("MAINMENU_ON") : Language.Get("MAINMENU_OFF");
