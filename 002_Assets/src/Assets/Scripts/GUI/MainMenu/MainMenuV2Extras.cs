@@ -153,19 +153,19 @@ public class MainMenuV2Extras : MonoBehaviour
         {
             if (i != index)
             {
-                var bClrs = OnScreenKeyboardButtons[i].colors;
-                bClrs.normalColor = Color.white;
-                OnScreenKeyboardButtons[i].colors = bClrs;
-                var txt = OnScreenKeyboardButtons[i].GetComponentInChildren<Text>();
-                txt.color = new Color32(50, 50, 50, 255);
+                var buttonColors = OnScreenKeyboardButtons[i].colors;
+                buttonColors.normalColor = Color.white;
+                OnScreenKeyboardButtons[i].colors = buttonColors;
+                var label = OnScreenKeyboardButtons[i].GetComponentInChildren<Text>();
+                label.color = new Color32(50, 50, 50, 255);
             }
             else
             {
-                var bClrs = OnScreenKeyboardButtons[i].colors;
-                bClrs.normalColor = new Color32(50, 50, 50, 255);
-                OnScreenKeyboardButtons[i].colors = bClrs;
-                var txt = OnScreenKeyboardButtons[i].GetComponentInChildren<Text>();
-                txt.color = Color.white;
+                var buttonColors = OnScreenKeyboardButtons[i].colors;
+                buttonColors.normalColor = new Color32(50, 50, 50, 255);
+                OnScreenKeyboardButtons[i].colors = buttonColors;
+                var label = OnScreenKeyboardButtons[i].GetComponentInChildren<Text>();
+                label.color = Color.white;
             }
         }
     }
