@@ -143,9 +143,7 @@ public class MainMenuV2LevelSelection : MonoBehaviour
     {
         if (Singleton<Gestures>.Exists && Gestures.GestureAvailable)
         {
-            Gesture? gesture = null;
-
-            gesture = Gestures.GetGesture(GestureTypes);
+            Gesture? gesture = Gestures.GetGesture(GestureTypes);
 
             if (gesture != null && gesture.HasValue)
             {
