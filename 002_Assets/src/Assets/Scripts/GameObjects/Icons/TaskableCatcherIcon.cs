@@ -34,27 +34,27 @@ public class TaskableCatcherIcon : ActorIcon
 			return;
 		}
 
-		State cs = controller.CurrentState;
+		State currentState = controller.CurrentState;
 
-		if ((cs is ChaseSellerio && catcher.Intruder != null) || cs is TazeSellerio)
+		if ((currentState is ChaseSellerio && catcher.Intruder != null) || currentState is TazeSellerio)
 		{
 			Type = IconType.Pursue;
 		}
-		else if (catcher.Alarmed || catcher.LightConeBlinking.IsEnabled || cs is SellerioLost || (catcher.Intruder != null && !(catcher.Intruder.CurrentState is SellerioHide)))
+		else if (catcher.Alarmed || catcher.LightConeBlinking.IsEnabled || currentState is SellerioLost || (catcher.Intruder != null && !(catcher.Intruder.CurrentState is SellerioHide)))
 		{
 			Type = IconType.Search;
 		}
-		else if (cs is EnterCharger || cs is ExitCharger)
+		else if (currentState is EnterCharger || currentState is ExitCharger)
 		{
 			restartCharging = true;
 			// hide charging icon when idle at charger
-			if (cs is ExitCharger && catcher.Intruder != null && !(catcher.Intruder.CurrentState is SellerioHide))
+			if (currentState is ExitCharger && catcher.Intruder != null && !(catcher.Intruder.CurrentState is SellerioHide))
 				Type = IconType.Search;
 			else
 				Type = IconType.None;
 
 		}
-		else if (cs is Charge)
+		else if (currentState is Charge)
 		{
 			time += Time.deltaTime;
 
