@@ -1,4 +1,4 @@
-// Stand-in for Unity's Bounds: an axis-aligned box (center and extents) with containment, overlap and ray tests.
+// Stand-in for Unity's Bounds: an axis-aligned box (center and extents) that grows to points and tells whether it contains one.
 using System;
 
 namespace UnityEngine

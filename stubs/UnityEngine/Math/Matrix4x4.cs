@@ -1,4 +1,4 @@
-// Stand-in for Unity's Matrix4x4: a column-major 4x4 transform matrix (TRS, products, point/vector transforms, inverse).
+// Stand-in for Unity's Matrix4x4: a column-major 4x4 transform matrix (TRS, point/vector transforms, inverse).
 using System;
 using System.Runtime.CompilerServices;
 

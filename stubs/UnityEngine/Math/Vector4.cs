@@ -1,4 +1,4 @@
-// Stand-in for Unity's Vector4: a 4-component vector, converting to/from Vector2, Vector3 and Color.
+// Stand-in for Unity's Vector4: a 4-component vector (a Color converts to one).
 namespace UnityEngine
 {
     public struct Vector4

@@ -1,4 +1,4 @@
-// Stand-in for Unity's device services: system info from this machine, movies and vibration only logged, WWW without network, Assertions.
+// Stand-in for Unity's device services: system info from this machine, movies only logged, WWW without network, Assertions.
 using System;
 using System.Security.Cryptography;
 using System.Text;
