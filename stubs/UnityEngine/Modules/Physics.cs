@@ -161,7 +161,7 @@ namespace UnityEngine
         // The axis of least overlap; with a body, only the axes its constraints leave free.
         static int MinAxis(Vector3 o, Rigidbody rb)
         {
-            Vector3 free = rb != null ? rb.Freeze(Vector3.one, 2) : Vector3.one;
+            Vector3 free = rb != null ? rb.Freeze(Vector3.one, RigidbodyConstraints.FreezePositionX) : Vector3.one;
             int best = -1;
             for (int k = 0; k < 3; k++)
                 if (free[k] != 0f && (best < 0 || o[k] < o[best])) best = k;

@@ -78,8 +78,8 @@ namespace UnityEngine
             m_Accel = m_DeltaV = m_AngAccel = m_DeltaW = Vector3.zero;
             m_Velocity *= Mathf.Clamp01(1f - drag * dt);
             m_AngularVelocity *= Mathf.Clamp01(1f - angularDrag * dt);
-            m_Velocity = Freeze(m_Velocity, 2);
-            m_AngularVelocity = Freeze(m_AngularVelocity, 16);
+            m_Velocity = Freeze(m_Velocity, RigidbodyConstraints.FreezePositionX);
+            m_AngularVelocity = Freeze(m_AngularVelocity, RigidbodyConstraints.FreezeRotationX);
             if (m_Velocity.sqrMagnitude > 0f) transform.position += m_Velocity * dt;
             float w = m_AngularVelocity.magnitude;
             if (w > 1e-6f) transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, m_AngularVelocity / w) * transform.rotation;
@@ -87,9 +87,10 @@ namespace UnityEngine
 
         internal void EndStep() { m_Sleeping = m_Velocity.sqrMagnitude < 1e-4f && m_AngularVelocity.sqrMagnitude < 1e-4f; }
 
-        internal Vector3 Freeze(Vector3 v, int div)
+        // v with the axes frozen by the constraints of that kind (given by its X flag) set to zero.
+        internal Vector3 Freeze(Vector3 v, RigidbodyConstraints freezeX)
         {
-            int c = (int)constraints / div;
+            int c = (int)constraints / (int)freezeX;
             return new Vector3((c & 1) != 0 ? 0f : v.x, (c & 2) != 0 ? 0f : v.y, (c & 4) != 0 ? 0f : v.z);
         }
     }
