@@ -50,13 +50,13 @@ namespace InControl
                 control.Update(v);
                 changed |= control.HasChanged;
             }
-            LeftStick.Update(V(InputControlType.LeftStickRight) - V(InputControlType.LeftStickLeft), V(InputControlType.LeftStickUp) - V(InputControlType.LeftStickDown));
-            RightStick.Update(V(InputControlType.RightStickRight) - V(InputControlType.RightStickLeft), V(InputControlType.RightStickUp) - V(InputControlType.RightStickDown));
+            LeftStick.Update(ControlValue(InputControlType.LeftStickRight) - ControlValue(InputControlType.LeftStickLeft), ControlValue(InputControlType.LeftStickUp) - ControlValue(InputControlType.LeftStickDown));
+            RightStick.Update(ControlValue(InputControlType.RightStickRight) - ControlValue(InputControlType.RightStickLeft), ControlValue(InputControlType.RightStickUp) - ControlValue(InputControlType.RightStickDown));
             Direction.Update(LeftStick.X, LeftStick.Y);
             return changed;
         }
 
-        private float V(InputControlType type)
+        private float ControlValue(InputControlType type)
         {
             return controls[type].Value;
         }

@@ -44,7 +44,7 @@ namespace UnityEngine
         static bool Doomed(MonoBehaviour b)
         {
             foreach (var d in destroyQueue)
-                if (d.time <= Time.Now && (d.obj == (Object)b || d.obj is GameObject g && (b.transform == g.transform || b.transform.IsChildOf(g.transform)))) return true;
+                if (d.time <= Time.Now && (d.obj == b || d.obj is GameObject g && (b.transform == g.transform || b.transform.IsChildOf(g.transform)))) return true;
             return false;
         }
 

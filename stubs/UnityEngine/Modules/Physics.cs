@@ -136,9 +136,8 @@ namespace UnityEngine
             pairs = now;
             foreach (var kv in now)
             {
-                Pair p, was;
-                p = kv.Value;
-                bool stay = old.TryGetValue(kv.Key, out was) && was.trigger == p.trigger;
+                Pair p = kv.Value;
+                bool stay = old.TryGetValue(kv.Key, out Pair was) && was.trigger == p.trigger;
                 Dispatch(p, p.trigger ? (stay ? "OnTriggerStay" : "OnTriggerEnter") : (stay ? "OnCollisionStay" : "OnCollisionEnter"));
             }
             foreach (var kv in old)
