@@ -272,7 +272,7 @@ namespace Game.Tests
             Host.Run(1f);
         }
 
-        static void LoadProfile() { typeof(GameState).GetMethod("LoadData", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null); }
+        static void LoadProfile() { Profile.Load(); }
 
         void Start()
         {

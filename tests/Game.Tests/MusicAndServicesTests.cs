@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.Events;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Triggers;
@@ -21,7 +20,7 @@ namespace Game.Tests
         public MusicAndServicesTests()
         {
             // The profile of a first run (GameState is loaded once per process).
-            typeof(GameState).GetMethod("LoadData", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            Profile.Load();
         }
 
         // The main menu (kept managers, menu music), then level 1 loaded from it as the menu does: the level's own
