@@ -338,15 +338,15 @@ namespace Game.Tests
             DialogueLevel(false);
             director.Trigger(0);
             Host.Run(1f);
-            Assert.True(overseer.DialogueCanvas.gameObject.activeSelf);
-            Assert.Equal("Who goes there ", overseer.DialogueText.text);
-            Assert.False(own.DialogueCanvas.gameObject.activeSelf);
+            Assert.True(overseerDisplay.DialogueCanvas.gameObject.activeSelf);
+            Assert.Equal("Who goes there ", overseerDisplay.DialogueText.text);
+            Assert.False(sellerioDisplay.DialogueCanvas.gameObject.activeSelf);
             Host.Run(2f);
-            Assert.False(overseer.DialogueCanvas.gameObject.activeSelf);
-            Assert.Equal("Just a cleaner ", own.DialogueText.text);
+            Assert.False(overseerDisplay.DialogueCanvas.gameObject.activeSelf);
+            Assert.Equal("Just a cleaner ", sellerioDisplay.DialogueText.text);
             Assert.Equal("", pager.text);
             Host.Run(2f);
-            Assert.False(own.DialogueCanvas.gameObject.activeSelf);
+            Assert.False(sellerioDisplay.DialogueCanvas.gameObject.activeSelf);
             Assert.Equal("Find the exit ", pager.text);
             Assert.True(pager.gameObject.activeInHierarchy);
             EventManager.FireEvent(new PagerMessageEvent(this) { MessageType = PagerMessageType.ObjectiveUpdate, Message = "1\n2\n3\n4\n5\n6\n7" });
@@ -370,16 +370,16 @@ namespace Game.Tests
             Host.KeyDown(KeyCode.LeftShift);
             Host.Step();
             Host.KeyUp(KeyCode.LeftShift);
-            Assert.False(overseer.DialogueCanvas.gameObject.activeSelf);
+            Assert.False(overseerDisplay.DialogueCanvas.gameObject.activeSelf);
             Assert.False(GameManager.Instance.CinematicsDisplayed);
             Host.Run(4f);
-            Assert.False(own.DialogueCanvas.gameObject.activeSelf);
+            Assert.False(sellerioDisplay.DialogueCanvas.gameObject.activeSelf);
             Assert.Equal("Find the exit ", pager.text);
             Assert.Equal(1, messages);
         }
 
         DialogueDirector director;
-        DialogueDisplay overseer, own;
+        DialogueDisplay overseerDisplay, sellerioDisplay;
         Text pager;
 
         // Two lines, the Overseer's then Sellerio's, then a pager message.
@@ -401,8 +401,8 @@ namespace Game.Tests
             audio.OverseerAudio = Child<AudioSource>(director, "OverseerAudio");
             audio.SellerioAudio = Child<AudioSource>(director, "SellerioAudio");
             audio.ImprisonedSellerioAudio = Child<AudioSource>(director, "ImprisonedAudio");
-            overseer = Display(director, SpeakerName.Overseer);
-            own = Display(director, SpeakerName.Sellerio);
+            overseerDisplay = Display(director, SpeakerName.Overseer);
+            sellerioDisplay = Display(director, SpeakerName.Sellerio);
             var script = director.gameObject.AddComponent<DialogueScript>();
             script.UseCinematics = cinematics;
             script.Lines.Add(new DialogueLine { Speaker = SpeakerName.Overseer, DialogueLineText = "Who goes there", DialogueLineTimeout = 2f });
