@@ -24,29 +24,29 @@ static class Program
         string line;
         while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
         {
-            string[] w = line.Split('#')[0].Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-            if (w.Length == 0)
+            string[] words = line.Split('#')[0].Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
                 continue;
-            Console.WriteLine("> " + string.Join(" ", w));
+            Console.WriteLine("> " + string.Join(" ", words));
             float x, y;
-            if (w[0] == "tap" && w.Length == 3 && Num(w[1], out x) && Num(w[2], out y))
+            if (words[0] == "tap" && words.Length == 3 && Num(words[1], out x) && Num(words[2], out y))
                 Host.Tap(x, y);
-            else if (w[0] == "click" && w.Length > 1 && Buttons().FirstOrDefault(b => Label(b).Equals(string.Join(" ", w.Skip(1)), StringComparison.OrdinalIgnoreCase)) is Button button)
+            else if (words[0] == "click" && words.Length > 1 && Buttons().FirstOrDefault(b => Label(b).Equals(string.Join(" ", words.Skip(1)), StringComparison.OrdinalIgnoreCase)) is Button button)
                 Host.Click(button);
-            else if (w[0] == "key" && w.Length == 2 && Enum.TryParse(w[1], true, out KeyCode key))
+            else if (words[0] == "key" && words.Length == 2 && Enum.TryParse(words[1], true, out KeyCode key))
             {
                 Host.KeyDown(key);
                 Host.Run(0.05f);
                 Host.KeyUp(key);
             }
-            else if (w[0] == "wait" && w.Length == 2 && Num(w[1], out x))
+            else if (words[0] == "wait" && words.Length == 2 && Num(words[1], out x))
             {
                 Host.Run(x);
                 continue;
             }
-            else if (w[0] == "look")
+            else if (words[0] == "look")
                 Look();
-            else if (w[0] == "quit")
+            else if (words[0] == "quit")
                 Application.Quit();
             else
                 Console.WriteLine(Usage);
