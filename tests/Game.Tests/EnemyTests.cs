@@ -180,29 +180,29 @@ namespace Game.Tests
             Set(group, "tasks", tasks);
             Set(c, "tasksGroups", new[] { group });
             var ai = c.GetComponent<AIRuntimeController>();
-            void T(State from, Func<bool> when, State to) => ai.AddTransition(from, when, to);
+            void Transition(State from, Func<bool> when, State to) => ai.AddTransition(from, when, to);
             var (next, patrol, guard, enter) = (ai.AddState(new TS.NextTask()), ai.AddState(new TS.Patrol()), ai.AddState(new TS.Guard()), ai.AddState(new TS.EnterCharger()));
             var (charge, exit, move) = (ai.AddState(new TS.Charge()), ai.AddState(new TS.ExitCharger()), ai.AddState(new TS.MoveToNextTask()));
             var (chase, lost) = (ai.AddState(new TS.ChaseSellerio()), ai.AddState(new TS.SellerioLost()));
             Func<bool> seen = () => c.Intruder != null && c.Intruder.IsFollowable;
             Func<bool> stopped = () => c.Movement.State == MovementState.Stopped;
-            T(null, () => c.IsStunned, ai.AddState(new TS.Stunned()));
+            Transition(null, () => c.IsStunned, ai.AddState(new TS.Stunned()));
             foreach (State s in new State[] { next, patrol, guard, move, lost })
-                T(s, seen, chase);
-            T(enter, seen, exit);
-            T(charge, seen, exit);
-            T(next, () => !c.TaskSwitched && c.CurrentTask is CatcherPatrolTask, patrol);
-            T(next, () => !c.TaskSwitched && c.CurrentTask is CatcherGuardTask, guard);
-            T(next, () => !c.TaskSwitched && c.CurrentTask is CatcherChargeTask, enter);
-            T(patrol, () => c.TaskSwitched, move);
-            T(guard, () => c.TaskSwitched, move);
-            T(enter, stopped, charge);
-            T(charge, () => c.TaskSwitched && !c.LockedInCharger, exit);
-            T(exit, stopped, move);
-            T(move, () => move.Finished, next);
-            T(chase, () => !seen(), lost);
-            T(chase, () => (c.Intruder.CachedTransform.position - c.CachedTransform.position).sqrMagnitude <= Catcher.TazeDistanceSqr, ai.AddState(new TS.TazeSellerio()));
-            T(lost, () => lost.Finished, next);
+                Transition(s, seen, chase);
+            Transition(enter, seen, exit);
+            Transition(charge, seen, exit);
+            Transition(next, () => !c.TaskSwitched && c.CurrentTask is CatcherPatrolTask, patrol);
+            Transition(next, () => !c.TaskSwitched && c.CurrentTask is CatcherGuardTask, guard);
+            Transition(next, () => !c.TaskSwitched && c.CurrentTask is CatcherChargeTask, enter);
+            Transition(patrol, () => c.TaskSwitched, move);
+            Transition(guard, () => c.TaskSwitched, move);
+            Transition(enter, stopped, charge);
+            Transition(charge, () => c.TaskSwitched && !c.LockedInCharger, exit);
+            Transition(exit, stopped, move);
+            Transition(move, () => move.Finished, next);
+            Transition(chase, () => !seen(), lost);
+            Transition(chase, () => (c.Intruder.CachedTransform.position - c.CachedTransform.position).sqrMagnitude <= Catcher.TazeDistanceSqr, ai.AddState(new TS.TazeSellerio()));
+            Transition(lost, () => lost.Finished, next);
             return c;
         }
 
@@ -213,7 +213,7 @@ namespace Game.Tests
             c.AlarmWaypoints = new TimedWaypoint[0];
             c.CommonPhrases = new[] { c.GetComponent<AudioSource>() };
             var ai = c.GetComponent<AIRuntimeController>();
-            void T(State from, Func<bool> when, State to) => ai.AddTransition(from, when, to);
+            void Transition(State from, Func<bool> when, State to) => ai.AddTransition(from, when, to);
             var (enter, patrol, back) = (new CS.EnterCharger(), new CS.Patrol(), new CS.MoveToLastWaypoint());
             ai.AddState(c.StartCharging ? enter : c.Patrol ? (State)patrol : back);
             foreach (State s in new State[] { enter, patrol, back }) ai.AddState(s);
@@ -222,21 +222,21 @@ namespace Game.Tests
             Func<bool> seen = () => c.Intruder != null && c.Intruder.IsFollowable;
             Func<bool> patrols = () => c.Alarmed || c.Patrol && c.CanPatrol;
             foreach (State s in new State[] { patrol, back, guard, lost })
-                T(s, seen, chase);
-            T(enter, seen, exit);
-            T(charge, seen, exit);
-            T(patrol, () => patrol.Finished && c.UseCharger != null && c.PatrolsBetweenCharges > 0 && c.PatrolCounter >= c.PatrolsBetweenCharges, enter);
-            T(patrol, () => patrol.Finished, back);
-            T(back, () => back.Finished, guard);
-            T(guard, patrols, patrol);
-            T(enter, () => enter.Finished, charge);
-            T(charge, () => charge.Finished, exit);
-            T(exit, () => exit.Finished && patrols(), patrol);
-            T(exit, () => exit.Finished, back);
-            T(chase, () => chase.Finished, ai.AddState(new CS.TazeSellerio()));
-            T(chase, () => !seen(), lost);
-            T(lost, () => lost.Finished && patrols(), patrol);
-            T(lost, () => lost.Finished, back);
+                Transition(s, seen, chase);
+            Transition(enter, seen, exit);
+            Transition(charge, seen, exit);
+            Transition(patrol, () => patrol.Finished && c.UseCharger != null && c.PatrolsBetweenCharges > 0 && c.PatrolCounter >= c.PatrolsBetweenCharges, enter);
+            Transition(patrol, () => patrol.Finished, back);
+            Transition(back, () => back.Finished, guard);
+            Transition(guard, patrols, patrol);
+            Transition(enter, () => enter.Finished, charge);
+            Transition(charge, () => charge.Finished, exit);
+            Transition(exit, () => exit.Finished && patrols(), patrol);
+            Transition(exit, () => exit.Finished, back);
+            Transition(chase, () => chase.Finished, ai.AddState(new CS.TazeSellerio()));
+            Transition(chase, () => !seen(), lost);
+            Transition(lost, () => lost.Finished && patrols(), patrol);
+            Transition(lost, () => lost.Finished, back);
             return c;
         }
 
