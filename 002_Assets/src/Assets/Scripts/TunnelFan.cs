@@ -91,9 +91,9 @@ public class TunnelFan : KillSellerioWithDelay, IPowered
 	{
 		base.Awake();
 		float[] intervals = Intervals;
-		foreach (float num in intervals)
+		foreach (float interval in intervals)
 		{
-			_sum += num;
+			_sum += interval;
 		}
 		_detectors = new TriggerHelper[Math.Max(DetectorCount, 4)];
 		for (int j = 0; j < DetectorCount; j++)
@@ -145,20 +145,20 @@ public class TunnelFan : KillSellerioWithDelay, IPowered
 		{
 			return;
 		}
-		Sellerio component = parent.GetComponent<Sellerio>();
-		if (component == null || component.CurrentState is SellerioKilled)
+		Sellerio sellerio = parent.GetComponent<Sellerio>();
+		if (sellerio == null || sellerio.CurrentState is SellerioKilled)
 		{
 			return;
 		}
 		System.Random random = new System.Random();
-		component.RagdollSwitcher.Ragdoll = true;
-		Rigidbody[] componentsInChildren = component.RagdollSwitcher.RagdollModel.GetComponentsInChildren<Rigidbody>();
+		sellerio.RagdollSwitcher.Ragdoll = true;
+		Rigidbody[] componentsInChildren = sellerio.RagdollSwitcher.RagdollModel.GetComponentsInChildren<Rigidbody>();
 		for (int j = 0; j < componentsInChildren.Length; j++)
 		{
-			Vector3 vector = new Vector3(0f, 0f, -1f);
-			vector += new Vector3((float)random.NextDouble() * 2f - 1f, (float)random.NextDouble() * 2f - 1f, (float)random.NextDouble() * 2f - 1f) * 0.5f;
-			vector = Matrix4x4.TRS(Vector3.zero, CachedTransform.rotation, Vector3.one).MultiplyVector(vector);
-			componentsInChildren[j].AddForce(vector * 40f, ForceMode.Force);
+			Vector3 force = new Vector3(0f, 0f, -1f);
+			force += new Vector3((float)random.NextDouble() * 2f - 1f, (float)random.NextDouble() * 2f - 1f, (float)random.NextDouble() * 2f - 1f) * 0.5f;
+			force = Matrix4x4.TRS(Vector3.zero, CachedTransform.rotation, Vector3.one).MultiplyVector(force);
+			componentsInChildren[j].AddForce(force * 40f, ForceMode.Force);
 		}
 		KillSellerio();
 	}
@@ -223,38 +223,38 @@ public class TunnelFan : KillSellerioWithDelay, IPowered
 		}
 		_time += Time.deltaTime * 0.25f;
 		_time = ((_time <= _sum) ? _time : (_time - _sum));
-		float num = 0f;
-		int num2 = 0;
-		float num3 = Intervals[num2];
-		while (_time > num + num3)
+		float intervalStart = 0f;
+		int intervalIndex = 0;
+		float intervalLength = Intervals[intervalIndex];
+		while (_time > intervalStart + intervalLength)
 		{
-			num += num3;
-			num2++;
-			num3 = Intervals[num2];
+			intervalStart += intervalLength;
+			intervalIndex++;
+			intervalLength = Intervals[intervalIndex];
 		}
-		if (num2 % 2 == 1)
+		if (intervalIndex % 2 == 1)
 		{
 			_rotor.localRotation = Quaternion.Euler(90f, 0f, 0f);
 			IsMoving = false;
 		}
 		else
 		{
-			float num4 = _time - num;
-			if (num4 < 0.5f)
+			float timeInInterval = _time - intervalStart;
+			if (timeInInterval < 0.5f)
 			{
-				float num5 = 180f * (1f - Mathf.Cos(num4 * (float)Math.PI));
-				_rotor.localRotation = Quaternion.Euler(90f + 2f * num5, 0f, 0f);
+				float angle = 180f * (1f - Mathf.Cos(timeInInterval * (float)Math.PI));
+				_rotor.localRotation = Quaternion.Euler(90f + 2f * angle, 0f, 0f);
 			}
-			else if (num4 > num3 - 0.5f)
+			else if (timeInInterval > intervalLength - 0.5f)
 			{
-				float num6 = 180f + (num3 - 0.5f) * 360f;
-				num6 += 180f * Mathf.Sin((0.5f - (num3 - num4)) * (float)Math.PI);
-				_rotor.localRotation = Quaternion.Euler(90f + 2f * num6, 0f, 0f);
+				float angle = 180f + (intervalLength - 0.5f) * 360f;
+				angle += 180f * Mathf.Sin((0.5f - (intervalLength - timeInInterval)) * (float)Math.PI);
+				_rotor.localRotation = Quaternion.Euler(90f + 2f * angle, 0f, 0f);
 			}
 			else
 			{
-				float num7 = 180f + (num4 - 0.5f) * 360f;
-				_rotor.localRotation = Quaternion.Euler(90f + 2f * num7, 0f, 0f);
+				float angle = 180f + (timeInInterval - 0.5f) * 360f;
+				_rotor.localRotation = Quaternion.Euler(90f + 2f * angle, 0f, 0f);
 			}
 			IsMoving = true;
 		}
