@@ -36,11 +36,11 @@ public class ObjectsGenerator : GameBaseBehaviour
 		{
 			return;
 		}
-		int num = pattern[currentIdx++];
+		int poolNumber = pattern[currentIdx++];
 		currentIdx %= pattern.Length;
-		if (num != 0)
+		if (poolNumber != 0)
 		{
-			SmarterPool smarterPool = objectsPools[num - 1];
+			SmarterPool smarterPool = objectsPools[poolNumber - 1];
 			GameObject next = smarterPool.GetNext();
 			if (!(next == null))
 			{
