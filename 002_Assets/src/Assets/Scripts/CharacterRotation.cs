@@ -73,8 +73,8 @@ public class CharacterRotation : GameBaseBehaviour
 	{
 		if (angle < 0.0f || angle >= 360.0f)
 		{
-			float num = Mathf.Floor(angle / 360.0f);
-			return angle - 360.0f * num;
+			float turns = Mathf.Floor(angle / 360.0f);
+			return angle - 360.0f * turns;
 		}
 		else
 		{
