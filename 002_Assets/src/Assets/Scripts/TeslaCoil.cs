@@ -189,14 +189,14 @@ public class TeslaCoil : Triggerable, IPowered
 		{
 			return;
 		}
-		Sellerio component = attachedRigidbody.GetComponent<Sellerio>();
-		if (component != null)
+		Sellerio sellerio = attachedRigidbody.GetComponent<Sellerio>();
+		if (sellerio != null)
 		{
 			EventManager.FireEvent(new EventSendAnalyticsEvent(this, ServicesManager.AnalyticsEvent.Sellerio_DetectedBy_TeslaCoil, new Dictionary<string, object>
 			{
 				{ "Level", string.Empty + (Singleton<GameManager>.Instance.CurrentLevelIndex + 1) }
 			}));
-			component.Capture(true);
+			sellerio.Capture(true);
 			state = TeslaState.SellerioCaptured;
 			sellerioKillTime = 0f;
 			return;

@@ -97,10 +97,10 @@ public class TrashDumpster : Triggerable
 		}
 		if (pathfinderDisabled)
 		{
-			DynamicPathFinderObject component = next.GetComponent<DynamicPathFinderObject>();
-			if (component != null)
+			DynamicPathFinderObject pathFinderObject = next.GetComponent<DynamicPathFinderObject>();
+			if (pathFinderObject != null)
 			{
-				component.IsActive = false;
+				pathFinderObject.IsActive = false;
 			}
 		}
 		next.SetActive(true);
