@@ -423,8 +423,8 @@ public class CharacterMovement : GameBaseBehaviour
 			return;
 
 		direction = target.x > CachedTransform.position.x ? 1 : -1;
-		var v1 = new Vector3(JumpVector.x * direction, JumpVector.y, JumpVector.z);
-		var velocityCorrection = v1 - CachedRigidbody.velocity;
+		var jumpVelocity = new Vector3(JumpVector.x * direction, JumpVector.y, JumpVector.z);
+		var velocityCorrection = jumpVelocity - CachedRigidbody.velocity;
 		
 		CachedRigidbody.AddForce(velocityCorrection, ForceMode.VelocityChange);
 
