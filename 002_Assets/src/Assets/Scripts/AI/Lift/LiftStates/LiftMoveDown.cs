@@ -34,18 +34,17 @@ public class LiftMoveDown : LiftState
 	
 	public override void Execute()
 	{
-		bool zero = false;
+		bool arrived = false;
 
 		Machine.Speed += Time.deltaTime * 0.5f;
-		var lSpeed = Mathf.Min(Machine.MaxSpeed, 0.5f + ((Target - Machine.CachedTransform.position).magnitude * 0.5f));
-		Machine.Speed = Mathf.Min(Machine.Speed, lSpeed);
+		var speedLimit = Mathf.Min(Machine.MaxSpeed, 0.5f + ((Target - Machine.CachedTransform.position).magnitude * 0.5f));
+		Machine.Speed = Mathf.Min(Machine.Speed, speedLimit);
 		var newPos = Machine.CachedTransform.position - Machine.Movement * Machine.Speed * Time.deltaTime;
-		var s = Machine.Speed;
 		
 		if (newPos.y <= Target.y)
 		{			
 			newPos.y = Target.y;
-			zero = true;
+			arrived = true;
 		}
 		
 		Machine.CachedTransform.position = newPos;
@@ -56,7 +55,7 @@ public class LiftMoveDown : LiftState
 		Machine.PathBlockers[0].gameObject.SetActive(true);
 		Machine.PathBlockers[1].gameObject.SetActive(true);
 		
-		if (zero)
+		if (arrived)
 		{			
 			Machine.ChangeState(Machine.GetState<LiftCageDown>());	
 		}
