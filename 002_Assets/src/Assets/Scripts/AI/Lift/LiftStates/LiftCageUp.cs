@@ -23,7 +23,7 @@ public class LiftCageUp : LiftState
 	public override void Execute()
 	{		
 		time += Time.deltaTime;
-        var yRotation = time / 1.2f;
+        var yRotation = time / Lift.CageTime;
 		Machine.PathBlockers[0].gameObject.SetActive(true);
 		Machine.PathBlockers[1].gameObject.SetActive(true);
 		Machine.Cage[0].localEulerAngles = Machine.Cage[0].localEulerAngles.SetY(
