@@ -13,7 +13,6 @@ public class LiftChangeState : LiftState
             return;
         }
         
-        var iterations = 0;
 		Machine.CurrentWp = ++Machine.CurrentWp % Machine.WaypointCount;
         var target = Machine.Waypoints[Machine.CurrentWp].position;
         

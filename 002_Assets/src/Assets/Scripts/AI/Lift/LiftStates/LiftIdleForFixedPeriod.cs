@@ -8,7 +8,7 @@ public class LiftIdleForFixedPeriod : LiftState
 	
 	// Default constructor for calling from inheritor
     public LiftIdleForFixedPeriod() : this(null) { }
-    public LiftIdleForFixedPeriod(Lift liftAutomove) : base(liftAutomove) { }
+    public LiftIdleForFixedPeriod(Lift machine) : base(machine) { }
 
 	public override void Start()
 	{		
