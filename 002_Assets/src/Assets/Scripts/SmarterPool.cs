@@ -24,10 +24,10 @@ public class SmarterPool : GameBaseBehaviour
 		availableObjects = new List<GameObject>();
 		for (int i = 0; i < CachedTransform.childCount; i++)
 		{
-			GameObject gameObject = (CachedTransform.GetChild(i)).gameObject;
-			if (!gameObject.activeSelf)
+			GameObject child = CachedTransform.GetChild(i).gameObject;
+			if (!child.activeSelf)
 			{
-				availableObjects.Add(gameObject);
+				availableObjects.Add(child);
 			}
 		}
 	}
