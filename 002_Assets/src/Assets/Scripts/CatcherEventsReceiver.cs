@@ -7,7 +7,7 @@ public class CatcherEventsReceiver : GameBaseBehaviour
 
 	void Catcher_Step()
 	{
-		if (catcher != null && catcher != null && catcher.audioFootsteps != null)
+		if (catcher != null && catcher.audioFootsteps != null)
 			catcher.audioFootsteps.PlayDelayed(0f);
 	}
 
