@@ -94,8 +94,7 @@ namespace AISystem.States.TaskableCatcherAI
                 return null;
             }
 
-            var step = path.Steps[currentStep];
-            return step;
+            return path.Steps[currentStep];
         }
 
         //- Delegates -------------------------------------------------------------------------------------------------
