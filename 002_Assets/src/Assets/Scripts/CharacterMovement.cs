@@ -742,7 +742,7 @@ public class CharacterMovement : GameBaseBehaviour
 				Vector3 point = collision.contacts[index].point;
 				if ((double)point.y - (double)CachedTransform.position.y >= (double)stepHeight)
 				{
-					if ((double)point.x > (double)CachedTransform.position.x)
+					if (point.x > CachedTransform.position.x)
 					{
 						blockedRight = collision.collider.GetInstanceID();
 					}
