@@ -24,7 +24,7 @@ public class DrillRotate : GameBaseBehaviour
 
 	private void Update()
 	{
-		t += Time.deltaTime * (float)Speed;
+		t += Time.deltaTime * Speed;
 		Vector3 localEulerAngles = drillPart1.localEulerAngles;
 		localEulerAngles.z = t;
 		drillPart1.localEulerAngles = localEulerAngles;
