@@ -101,14 +101,14 @@ public class TeslaCoil : Triggerable, IPowered
 	protected override void Awake()
 	{
 		base.Awake();
-		Transform transform = (FindChildRecursive("UpperSparks"));
-		upperSparks = ((!(transform == null)) ? transform.gameObject : null);
-		transform = (FindChildRecursive("LowerSparks"));
-		lowerSparks = ((!(transform == null)) ? transform.gameObject : null);
-		transform = (FindChildRecursive("UpperDetector"));
-		upperDetector = ((!(transform == null)) ? transform.GetComponent<TriggerHelper>() : null);
-		transform = (FindChildRecursive("LowerDetector"));
-		lowerDetector = ((!(transform == null)) ? transform.GetComponent<TriggerHelper>() : null);
+		Transform child = FindChildRecursive("UpperSparks");
+		upperSparks = ((!(child == null)) ? child.gameObject : null);
+		child = FindChildRecursive("LowerSparks");
+		lowerSparks = ((!(child == null)) ? child.gameObject : null);
+		child = FindChildRecursive("UpperDetector");
+		upperDetector = ((!(child == null)) ? child.GetComponent<TriggerHelper>() : null);
+		child = FindChildRecursive("LowerDetector");
+		lowerDetector = ((!(child == null)) ? child.GetComponent<TriggerHelper>() : null);
 		_sparkles = GetComponentsInChildren<ParticleSystem>();
 		if (upperDetector != null)
 		{
@@ -180,7 +180,7 @@ public class TeslaCoil : Triggerable, IPowered
 
 	private void detectorTriggerEnter(TriggerHelper sender, Collider other)
 	{
-		if (!IsPowered || !IsActive || state != 0)
+		if (!IsPowered || !IsActive || state != TeslaState.Normal)
 		{
 			return;
 		}
@@ -256,7 +256,7 @@ public class TeslaCoil : Triggerable, IPowered
 		if (state == TeslaState.SellerioCaptured && IsPowered)
 		{
 			sellerioKillTime += Time.deltaTime;
-			if (sellerioKillTime >= 4f)
+			if (sellerioKillTime >= SellerioDeathDelay)
 			{
 				state = TeslaState.SellerioKilled;
 				EventManager.FireEvent(new SellerioKilledEvent(this));
