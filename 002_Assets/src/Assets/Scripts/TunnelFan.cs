@@ -136,7 +136,7 @@ public class TunnelFan : KillSellerioWithDelay, IPowered
 
 	private void detectorTriggerEnter(TriggerHelper sender, Collider other)
 	{
-		if (!IsPowered || !IsActive || _state != 0)
+		if (!IsPowered || !IsActive || _state != FanState.On)
 		{
 			return;
 		}
