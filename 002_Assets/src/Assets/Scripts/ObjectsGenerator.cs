@@ -42,7 +42,7 @@ public class ObjectsGenerator : GameBaseBehaviour
 		{
 			SmarterPool smarterPool = objectsPools[poolNumber - 1];
 			GameObject next = smarterPool.GetNext();
-			if (!(next == null))
+			if (next != null)
 			{
 				next.transform.position = CachedTransform.position;
 				next.transform.rotation = Quaternion.identity;

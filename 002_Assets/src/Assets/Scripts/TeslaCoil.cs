@@ -102,13 +102,13 @@ public class TeslaCoil : Triggerable, IPowered
 	{
 		base.Awake();
 		Transform child = FindChildRecursive("UpperSparks");
-		upperSparks = ((!(child == null)) ? child.gameObject : null);
+		upperSparks = child != null ? child.gameObject : null;
 		child = FindChildRecursive("LowerSparks");
-		lowerSparks = ((!(child == null)) ? child.gameObject : null);
+		lowerSparks = child != null ? child.gameObject : null;
 		child = FindChildRecursive("UpperDetector");
-		upperDetector = ((!(child == null)) ? child.GetComponent<TriggerHelper>() : null);
+		upperDetector = child != null ? child.GetComponent<TriggerHelper>() : null;
 		child = FindChildRecursive("LowerDetector");
-		lowerDetector = ((!(child == null)) ? child.GetComponent<TriggerHelper>() : null);
+		lowerDetector = child != null ? child.GetComponent<TriggerHelper>() : null;
 		_sparkles = GetComponentsInChildren<ParticleSystem>();
 		if (upperDetector != null)
 		{
