@@ -10,11 +10,11 @@ public class OrtoShotTaker : MonoBehaviour {
     {
         if(Input.GetKeyDown("space"))
         {
-            Sshot();
+            TakeScreenshot();
         }
     }
 
-    void Sshot()
+    void TakeScreenshot()
     {
         Texture2D screenshot = new Texture2D(OrthoCam.targetTexture.width, OrthoCam.targetTexture.height);
         RenderTexture.active = OrthoCam.targetTexture;
