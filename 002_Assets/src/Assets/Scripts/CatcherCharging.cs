@@ -57,23 +57,23 @@ public class CatcherCharging : CatcherState
 		charger = Machine.UseCharger;
 
 		Vector3 pos = charger.CachedTransform.position + new Vector3(0, 0, 0.2f);
-		Vector3 pos1 = pos + new Vector3(2, 0, 0);
-		Vector3 pos2 = pos1.SetZ(0);
+		Vector3 besidePos = pos + new Vector3(2, 0, 0);
+		Vector3 frontPos = besidePos.SetZ(0);
 
 		path.Clear();
 		path.Add(new PathStepVector(
 		             PathStepType.Walk,
 		             Machine.CachedTransform.position,
-		             pos2
+		             frontPos
 		         ));    
 		path.Add(new PathStepVector(
 		             PathStepType.Walk,
-		             pos2,
-		             pos1
+		             frontPos,
+		             besidePos
 		         ));
 		path.Add(new PathStepVector(
 		             PathStepType.Walk,
-		             pos1,
+		             besidePos,
 		             pos
 		         ));
 
