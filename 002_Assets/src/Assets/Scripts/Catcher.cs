@@ -13,7 +13,7 @@ public class Catcher : BaseMachine<CatcherState>, IPausableEnemy
 	/// <summary>
 	/// Square of the taze distance
 	/// </summary>
-	public const float TazeDistanceSqr = 1.2f * 1.2f;
+	public const float TazeDistanceSqr = TazeDistance * TazeDistance;
 
 	/// <summary>
 	/// The audio to play when catching sellerio

@@ -33,7 +33,7 @@ public class CatcherFollowIntruder : CatcherState
             
             float distanceSquared = (intruderPos - Machine.CachedTransform.position).sqrMagnitude;
             // Close enough to attack
-            if (distanceSquared <= 1.44f)
+            if (distanceSquared <= Catcher.TazeDistanceSqr)
             {
                 Machine.Movement.Stop();
                 Machine.AnimCapture = true;
