@@ -22,10 +22,10 @@ public class SLFollowingIntruder : SLState
 		EventManager.FireEvent(new IntruderFoundAlarmEvent(Machine, Machine.LastIntruderLoc));
 		
         var deltaX = (intruderPos.x - pos.x);
-        if (deltaX > 3.0f)
-			Machine.Movement.MoveTo(intruderPos + new Vector3(-3, 1, 0));
-        else if (deltaX < -3)
-			Machine.Movement.MoveTo(intruderPos + new Vector3(3, 1, 0));
+        if (deltaX > SearchLight.FollowDistance)
+			Machine.Movement.MoveTo(intruderPos + new Vector3(-SearchLight.FollowDistance, SearchLight.FollowHeight, 0));
+        else if (deltaX < -SearchLight.FollowDistance)
+			Machine.Movement.MoveTo(intruderPos + new Vector3(SearchLight.FollowDistance, SearchLight.FollowHeight, 0));
 		else
             Machine.Rotation.RotateTo(
                 deltaX > 0 ? 
