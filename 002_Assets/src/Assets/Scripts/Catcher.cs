@@ -539,14 +539,14 @@ public class Catcher : BaseMachine<CatcherState>, IPausableEnemy
 			return;
 		}
 
-		Sellerio wObj = other.GetComponent<Sellerio>();
-		if (wObj == null)
+		Sellerio sellerio = other.GetComponent<Sellerio>();
+		if (sellerio == null)
 		{
 			return;
 		}
 
 		// If currently have an intruder a different Sellerio can't trump him
-		if (Intruder != null && Intruder != wObj)
+		if (Intruder != null && Intruder != sellerio)
 		{
 			return;
 		}
@@ -559,8 +559,8 @@ public class Catcher : BaseMachine<CatcherState>, IPausableEnemy
 		intruderDetection |= detectedBy;
 		if (Intruder == null)
 		{
-			Intruder = wObj;
-			LastIntruderPos = wObj.CachedTransform.position;
+			Intruder = sellerio;
+			LastIntruderPos = sellerio.CachedTransform.position;
 			CurrentState.HandleIntruder();
 		}
 	}
@@ -575,13 +575,13 @@ public class Catcher : BaseMachine<CatcherState>, IPausableEnemy
 			return;
 		}
 
-		Sellerio wObj = other.GetComponent<Sellerio>();
-		if (wObj == null)
+		Sellerio sellerio = other.GetComponent<Sellerio>();
+		if (sellerio == null)
 		{
 			return;
 		}
 
-		if (Intruder == wObj)
+		if (Intruder == sellerio)
 		{
 			intruderDetection &= ~(GetSensorType(sensor));
 

@@ -248,14 +248,14 @@ public class SearchLight : BaseMachine<SLState>, IPausableEnemy
 		}
 
 		// Again only interested in Sellerio characters
-		Sellerio wObj = p.GetComponent<Sellerio>();
-		if (wObj == null)
+		Sellerio sellerio = p.GetComponent<Sellerio>();
+		if (sellerio == null)
 		{
 			return;
 		}
 
 		// Only disengage if Sellerio is the one exiting the trigger
-		if (Intruder == wObj)
+		if (Intruder == sellerio)
 		{
 			EventManager.FireEvent(new IntruderLostAlarmEvent(this, Intruder.CachedTransform.position));
 			Intruder = null;
@@ -278,19 +278,19 @@ public class SearchLight : BaseMachine<SLState>, IPausableEnemy
 		}
 
 		// Again only interested in Sellerio characters
-		Sellerio wObj = p.GetComponent<Sellerio>();
-		if (wObj == null)
+		Sellerio sellerio = p.GetComponent<Sellerio>();
+		if (sellerio == null)
 		{
 			return;
 		}
 
 		// Check if intruder is visible
-		if (!wObj.IsFollowable)
+		if (!sellerio.IsFollowable)
 		{
 			return;
 		}
 
-		Intruder = wObj;
+		Intruder = sellerio;
 		CheckStateChangeOnIntruder();
 	}
 
