@@ -1,85 +1,25 @@
-using System;
-using System.Collections;
 using System.IO;
-using System.Net;
 using UnityEngine;
-using System.ComponentModel;
 
-public class ObbLoader : MonoBehaviour
+public static class ObbHelper
 {
-    public event Action DownloadComplete;
-    public event Action<int> DownloadProgress;
-    public event Action<string> DownloadError;
-
-    private bool waitForResume;
-    private string obbPath;
-
-    private void OnApplicationPause(bool paused)
+    public static string GetMainObbPath()
     {
-        Debug.LogWarning(paused ? "Paused" : "Resumed");
-        if (waitForResume && !paused)
+        using (var player = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (var helper = new AndroidJavaClass("cc.telmeren.obbhelper.ObbHelper"))
         {
-            waitForResume = false;
-
-            if (DownloadComplete != null)
-                DownloadComplete();
-        }
-    }
-    public bool MainObbExists()
-    {
-        obbPath = ObbHelper.GetMainObbPath();
-        if (obbPath == null)
-            throw new NotSupportedException("Shared storage not available");
-
-        return File.Exists(obbPath);
-    }
-
-    public void DownloadMainObb(string url)
-    {
-        ObbHelper.DeleteAllMainObbFiles();
-
-        var client = new WebClient();
-        client.DownloadFileCompleted += client_DownloadFileCompleted;
-        client.DownloadProgressChanged += client_DownloadProgressChanged;
-
-        Uri uri = new Uri(url);
-        client.DownloadFileAsync(uri, obbPath);
-    }
-
-    IEnumerator Refresh()
-    {
-        yield return null;
-        waitForResume = true;
-        RunDummyActivity();
-    }
-
-    void RunDummyActivity()
-    {
-        using (var up = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-        {
-            var activity = up.GetStatic<AndroidJavaObject>("currentActivity");
-            var dummy = new AndroidJavaClass("cc.telmeren.obbhelper.DummyActivity");
-            dummy.CallStatic("Launch", activity);
+            return helper.CallStatic<string>("getMainObbPath", player.GetStatic<AndroidJavaObject>("currentActivity"));
         }
     }
 
-    void client_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
+    /// <summary> Deletes the main expansion files of every version from the folder of the current one. </summary>
+    public static void DeleteAllMainObbFiles()
     {
-        if (DownloadProgress != null)
-            DownloadProgress(e.ProgressPercentage);
-    }
+        string path = GetMainObbPath();
+        if (path == null || !Directory.Exists(Path.GetDirectoryName(path)))
+            return;
 
-    void client_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
-    {
-        if (e.Error != null)
-        {
-            if (File.Exists(obbPath))
-                File.Delete(obbPath);
-
-            if (DownloadError != null)
-                DownloadError(e.Error.Message);
-        }
-        else
-            StartCoroutine(Refresh());
+        foreach (string file in Directory.GetFiles(Path.GetDirectoryName(path), "main.*.obb"))
+            File.Delete(file);
     }
 }
