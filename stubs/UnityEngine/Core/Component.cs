@@ -28,18 +28,18 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        internal bool en = true;
+        internal bool m_Enabled = true;
         public bool enabled
         {
-            get { return en; }
+            get { return m_Enabled; }
             set
             {
-                if (en == value) return;
-                en = value;
+                if (m_Enabled == value) return;
+                m_Enabled = value;
                 if (this is MonoBehaviour b && Runtime.suspend == 0) b.Sync();
             }
         }
-        public bool isActiveAndEnabled { get { return en && gameObject.activeInHierarchy; } }
+        public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
     }
 
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }

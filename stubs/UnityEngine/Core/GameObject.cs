@@ -8,7 +8,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool act = true, keep, prefab;
+        internal bool m_Active = true, keep, prefab;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
@@ -24,12 +24,12 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public bool isStatic { get; set; }
-        public bool activeSelf { get { return act; } }
-        public bool activeInHierarchy { get { return act && !destroyed && (transform.pa != null ? transform.pa.gameObject.activeInHierarchy : !prefab); } }
+        public bool activeSelf { get { return m_Active; } }
+        public bool activeInHierarchy { get { return m_Active && !destroyed && (transform.m_Parent != null ? transform.m_Parent.gameObject.activeInHierarchy : !prefab); } }
         public void SetActive(bool value)
         {
-            if (act == value) return;
-            act = value;
+            if (m_Active == value) return;
+            m_Active = value;
             Runtime.Wake(this);
         }
         public bool CompareTag(string tag) { return this.tag == tag; }
@@ -64,7 +64,7 @@ namespace UnityEngine
         IEnumerable<Component> Below(bool inactive) { return Tree(inactive).SelectMany(g => g.components); }
         IEnumerable<Component> Above()
         {
-            for (var t = transform; t != null; t = t.pa)
+            for (var t = transform; t != null; t = t.m_Parent)
                 if (t.gameObject.activeInHierarchy) foreach (var c in t.gameObject.components) yield return c;
         }
 
@@ -87,7 +87,7 @@ namespace UnityEngine
             string first = i < 0 ? name.TrimStart('/') : name.Substring(0, i).TrimStart('/'), rest = i < 0 ? "" : name.Substring(i + 1);
             foreach (var g in Runtime.objects.ToArray())
             {
-                if (!g.activeInHierarchy || g.name != first || name.StartsWith("/") && g.transform.pa != null) continue;
+                if (!g.activeInHierarchy || g.name != first || name.StartsWith("/") && g.transform.m_Parent != null) continue;
                 var t = rest.Length == 0 ? g.transform : g.transform.Find(rest);
                 if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
             }

@@ -48,7 +48,7 @@ namespace UnityEngine
         {
             if (!scenes.TryGetValue(index, out var scene)) { Debug.LogError("Level " + index + " couldn't be loaded because it has not been added to the build settings."); return; }
             foreach (var g in Runtime.objects.ToArray())
-                if (!g.destroyed && g.transform.pa == null && !g.keep && !g.prefab) Runtime.DestroyNow(g);
+                if (!g.destroyed && g.transform.m_Parent == null && !g.keep && !g.prefab) Runtime.DestroyNow(g);
             Application.level = index;
             Application.levelName = scene.name;
             Runtime.suspend++;
@@ -63,10 +63,10 @@ namespace UnityEngine
         public static void Step()
         {
             Time.frames++;
-            Time.udt = FrameTime;
+            Time.unscaledFrameDelta = FrameTime;
             Time.unscaledNow += FrameTime;
-            Time.dt = FrameTime * Time.timeScale;
-            Time.now += Time.dt;
+            Time.frameDelta = FrameTime * Time.timeScale;
+            Time.now += Time.frameDelta;
             Runtime.StartPass();
             while (Time.fixedDeltaTime > 0f && Time.fixedNow + Time.fixedDeltaTime <= Time.now + 1e-6)
             {

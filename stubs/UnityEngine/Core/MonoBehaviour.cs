@@ -13,7 +13,7 @@ namespace UnityEngine
         {
             if (destroyed || dying || gameObject.dying) return;
             if (gameObject.activeInHierarchy && !awoken) { awoken = true; Call("Awake"); }
-            bool on = en && gameObject.activeInHierarchy && !destroyed && !dying;
+            bool on = m_Enabled && gameObject.activeInHierarchy && !destroyed && !dying;
             if (on != isOn) { isOn = on; Call(on ? "OnEnable" : "OnDisable"); }
             if (!gameObject.activeInHierarchy) Runtime.StopCoroutines(this, c => true);
         }

@@ -80,8 +80,8 @@ namespace UnityEngine
                 copy = CloneTree(src, null, map);
                 foreach (var p in map.ToArray()) if (p.Key is Component c && !(c is Transform)) CopyFields(c, (Component)p.Value, map);
                 copy.name = src.name + "(Clone)";
-                copy.transform.lp = position ?? src.transform.position;
-                copy.transform.lr = position.HasValue ? rotation : src.transform.rotation;
+                copy.transform.m_LocalPosition = position ?? src.transform.position;
+                copy.transform.m_LocalRotation = position.HasValue ? rotation : src.transform.rotation;
             }
             finally { Runtime.suspend--; }
             Runtime.Wake(copy);
@@ -91,12 +91,12 @@ namespace UnityEngine
         static GameObject CloneTree(GameObject s, Transform parent, Dictionary<Object, Object> map)
         {
             var d = new GameObject(s.name) { layer = s.layer, tag = s.tag, isStatic = s.isStatic };
-            d.act = s.act;
+            d.m_Active = s.m_Active;
             Transform st = s.transform, dt = d.transform;
             map[s] = d;
             map[st] = dt;
-            dt.lp = st.lp; dt.lr = st.lr; dt.ls = st.ls;
-            if (parent != null) { dt.pa = parent; parent.children.Add(dt); }
+            dt.m_LocalPosition = st.m_LocalPosition; dt.m_LocalRotation = st.m_LocalRotation; dt.m_LocalScale = st.m_LocalScale;
+            if (parent != null) { dt.m_Parent = parent; parent.children.Add(dt); }
             foreach (var c in s.components.ToArray())
                 if (!(c is Transform)) map[c] = d.Attach((Component)Activator.CreateInstance(c.GetType(), true));
             foreach (var ch in st.children.ToArray()) CloneTree(ch.gameObject, dt, map);
@@ -108,7 +108,7 @@ namespace UnityEngine
         {
             for (var t = s.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                 CopyDeclared(t, s, d, map, t.Assembly == typeof(Object).Assembly, 0);
-            if (s is Behaviour b) ((Behaviour)d).en = b.en;
+            if (s is Behaviour b) ((Behaviour)d).m_Enabled = b.m_Enabled;
         }
 
         static readonly object Skip = new object();

@@ -204,8 +204,8 @@ namespace UnityEngine
                 var scripts = all.SelectMany(x => x.components).OfType<MonoBehaviour>().ToList();
                 foreach (var b in scripts) if (b.isOn) { b.isOn = false; b.Call("OnDisable"); }
                 foreach (var b in scripts) if (b.awoken) b.Call("OnDestroy");
-                if (g.transform.pa != null) g.transform.pa.children.Remove(g.transform);
-                g.transform.pa = null;
+                if (g.transform.m_Parent != null) g.transform.m_Parent.children.Remove(g.transform);
+                g.transform.m_Parent = null;
                 foreach (var x in all)
                 {
                     x.destroyed = true;
