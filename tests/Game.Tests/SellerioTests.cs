@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Sellerio's jobs in a small level (index 2) run by the game's GameManager: taps and swipes go Host -> Gestures ->
+    // What Sellerio does in a small level (index 2) run by the game's GameManager: taps and swipes go Host -> Gestures ->
     // GameManager.HandleInput -> Sellerio, keys through the InControl keyboard profile.
     public class SellerioTests : SceneTest
     {
